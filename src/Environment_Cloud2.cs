@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// This component has no members, so attaching it adds no behaviour.
+/// </summary>
+public class Environment_Cloud2 : MonoBehaviour {
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class Player_AviatorMask : NetworkBehaviour {
+
+	public MeshRenderer rendMesh;
+
+	void Start () {
+		
+	}
+}
