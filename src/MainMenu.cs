@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Text;
 using UnityEngine.Networking;
 using System;
-using System.Diagnostics;
 
 
 public partial class MainMenu : MonoBehaviour {
@@ -600,7 +599,7 @@ public partial class MainMenu : MonoBehaviour {
 			// Each host overwrites the same key, so after the loop only the last host in the list
 			// is remembered.
 			foreach (var element in MasterServer.PollHostList()) {
-				PlayerPrefs.SetString("LastDedServerIP", element.ip.ToString());
+				PlayerPrefs.SetString("LastDedServerIP", element.ip[0]);
 			}
 		}
 	}

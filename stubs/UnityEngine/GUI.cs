@@ -1,0 +1,19 @@
+// Stand-in for Unity's immediate-mode GUI: nothing is drawn, buttons are never pressed, sliders keep
+// their value.
+namespace UnityEngine
+{
+    public class GUIStyle { public int fontSize; public GUIStyle() { } public GUIStyle(GUIStyle other) { } }
+    public class GUIContent { public string text; public GUIContent(string text) { this.text = text; } }
+
+    public static class GUI
+    {
+        public static Color color { get; set; } = Color.white;
+        public static bool Button(Rect position, string text) { return false; }
+        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        public static void Label(Rect position, string text) { }
+        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static void Box(Rect position, string text) { }
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
+        public static string TextField(Rect position, string text) { return text; }
+    }
+}

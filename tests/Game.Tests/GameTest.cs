@@ -1,0 +1,92 @@
+// The base of every test: a fresh engine with the example's scenes, the log and the screen (Text
+// changes) captured, and no exception allowed.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    protected const float Frame = 1f / 60f;
+    protected readonly List<string> Log = new List<string>();
+
+    // Socket callbacks run on the thread pool; enough threads that a waiting test doesn't hold them up.
+    static GameTest() { ThreadPool.SetMinThreads(16, 16); }
+
+    protected GameTest()
+    {
+        Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        Engine.Reset();
+        Scenes.Register();
+        Engine.LogMessage += (type, text) => { lock (Log) Log.Add(text); };
+    }
+
+    protected void Load(string scene)
+    {
+        Engine.LoadScene(scene);
+        Engine.Step(Frame);
+    }
+
+    protected static void Run(float seconds) { Engine.Run(seconds, Frame); }
+
+    protected static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        Assert.True(go != null, "no active object " + name);
+        return go;
+    }
+
+    protected static T Find<T>(string name) where T : Component { return Find(name).GetComponent<T>(); }
+
+    protected static void Click(string name) { Find<Button>(name).onClick.Invoke(); Engine.Step(Frame); }
+    protected static void Type(string name, string text) { Find<InputField>(name).Type(text); Engine.Step(Frame); }
+
+    protected static void Press(KeyCode key, float seconds = Frame)
+    {
+        Input.Press(key);
+        Run(seconds);
+        Input.Release(key);
+        Engine.Step(Frame);
+    }
+
+    protected bool Logged(string text) { lock (Log) return Log.Any(l => l.Contains(text)); }
+
+    /// <summary>The angle in degrees between two rotations.</summary>
+    protected static float Angle(Quaternion a, Quaternion b)
+    {
+        float dot = Math.Min(1f, Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w));
+        return (float)(2.0 * Math.Acos(dot) * 180.0 / Math.PI);
+    }
+
+    protected static object Field(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+
+    /// <summary>Closes the sockets the scene's scripts opened, as the end of the program would.</summary>
+    static void CloseSockets()
+    {
+        bool closed = false;
+        foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (f.GetValue(mb) is UdpClient udp) { udp.Close(); closed = true; }
+        // A pending receive's callback then runs on the closed socket and logs; let it end here.
+        if (closed) Thread.Sleep(200);
+    }
+
+    public void Dispose()
+    {
+        string[] exceptions = Engine.Exceptions.ToArray();
+        CloseSockets();
+        Engine.Reset();
+        Assert.True(exceptions.Length == 0, string.Join("\n", exceptions));
+    }
+}
