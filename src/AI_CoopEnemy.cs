@@ -150,7 +150,7 @@ public class AI_CoopEnemy : NetworkBehaviour
         {
             if(col.collider.tag == "BBreakPiece")
             {
-                col.collider.GetComponent<Envi_BreakBuildingPiece>().parentBuildingScript.CallCmdBreakSpecificPiece(col.collider.name);
+                col.collider.GetComponent<Envi_BreakBuildingPiece>().parentBuildingScript.CmdBreakSpecificPiece(col.collider.name);
             }
         }
 

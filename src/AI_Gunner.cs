@@ -146,7 +146,7 @@ public class AI_Gunner : NetworkBehaviour
         // Gunners break pieces on any contact, with no stuck check.
         if (col.collider.tag == "BBreakPiece")
         {
-            col.collider.GetComponent<Envi_BreakBuildingPiece>().parentBuildingScript.CallCmdBreakSpecificPiece(col.collider.name);
+            col.collider.GetComponent<Envi_BreakBuildingPiece>().parentBuildingScript.CmdBreakSpecificPiece(col.collider.name);
         }
 		
     }

@@ -132,7 +132,7 @@ public class Animal_Cat : NetworkBehaviour
         {
             if(col.collider.tag == "BBreakPiece")
             {
-                col.collider.GetComponent<Envi_BreakBuildingPiece>().parentBuildingScript.CallCmdBreakSpecificPiece(col.collider.name);
+                col.collider.GetComponent<Envi_BreakBuildingPiece>().parentBuildingScript.CmdBreakSpecificPiece(col.collider.name);
             }
         }
 		

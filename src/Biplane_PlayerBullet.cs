@@ -106,7 +106,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
 
                 // Damage is 90 times the hitbox multiplier, clamped to 70..999; e.g. multiplier
                 // 0.5 gives 45, raised to 70.
-                ShootersPlayerScript.CallCmdTellServerWhoWasShot((Player.transform.name), _name, Mathf.RoundToInt(Mathf.Clamp((doDamageOf * _hitBox.DamageMultiplier), 70, 999)), 300 * transform.forward / 15);
+                ShootersPlayerScript.CmdTellServerWhoWasShot((Player.transform.name), _name, Mathf.RoundToInt(Mathf.Clamp((doDamageOf * _hitBox.DamageMultiplier), 70, 999)), 300 * transform.forward / 15);
                 // Local impulse on the hit body; the server is sent the same force divided by 15.
                 _hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(300 * transform.forward, _hit.point, ForceMode.Impulse);
 
@@ -119,7 +119,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
             if (_hit.collider.tag == "AIHitboxes")
             {
                 _hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(300 * transform.forward / 15, 0);
-                ShootersPlayerScript.CallCmdShootAIPlayer(Player.name, 300 * transform.forward / 15, 0);
+                ShootersPlayerScript.CmdShootAIPlayer(Player.name, 300 * transform.forward / 15, 0);
                 transform.position = _hit.point;
                 bulletHasHit = true;
             }
@@ -145,7 +145,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                 {
                 if (_hit.collider.gameObject.GetComponent<Weapon_M4>().isOwned)
                 {
-                        ShootersPlayerScript.CallCmdShootGunOutOfHand(_hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name, _hit.collider.gameObject.name, 2);
+                        ShootersPlayerScript.CmdShootGunOutOfHand(_hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name, _hit.collider.gameObject.name, 2);
                 }
                 }
             }
@@ -157,7 +157,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                 // AL47-tagged weapons are still read through the Weapon_M4 component.
                 if (_hit.collider.gameObject.GetComponent<Weapon_M4>().isOwned)
                 {
-                        ShootersPlayerScript.CallCmdShootGunOutOfHand(_hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name, _hit.collider.gameObject.name, 2);
+                        ShootersPlayerScript.CmdShootGunOutOfHand(_hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name, _hit.collider.gameObject.name, 2);
                 }
                 }
             }
@@ -172,7 +172,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                     // name, so piece names must be unique.
                     _hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(doDamageOf * 2);
 
-                    ShootersPlayerScript.CallCmdBreakableObjectGeneric(_hit.collider.name, (doDamageOf * 2), 0);
+                    ShootersPlayerScript.CmdBreakableObjectGeneric(_hit.collider.name, (doDamageOf * 2), 0);
 
                     GameObject bulletHole = Instantiate(BulletHolePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
                     GameObject impactFragments = Instantiate(ImpactFragmentsBiplanePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
@@ -180,7 +180,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                     // server call below receives.
                     bulletHole.transform.parent = _hit.collider.transform;
 
-                    ShootersPlayerScript.CallCmdBulletHolesBiplane(bulletHole.transform.localPosition, _hit.normal, _hit.collider.transform.name);
+                    ShootersPlayerScript.CmdBulletHolesBiplane(bulletHole.transform.localPosition, _hit.normal, _hit.collider.transform.name);
 
                     //adjust scale x y z randomizer
                     float _scaleRand = Random.Range(2.8f, 4.2f);
@@ -195,7 +195,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                     // Throws if the piece has no Rigidbody, since _hit.rigidbody is then null.
                     _hit.rigidbody.AddForceAtPosition(300 * transform.forward, _hit.point, ForceMode.Impulse);
 
-                    ShootersPlayerScript.CallCmdAddForceByName(_hit.collider.gameObject.name, 300 * transform.forward);
+                    ShootersPlayerScript.CmdAddForceByName(_hit.collider.gameObject.name, 300 * transform.forward);
 
                     transform.position = _hit.point;
                     bulletHasHit = true;
@@ -216,7 +216,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                             string _vehiName = _hit.collider.transform.name;
                             // Faster biplanes take more damage: at 20 m/s, 90 * 0.4 + 34 = 70.
                             int _biplaneVelocity = Mathf.RoundToInt(_hit.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.7f);
-                            ShootersPlayerScript.CallCmdTellServerBiplaneWasShot(_vehiName, Mathf.RoundToInt((doDamageOf * 0.4f) + _biplaneVelocity));
+                            ShootersPlayerScript.CmdTellServerBiplaneWasShot(_vehiName, Mathf.RoundToInt((doDamageOf * 0.4f) + _biplaneVelocity));
 
                             _hit.rigidbody.AddForceAtPosition(300 * transform.forward, _hit.point, ForceMode.Impulse);
 
@@ -238,7 +238,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                         GameObject impactFragments = Instantiate(ImpactFragmentsBiplanePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
                         bulletHole.transform.parent = _hit.collider.transform;
 
-                        ShootersPlayerScript.CallCmdBulletHolesBiplane(bulletHole.transform.localPosition, _hit.normal, _hit.collider.transform.name);
+                        ShootersPlayerScript.CmdBulletHolesBiplane(bulletHole.transform.localPosition, _hit.normal, _hit.collider.transform.name);
 
                         //adjust scale x y z randomizer
                         float _scaleRand = Random.Range(2.8f, 4.2f);

@@ -106,4 +106,9 @@ public class Item_Parachute : NetworkBehaviour {
 		Invoke("CmdDestroyItem", 10.0f);
 
 	}
+
+	[Command]
+	void CmdDestroyItem() {
+		NetworkServer.Destroy(gameObject);
+	}
 }

@@ -101,7 +101,7 @@ public class Player_Bullet : MonoBehaviour {
 
 			// hit breakable wall  ///////////////////////////////////////////////////////////////////////////////////////////
 			if (!bulletHasHit && hit.collider.tag == "BreakableWall"){   
-				ShootersPlayerScript.CallCmdDoDamageToTower (1);  //1 is the towerID - a static variable in Player_ScriptsRef"CurrTowerIDFromLastRaycast" is ref to the tower(wall) hit last
+				ShootersPlayerScript.CmdDoDamageToTower (1);  //1 is the towerID - a static variable in Player_ScriptsRef"CurrTowerIDFromLastRaycast" is ref to the tower(wall) hit last
  
 				this.transform.position = hit.point;
 				bulletHasHit = true; 
@@ -120,7 +120,7 @@ public class Player_Bullet : MonoBehaviour {
 				if (hit.collider.tag == "Vehicle"){
 					string hitPlayerwithbiplane = hit.collider.transform.name;
 					int damageExtra = Mathf.RoundToInt ( hit.collider.GetComponentInParent<Rigidbody> ().velocity.magnitude * 1.7f); 
-					ShootersPlayerScript.CallCmdTellServerBiplaneWasShot (hitPlayerwithbiplane, Mathf.RoundToInt ( ShootersPlayerScript.damage + damageExtra)); 
+					ShootersPlayerScript.CmdTellServerBiplaneWasShot (hitPlayerwithbiplane, Mathf.RoundToInt ( ShootersPlayerScript.damage + damageExtra)); 
 				}
 
 				if (hit.collider.GetComponent<Rigidbody> () != null) {
@@ -133,7 +133,7 @@ public class Player_Bullet : MonoBehaviour {
 
 				_BulletHole.transform.parent = hit.collider.transform; //parenting this bullet hole to the hit object
  
-				ShootersPlayerScript.CallCmdBulletHoles (_BulletHole.transform.localPosition,hit.normal, hit.collider.transform.name, true );
+				ShootersPlayerScript.CmdBulletHoles (_BulletHole.transform.localPosition,hit.normal, hit.collider.transform.name, true );
 
 				float randSizeAmnt = Random.Range (0.8f, 1.2f);
 				float RandRotateDecal = Random.Range (-200f, 200f);

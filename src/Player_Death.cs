@@ -80,7 +80,7 @@ public class Player_Death : NetworkBehaviour
     {
         if (Input.GetKeyDown(KeyCode.F2) && isLocalPlayer)
         {
-            pScripts.playerShootScript.CallCmdHeadOff(gameObject.name, new Vector3(0f, 0f, 0f));
+            pScripts.playerShootScript.CmdHeadOff(gameObject.name, new Vector3(0f, 0f, 0f));
         }
     }
 
@@ -91,7 +91,7 @@ public class Player_Death : NetworkBehaviour
         {
             if (Vector3.Distance(Head.transform.position, lastHeadSendPos) > 0.03f)
             {
-                CallCmdSyncHead(Head.transform.position, Head.transform.localEulerAngles);
+                CmdSyncHead(Head.transform.position, Head.transform.localEulerAngles);
                 lastHeadSendPos = Head.transform.position;
             }
         }
@@ -158,15 +158,15 @@ public class Player_Death : NetworkBehaviour
         }
         ExplosionFinderCol.enabled = false;
 
-        pScripts.playerNetworkScript.NetworksyncPlayer = false;
+        pScripts.playerNetworkScript.syncPlayer = false;
         pScripts.playerNetworkScript.enabled = false;
 
         if (isLocalPlayer)
         {
             // dropping items
-            pScripts.playerPickupItemsScript.CallCmdDropMoneyCoins();
-            pScripts.playerPickupItemsScript.CallCmdDropTreeSeeds();
-            pScripts.playerPickupItemsScript.CallCmdDropGrenades();
+            pScripts.playerPickupItemsScript.CmdDropMoneyCoins();
+            pScripts.playerPickupItemsScript.CmdDropTreeSeeds();
+            pScripts.playerPickupItemsScript.CmdDropGrenades();
         }
 
         pScripts.playerStartMovingPlatformScript.pmtcScript = null;
@@ -177,7 +177,7 @@ public class Player_Death : NetworkBehaviour
         if (isLocalPlayer && pScripts.playerRideOstrichScript.isRidingOstrich)
         {
             pScripts.playerRideOstrichScript.Exit();
-            pScripts.playerRideOstrichScript.CallCmdExit();
+            pScripts.playerRideOstrichScript.CmdExit();
         }
         pScripts.playerAnimScript.playAnim("RideOstrich", false);
         pScripts.playerShootScript.enabled = false;
@@ -207,22 +207,22 @@ public class Player_Death : NetworkBehaviour
         if (pScripts.playerVehiclesScript.isBiplanePilot)
         {
             pScripts.playerVehiclesScript.biplaneScript.ExitPlane(transform.name);
-            pScripts.playerVehiclesScript.NetworkshouldExitPlane = true;
+            pScripts.playerVehiclesScript.shouldExitPlane = true;
         }
         // exit biplane as co-pilot
         if (pScripts.playerVehiclesScript.isBiplaneCoPilot)
         {
             pScripts.playerVehiclesScript.biplaneScript.ExitPlaneCoPilot(transform.name);
-            pScripts.playerVehiclesScript.NetworkshouldExitPlane = true;
+            pScripts.playerVehiclesScript.shouldExitPlane = true;
         }
         // turn off laser beam sight for looking at weapon
         if (pScripts.playerMovementScript.isAiming)
         {
-            pScripts.playerShootScript.CallCmdLaserSightOff(transform.name);
+            pScripts.playerShootScript.CmdLaserSightOff(transform.name);
         }
         pScripts.playerMovementScript.isDriving = false;
-        pScripts.playerMovementScript.NetworkisProne = false;
-        pScripts.playerMovementScript.NetworkisCrouching = false;
+        pScripts.playerMovementScript.isProne = false;
+        pScripts.playerMovementScript.isCrouching = false;
         pScripts.playerMovementScript.isAiming = false;
         pScripts.rb.isKinematic = true;
         foreach (Collider col in GetComponents<Collider>())

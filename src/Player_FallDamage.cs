@@ -24,7 +24,7 @@ public class Player_FallDamage : NetworkBehaviour
             if (_col.relativeVelocity.magnitude * _col.impulse.magnitude / 177f > fallingDamageMinThreshHold && !pScripts.playerHealthScript.isDead && !pScripts.playerHealthScript.shouldDie)
             {
                 int damage = Mathf.RoundToInt(_col.relativeVelocity.magnitude * _col.impulse.magnitude / fallingDamageDivisor);
-                CallCmdFallDamage(transform.name, damage);
+                CmdFallDamage(transform.name, damage);
             }
         }
     }

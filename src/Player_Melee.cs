@@ -211,21 +211,21 @@ public class Player_Melee: NetworkBehaviour {
 			if(hit.collider.tag == "AIHitboxes") 
 			{
 				hit.collider.GetComponent <Player_Hitboxes>().playerID.GetComponent <AI_Player_Death>().AIPlayerDie(GetComponent <PlayerMovement>().WeaponHolder.transform.forward * 300 * punchPower / 25, 0);
-				GetComponent <Player_Shoot_secondAttempt>().CallCmdShootAIPlayer(hit.collider.GetComponent <Player_Hitboxes>().playerID.name,
+				GetComponent <Player_Shoot_secondAttempt>().CmdShootAIPlayer(hit.collider.GetComponent <Player_Hitboxes>().playerID.name,
 				                                                                 GetComponent <PlayerMovement>().WeaponHolder.transform.forward * 300 * punchPower / 25,
 				                                                                 0);
 			}
 
 			if(hit.collider.CompareTag("ShootPlayerItem")) 
 			{
-				pScripts.playerPickupItemsScript.CallCmdItemShotOutOfHands(hit.collider.GetComponentInParent<PlayerMovement>().gameObject.name , 
+				pScripts.playerPickupItemsScript.CmdItemShotOutOfHands(hit.collider.GetComponentInParent<PlayerMovement>().gameObject.name , 
 				                                                         transform.forward * 30 * pScripts.pScale * punchPower,hit.point);
 			}
 
 			if(hit.collider.tag == "BBreakPiece") {
 				
 				hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(Mathf.RoundToInt(17 * pScripts.pScale * punchPower));
-				GetComponent <Player_Shoot_secondAttempt>().CallCmdBreakableObjectGeneric(hit.collider.name, Mathf.RoundToInt(17 * pScripts.pScale * punchPower), 0);
+				GetComponent <Player_Shoot_secondAttempt>().CmdBreakableObjectGeneric(hit.collider.name, Mathf.RoundToInt(17 * pScripts.pScale * punchPower), 0);
 					
 				
 				hit.rigidbody.AddForceAtPosition(GetComponent <PlayerMovement>().WeaponHolder.transform.forward * 80 * punchPower, 
@@ -242,14 +242,14 @@ public class Player_Melee: NetworkBehaviour {
 			{
 				
 				string vehiclename = hit.collider.transform.name;
-				playerShootScript.CallCmdTellServerBiplaneWasShot(vehiclename, Mathf.RoundToInt(40 * pScripts.pScale * punchPower));
+				playerShootScript.CmdTellServerBiplaneWasShot(vehiclename, Mathf.RoundToInt(40 * pScripts.pScale * punchPower));
 				
 			}
 			
 			if(hit.collider.CompareTag("Ball")) 
 			{
 				
-				pScripts.playerKickBallScript.CallCmdKickBall(hit.collider.attachedRigidbody.name, 
+				pScripts.playerKickBallScript.CmdKickBall(hit.collider.attachedRigidbody.name, 
                                                               GetComponent <PlayerMovement>().WeaponHolder.transform.forward * 10 * pScripts.pScale * punchPower); 
 				hasHit = true;
 			}
@@ -257,7 +257,7 @@ public class Player_Melee: NetworkBehaviour {
 			if(hit.collider.CompareTag("FriendBot")) 
 			{
 				
-				pScripts.playerBotsScript.CallCmdHaveFriendBotAttackPlayer(transform.name, hit.collider.attachedRigidbody.gameObject.name);
+				pScripts.playerBotsScript.CmdHaveFriendBotAttackPlayer(transform.name, hit.collider.attachedRigidbody.gameObject.name);
 				
 			}
 			
@@ -266,7 +266,7 @@ public class Player_Melee: NetworkBehaviour {
                     hit.rigidbody.AddForce(GetComponent <PlayerMovement>().WeaponHolder.transform.forward *
 						100 * punchPower, ForceMode.Impulse);
 				
-					GetComponent <Player_Shoot_secondAttempt>().CallCmdAddForceByName(hit.collider.gameObject.name, 
+					GetComponent <Player_Shoot_secondAttempt>().CmdAddForceByName(hit.collider.gameObject.name, 
 					                                            												   GetComponent <PlayerMovement>().WeaponHolder.transform.forward *
 					                                                                                                   100 * pScripts.pScale * punchPower);
 				}
@@ -363,7 +363,7 @@ public class Player_Melee: NetworkBehaviour {
 		{
 			RpcPunch(_nameOfAttacker, _nameOfWhoWasHit,Vector3.zero,_punchPower);
 			
-			targetScript.playerShootScript.CallRpcKnockOverPlayerAndApplyForce(_addForceVec3/2, 
+			targetScript.playerShootScript.RpcKnockOverPlayerAndApplyForce(_addForceVec3/2, 
                                                                                pScripts.playerMovementScript.WeaponHolder.transform.position);
 		}
 		else {

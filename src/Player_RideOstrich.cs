@@ -98,7 +98,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 				{
 					ostrichAnim.SetBool("Walk", true);
 					if(!isServer){
-						CallCmdSetAnimOnServerToSync("Walk", true );
+						CmdSetAnimOnServerToSync("Walk", true );
 					}
 
 					isAnimWalk = true;
@@ -111,7 +111,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 				{
 					ostrichAnim.SetBool("Walk", false);
 					if(!isServer){
-						CallCmdSetAnimOnServerToSync("Walk", false);
+						CmdSetAnimOnServerToSync("Walk", false);
 					}
 
 					isAnimWalk = false;
@@ -128,7 +128,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 				{
 					ostrichAnim.SetBool("WalkBack", true  );
 					if(!isServer){
-						CallCmdSetAnimOnServerToSync("WalkBack", true);
+						CmdSetAnimOnServerToSync("WalkBack", true);
 
 					}
 
@@ -143,7 +143,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 
 					ostrichAnim.SetBool("WalkBack", false  );
 					if(!isServer){
-						CallCmdSetAnimOnServerToSync("WalkBack", false);
+						CmdSetAnimOnServerToSync("WalkBack", false);
 
 					}		
 					isAnimWalkBack = false;
@@ -160,7 +160,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 				{
 					ostrichAnim.SetBool("Run", true );
 					if(!isServer){
-						CallCmdSetAnimOnServerToSync("Run", true);
+						CmdSetAnimOnServerToSync("Run", true);
 					}
 					isAnimRun = true;
 				}
@@ -173,7 +173,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 
 					ostrichAnim.SetBool("Run", false );
 					if(!isServer){
-						CallCmdSetAnimOnServerToSync("Run", false);
+						CmdSetAnimOnServerToSync("Run", false);
 					}
 					isAnimRun = false;
 				}
@@ -314,9 +314,9 @@ public class Player_RideOstrich : NetworkBehaviour {
 		ostrichAnim.SetBool("Run", false);	
 
 		if(!isServer){
-			CallCmdSetAnimOnServerToSync("WalkBack", false);
-			CallCmdSetAnimOnServerToSync("Walk", false);
-			CallCmdSetAnimOnServerToSync("Run", false);					
+			CmdSetAnimOnServerToSync("WalkBack", false);
+			CmdSetAnimOnServerToSync("Walk", false);
+			CmdSetAnimOnServerToSync("Run", false);					
 		}
 
 		ostrichScript.enterTriggerCol.enabled = true;
@@ -340,7 +340,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 		if(Input.GetButton("Use") &&  !isRidingOstrich && !delayExitEnter  && ostrichGM != null)
 		{
 			Enter(ostrichGM.name);
-			CallCmdEnter(ostrichGM.name);
+			CmdEnter(ostrichGM.name);
 			
 
 			delayExitEnter = true;
@@ -348,7 +348,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 		}
 		if(Input.GetButton("Use") && isRidingOstrich && !delayExitEnter )
 		{
-			CallCmdExit();
+			CmdExit();
 			Exit();
 		}
 	}
@@ -364,33 +364,33 @@ public class Player_RideOstrich : NetworkBehaviour {
 			{
 				//pos
 				if(Mathf.Abs(ostrichGM.transform.position.x - lastPosX) > closeEnoughPos || Mathf.Abs(ostrichGM.transform.position.z - lastPosZ) > closeEnoughPos){ 
-						CallCmdSendSyncVarPosXandZ(ostrichGM.transform.position.x, ostrichGM.transform.position.z);	
+						CmdSendSyncVarPosXandZ(ostrichGM.transform.position.x, ostrichGM.transform.position.z);	
 						lastPosX = ostrichGM.transform.position.x;
 						lastPosZ = ostrichGM.transform.position.z;
 				}
 
 				if(Mathf.Abs(ostrichGM.transform.position.y - lastPosY) > closeEnoughPos){ 	
-						CallCmdSendSyncVarPosY(ostrichGM.transform.position.y);	
+						CmdSendSyncVarPosY(ostrichGM.transform.position.y);	
 						lastPosY = ostrichGM.transform.position.y;
 				}
 				//rot
 				if(Mathf.Abs(ostrichGM.transform.localEulerAngles.x - lastRotX) > closeEnoughRot){ 	
-						CallCmdSendSyncVarRotX(ostrichGM.transform.localEulerAngles.x);	
+						CmdSendSyncVarRotX(ostrichGM.transform.localEulerAngles.x);	
 						lastRotX = ostrichGM.transform.localEulerAngles.x;
 				}
 				if(Mathf.Abs(ostrichGM.transform.localEulerAngles.y - lastRotY) > closeEnoughRot){ 
-						CallCmdSendSyncVarRotY(ostrichGM.transform.localEulerAngles.y);	
+						CmdSendSyncVarRotY(ostrichGM.transform.localEulerAngles.y);	
 						lastRotY = ostrichGM.transform.localEulerAngles.y;
 				}
 				if(Mathf.Abs(ostrichGM.transform.localEulerAngles.z - lastRotZ) > closeEnoughRot){ 		
-						CallCmdSendSyncVarRotZ(ostrichGM.transform.localEulerAngles.z);	
+						CmdSendSyncVarRotZ(ostrichGM.transform.localEulerAngles.z);	
 						lastRotZ = ostrichGM.transform.localEulerAngles.z;
 				}
 
 				//velocity
 				if(Vector3.Distance(ostrichRB.velocity, lastVel) > 0.1f )
 				{
-					CallCmdSendSyncVarVel( ostrichRB.velocity );
+					CmdSendSyncVarVel( ostrichRB.velocity );
 					lastVel = ostrichRB.velocity;
 				}
 			}

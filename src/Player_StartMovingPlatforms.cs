@@ -38,7 +38,7 @@ public class Player_StartMovingPlatforms : NetworkBehaviour
 				transform.parent = pmtcScript.transform;
 				// The server parents by object name, so the lift's name must be unique in the
 				// scene.
-				pScripts.playerManageParentingScript.CallCmdParentByName(transform.parent.name);
+				pScripts.playerManageParentingScript.CmdParentByName(transform.parent.name);
 				
 			}
 			
@@ -57,7 +57,7 @@ public class Player_StartMovingPlatforms : NetworkBehaviour
 				// Local unparent happens first; the command below keeps the server copy in step.
 				transform.parent = null; //this doesnt need to have a command attached as the start move code will realise the player isnt attacked to it
 				//double check that the server thinks we are also unparent
-				pScripts.playerManageParentingScript.CallCmdParentToNull();
+				pScripts.playerManageParentingScript.CmdParentToNull();
 				
 			}
 			

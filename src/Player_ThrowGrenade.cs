@@ -184,7 +184,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
   private void CmdStartGrenadeThrow(int _grenadeID)
   {
     Player_PickupItems pickupItemsScript = this.pScripts.playerPickupItemsScript;
-    pickupItemsScript.NetworknumOfGrenades = pickupItemsScript.numOfGrenades - 1;
+    pickupItemsScript.numOfGrenades = pickupItemsScript.numOfGrenades - 1;
     this.CallRpcStartGrenadeThrow(_grenadeID);
   }
 
@@ -203,7 +203,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
       return;
     grenadeOwner.GetComponent<Player_ThrowGrenade>().CallRpcExplodeBletGrenade(_nameOfPlayerWhoThrewThisGrenade);
     Player_PickupItems pickupItemsScript = grenadeOwner.GetComponent<Player_PickupItems>();
-    pickupItemsScript.NetworknumOfGrenades = pickupItemsScript.numOfGrenades - 1;
+    pickupItemsScript.numOfGrenades = pickupItemsScript.numOfGrenades - 1;
   }
 
   [ClientRpc]
@@ -225,7 +225,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
         if (component.hitBoxPScripts.playerHitBoxLimitScript.CanAcceptDamageFrom(((Component) ((Component) this).transform).name))
         {
           bool flag = false;
-          if (!Physics.Linecast(_pos + new Vector3(0.0f, 0.15f, 0.0f), ((Component) ((Component) ((Component) hitCollider).GetComponent<Player_Hitboxes>()).hitBoxPScripts).transform.position, this.lineCastMask.value))
+          if (!Physics.Linecast(_pos + new Vector3(0.0f, 0.15f, 0.0f), ((Component) ((Component) hitCollider).GetComponent<Player_Hitboxes>().hitBoxPScripts).transform.position, this.lineCastMask.value))
             flag = true;
           if (flag)
           {
@@ -243,7 +243,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
             else
               this.CallCmdMakePlayerCallTakeDamageFromServer(((Object) component.playerID).name, _damage, str, 0, 2, 0, _pos);
             if ((double) num1 < 3.5 * (double) _scaleFactor)
-              this.pScripts.playerShootScript.CallCmdKnockOverPlayerAndApplyForce(((Object) component.playerID).name, _pos, Vector3.zero);
+              this.pScripts.playerShootScript.CmdKnockOverPlayerAndApplyForce(((Object) component.playerID).name, _pos, Vector3.zero);
           }
         }
         this.hasHit = true;
@@ -267,7 +267,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
       {
         string name = ((Object) ((Component) hitCollider).transform).name;
         int _damage = Mathf.RoundToInt(50f / Vector3.Distance(((Component) hitCollider).gameObject.transform.position, _pos));
-        GameObject.Find(((Object) ((Component) this).transform).name).GetComponent<Player_Shoot_secondAttempt>().CallCmdTellServerBiplaneWasShot(name, _damage);
+        GameObject.Find(((Object) ((Component) this).transform).name).GetComponent<Player_Shoot_secondAttempt>().CmdTellServerBiplaneWasShot(name, _damage);
         hitCollider.attachedRigidbody.AddExplosionForce(100f, _pos, this.explotionRadius, 0.0f, ForceMode.Impulse);
       }
       this.hasHit = false;

@@ -217,7 +217,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
     //player_melee script also has parallel script of this name -- cancel reload so we don't bug out during melee or when used as carweapon
     public void CancelReload() {
-        if (isLocalPlayer) CallCmdReloadCancel();
+        if (isLocalPlayer) CmdReloadCancel();
         pScripts.playerAnimScript.playAnim("Reload", false);
         pScripts.playerAnimScript.ikWeightLeftHand = 1;
         pScripts.playerAnimScript.ikWeightRightHand = 1;
@@ -255,7 +255,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
     void ReloadStart(){       
         if (hasStartedReload) { return; } //this function can occur many times but will only run once
         if (isLocalPlayer) {
-            CallCmdReloadStart();            
+            CmdReloadStart();            
             pScripts.playerCamScript.ResetCamTargetTrans();
             isZoomed = false;
 
@@ -287,7 +287,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
         weaponGM.transform.localPosition = weaponGMStartLocalPos;
         weaponGM.transform.localEulerAngles = weaponGMStartLocalEulerRot;
         if (isLocalPlayer) {
-            CallCmdReloadFinished();
+            CmdReloadFinished();
             if (ammo >= clipSize) { //if got enough in clip
                 int ammoNeeded = clipSize - ammoInClip; //clipSize == 10, ammoInClip == 5 for ex.
                 ammoInClip = clipSize; //ammoInClip == 10
@@ -302,7 +302,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
                     pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip.ToString();
                 }
             }
-            if (!isServer) CallCmdSetAmmoForServer(ammo, ammoInClip); //hosting take care of it in previous line
+            if (!isServer) CmdSetAmmoForServer(ammo, ammoInClip); //hosting take care of it in previous line
 
             isReloading = false;
             reloadStartTime = 0;
@@ -312,7 +312,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
     }
 
     void DryFire() {
-        if (isLocalPlayer) CallCmdDryFire();
+        if (isLocalPlayer) CmdDryFire();
         pScripts.playerFaceAnimScript.PlayFaceAnimCall("Angry", 0.7f);
         reloadAudioSource.clip = dryFireClip;
         reloadAudioSource.volume = Random.Range(0.6f, 0.8f);
@@ -330,7 +330,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
     //client and hosting version
     private void Shoot(bool _isBulletCam, Vector3 _bulletPos, Quaternion _bulletRot, string _uniqueRocketName) {
         if (isLocalPlayer) { //if local player take care of it all
-            CallCmdShoot(_bulletPos, _bulletRot, _uniqueRocketName); //let everyone else know
+            CmdShoot(_bulletPos, _bulletRot, _uniqueRocketName); //let everyone else know
 
             GameObject newBullet = Instantiate(bulletPrefab, _bulletPos, _bulletRot) as GameObject; //make a local copy for the player
             newBullet.transform.name = _uniqueRocketName;
@@ -383,7 +383,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
     [Command]
     void CmdShoot(Vector3 _bulletPos, Quaternion _bulletRot, string _uniqueRocketName) { //client send this to server
-        CallRpcShoot(_bulletPos, _bulletRot, _uniqueRocketName); //host sends this to everyone else
+        RpcShoot(_bulletPos, _bulletRot, _uniqueRocketName); //host sends this to everyone else
         if (!isLocalPlayer) ammoInClip--; //decriment be one //we only need to do this for clients
     }
 
@@ -397,7 +397,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
     [Command]
     void CmdReloadStart() {
-        CallRpcReloadStart(); //srv send this to all - except client should have already done this in reload() func
+        RpcReloadStart(); //srv send this to all - except client should have already done this in reload() func
     }
 
     [ClientRpc]
@@ -407,7 +407,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
     [Command]
     void CmdReloadFinished() {
-        CallRpcReloadFinished();
+        RpcReloadFinished();
     }
 
     [ClientRpc]
@@ -417,7 +417,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
     [Command]
     void CmdReloadCancel() {
-        CallRpcReloadCancel();
+        RpcReloadCancel();
     }
 
     [ClientRpc]
@@ -437,7 +437,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
     [Command]
     void CmdDryFire() {
-        CallRpcDryFire();
+        RpcDryFire();
     }
 
     [ClientRpc]
@@ -450,7 +450,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
     public void Explode(Vector3 _pos, string _rocketName, string nameOfplayerWhoShotThisRocket) {
         GameObject grenadeBoom = Instantiate(ExplosionPrefab, _pos, Quaternion.Euler(Vector3.zero)) as GameObject;
         ExplodeLocalPlayerSide(_pos, nameOfplayerWhoShotThisRocket);
-        CallCmdExplode(_pos, _rocketName);
+        CmdExplode(_pos, _rocketName);
     }
 
     void ExplodeLocalPlayerSide(Vector3 _pos, string nameOfplayerWhoShotThisRocket) {
@@ -468,7 +468,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
                     if (canSeeExplosion) { //if the player that is getting hit can see the hit
                         float distFromExp = Vector3.Distance(hitCol.transform.position, _pos);
-                        CallCmdAddExplosionForceToHitPlayer(Player_Hitboxes.playerID.name, 400, _pos, explotionRadius);
+                        CmdAddExplosionForceToHitPlayer(Player_Hitboxes.playerID.name, 400, _pos, explotionRadius);
 
                         int damageToAdd = Mathf.RoundToInt(150 / Vector3.Distance(hitCol.gameObject.transform.position, _pos));
                         if(!pScripts.levelSettingsToPlayerScript.friendlyFire && pScripts.playerTeamScript.team1or2 == Player_Hitboxes.hitBoxPScripts.playerTeamScript.team1or2) {
@@ -477,14 +477,14 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
                         if (Vector3.Distance(hitCol.gameObject.transform.position, _pos) < 1.1f) { //if close enough deliver full blast rocket damage
                             //point blank 1.1 feet or less
-                            CallCmdMakePlayerCallTakeDamageFromServer(Player_Hitboxes.playerID.name, damageToAdd, nameOfplayerWhoShotThisRocket, 0, 2, 1, _pos);
+                            CmdMakePlayerCallTakeDamageFromServer(Player_Hitboxes.playerID.name, damageToAdd, nameOfplayerWhoShotThisRocket, 0, 2, 1, _pos);
                         } else {
                             //outside point blank 1.1 feet
-                            CallCmdMakePlayerCallTakeDamageFromServer(Player_Hitboxes.playerID.name, damageToAdd, nameOfplayerWhoShotThisRocket, 0, 2, 0, _pos);
+                            CmdMakePlayerCallTakeDamageFromServer(Player_Hitboxes.playerID.name, damageToAdd, nameOfplayerWhoShotThisRocket, 0, 2, 0, _pos);
                         }
 
                         if(distFromExp < 4) {
-                            pScripts.playerShootScript.CallCmdKnockOverPlayerAndApplyForce(Player_Hitboxes.playerID.name, _pos, Vector3.zero);
+                            pScripts.playerShootScript.CmdKnockOverPlayerAndApplyForce(Player_Hitboxes.playerID.name, _pos, Vector3.zero);
                         }
                     }
                 }
@@ -513,7 +513,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
             if (hitCol.tag == "Vehicle") {
                 string vehicleName = hitCol.transform.name;
                 int damageToVehicle = Mathf.RoundToInt(50 / Vector3.Distance(hitCol.gameObject.transform.position, _pos));
-                GameObject.Find(transform.name).GetComponent<Player_Shoot_secondAttempt>().CallCmdTellServerBiplaneWasShot(vehicleName, damageToVehicle);
+                GameObject.Find(transform.name).GetComponent<Player_Shoot_secondAttempt>().CmdTellServerBiplaneWasShot(vehicleName, damageToVehicle);
                 hitCol.attachedRigidbody.AddExplosionForce(100, _pos, explotionRadius, 0, ForceMode.Impulse);
             }
             didHitPlayer = false;
@@ -561,7 +561,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
     [Command]
     void CmdExplode(Vector3 _pos, string _rocketName) {
-        CallRpcExplode(_pos, _rocketName);
+        RpcExplode(_pos, _rocketName);
     }
 
     [ClientRpc]
@@ -584,7 +584,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
     public void CmdShootLiveRocketOutOfAir(string _RocketName, string _playerWhoOwnsRocket) {
         GameObject playerID = GameObject.Find(_playerWhoOwnsRocket);
         if(playerID != null) {
-            playerID.GetComponent<Player_Weapon_Bazooka>().CallRpcShootLiveRocketOutOfAir(_RocketName);
+            playerID.GetComponent<Player_Weapon_Bazooka>().RpcShootLiveRocketOutOfAir(_RocketName);
         }
     }
 

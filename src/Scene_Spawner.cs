@@ -127,12 +127,12 @@ public class Scene_Spawner : NetworkBehaviour {
 		// × 200 base into 120 × 50 × 100.
 		float cloudScaleMod = Random.Range (0.2f, 1.1f);
 		
-		cloud.GetComponent<Environment_Cloud>().NetworkcloudScaleX = Mathf.RoundToInt(Random.Range(200,280) * cloudScaleMod);
-		cloud.GetComponent<Environment_Cloud>().NetworkcloudScaleY = Mathf.RoundToInt(Random.Range(90,120) * cloudScaleMod);
-		cloud.GetComponent<Environment_Cloud>().NetworkcloudScaleZ = Mathf.RoundToInt(Random.Range(180,220) * cloudScaleMod);
+		cloud.GetComponent<Environment_Cloud>().cloudScaleX = Mathf.RoundToInt(Random.Range(200,280) * cloudScaleMod);
+		cloud.GetComponent<Environment_Cloud>().cloudScaleY = Mathf.RoundToInt(Random.Range(90,120) * cloudScaleMod);
+		cloud.GetComponent<Environment_Cloud>().cloudScaleZ = Mathf.RoundToInt(Random.Range(180,220) * cloudScaleMod);
 		// Negative speed; Random.Range takes the arguments in either order, so this yields -0.08
 		// to -0.12.
-		cloud.GetComponent<Environment_Cloud>().NetworkcloudSpeed = Random.Range(-0.08f,-0.12f);
+		cloud.GetComponent<Environment_Cloud>().cloudSpeed = Random.Range(-0.08f,-0.12f);
 		// Sizes are applied before Spawn so the first state sent to clients already carries them.
 		cloud.GetComponent<Environment_Cloud>().ApplySizeValues();
 		

@@ -235,16 +235,16 @@ public class Weapon_Bullet : MonoBehaviour {
 						// A decapitation is sent only for a double-damage hitbox when the doubled
 						// damage exceeds 100, so 51 base damage is enough and 50 is not.
 						if(pHitBoxScript.DamageMultiplier == 2 && ((float)_damage * pHitBoxScript.DamageMultiplier) > (100)){
-							ShootersPlayerScript.CallCmdHeadOff(playertoShootName, 50 * transform.forward);
+							ShootersPlayerScript.CmdHeadOff(playertoShootName, 50 * transform.forward);
 						}
 						if(knocksPlayerOver){
-							ShootersPlayerScript.CallCmdKnockOverPlayerAndApplyForce(playertoShootName, (50 * transform.forward * forceMultiplier), hitInfo.point);
+							ShootersPlayerScript.CmdKnockOverPlayerAndApplyForce(playertoShootName, (50 * transform.forward * forceMultiplier), hitInfo.point);
 						}
 						
 						
 						// Damage sent is rounded after the hitbox multiplier; friendly fire with
 						// the setting off sends 0 but still reports the hit.
-						ShootersPlayerScript.CallCmdTellServerWhoWasShot(Player.transform.name, playertoShootName
+						ShootersPlayerScript.CmdTellServerWhoWasShot(Player.transform.name, playertoShootName
 						            , Mathf.RoundToInt(((float)_damage * pHitBoxScript.DamageMultiplier)), (50 * transform.forward / 3) * forceMultiplier);
 						
 						
@@ -261,7 +261,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						// rebuilt on the same named collider on other clients.
 						thisBloodEffect.transform.parent = hitInfo.collider.transform;
 
-						ShootersPlayerScript.CallCmdCharacterBloodEffect(thisBloodEffect.transform.localPosition, hitInfo.normal, 
+						ShootersPlayerScript.CmdCharacterBloodEffect(thisBloodEffect.transform.localPosition, hitInfo.normal, 
 						                                                 hitInfo.collider.transform.name, bloodPrefsIndex);
 						
 						float _scale = Random.Range (0.03f, 0.032f);
@@ -306,7 +306,7 @@ public class Weapon_Bullet : MonoBehaviour {
 
 						if(hitInfo.rigidbody != null){
 							hitInfo.rigidbody.AddForce(transform.forward * 50 * forceMultiplier, ForceMode.Impulse);
-							ShootersPlayerScript.CallCmdAddForceByName(hitInfo.collider.name, (transform.forward * 50 * forceMultiplier));
+							ShootersPlayerScript.CmdAddForceByName(hitInfo.collider.name, (transform.forward * 50 * forceMultiplier));
 					
 						}
 						
@@ -321,7 +321,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						
 						thisBloodEffectCharacter.transform.parent = hitInfo.collider.transform;
 						
-						ShootersPlayerScript.CallCmdCharacterBloodEffect(thisBloodEffectCharacter.transform.localPosition, hitInfo.normal, 
+						ShootersPlayerScript.CmdCharacterBloodEffect(thisBloodEffectCharacter.transform.localPosition, hitInfo.normal, 
 						                                                 hitInfo.collider.transform.name, bloodPrefsIndex);
 						
 						float _scale = Random.Range (0.03f, 0.032f);
@@ -411,7 +411,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						ShootLiveRocketOutOfAir shootLiveRocket = hitInfo.collider.GetComponent<ShootLiveRocketOutOfAir>();
 
 
-						pScripts.playerBazookaScript.CallCmdShootLiveRocketOutOfAir
+						pScripts.playerBazookaScript.CmdShootLiveRocketOutOfAir
 						(shootLiveRocket.RocketGM.name, shootLiveRocket.pScripts.name);
 
 					}
@@ -441,7 +441,7 @@ public class Weapon_Bullet : MonoBehaviour {
 					else{
 						
 						hitInfo.collider.GetComponent <Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(50 * transform.forward / 3, 0);
-						ShootersPlayerScript.CallCmdShootAIPlayer(hitInfo.collider.GetComponent <Player_Hitboxes>().playerID.name,
+						ShootersPlayerScript.CmdShootAIPlayer(hitInfo.collider.GetComponent <Player_Hitboxes>().playerID.name,
 						                                         50 * transform.forward / 3, 0);
 						
 					}
@@ -472,7 +472,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						
 						// Writes through the network property with the current count plus one,
 						// then shows the new count.
-						lvlSetToPlayerScr.NetworkCOOPEnemiesKilledCount = lvlSetToPlayerScr.COOPEnemiesKilledCount + 1;
+						lvlSetToPlayerScr.COOPEnemiesKilledCount = lvlSetToPlayerScr.COOPEnemiesKilledCount + 1;
 						lvlSetToPlayerScr.COOP_EnemiesKilledText.text = lvlSetToPlayerScr.COOPEnemiesKilledCount.ToString();
 						
 						
@@ -511,13 +511,13 @@ public class Weapon_Bullet : MonoBehaviour {
 					}
 					else{
 						
-						Player.GetComponent<Player_PickupItems>().CallCmdItemShotOutOfHands
+						Player.GetComponent<Player_PickupItems>().CmdItemShotOutOfHands
 						(hitInfo.collider.GetComponentInParent<PlayerMovement>().gameObject.name, transform.forward * 50 * forceMultiplier, hitInfo.point);
 						
 						
 						GameObject thisHitEffectMetal = (GameObject)Instantiate (metalHitEffectPrefab, hitInfo.point, Quaternion.LookRotation(hitInfo.normal));
 
-						ShootersPlayerScript.CallCmdMetalHitEffect(hitInfo.point, hitInfo.normal);
+						ShootersPlayerScript.CmdMetalHitEffect(hitInfo.point, hitInfo.normal);
 						
 						
 					}
@@ -541,7 +541,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						
 					}
 					else{
-						pScripts.playerKickBallScript.CallCmdKickBall
+						pScripts.playerKickBallScript.CmdKickBall
 							(hitInfo.collider.attachedRigidbody.name, (transform.forward * 10) * forceMultiplier);
 						
 					}
@@ -577,7 +577,7 @@ public class Weapon_Bullet : MonoBehaviour {
 
 						hitInfo.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece((damage));
 						
-						ShootersPlayerScript.CallCmdBreakableObjectGeneric(hitInfo.collider.name, damage, 0);
+						ShootersPlayerScript.CmdBreakableObjectGeneric(hitInfo.collider.name, damage, 0);
 
 
 						GameObject thisFrag1 = (GameObject)Instantiate(ImpactFragmentsPrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
@@ -594,7 +594,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
 							thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 							
-							ShootersPlayerScript.CallCmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+							ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
 							                                        hitInfo.normal, hitInfo.collider.transform.name, true);
 							
 							
@@ -606,7 +606,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
 							thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 							
-							ShootersPlayerScript.CallCmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+							ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
 							                                        hitInfo.normal, hitInfo.collider.transform.name, false);
 						}
 						
@@ -620,7 +620,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						hitInfo.rigidbody.AddForceAtPosition(50 * transform.forward * forceMultiplier
 						                                     , hitInfo.point, ForceMode.Impulse);
 						
-						ShootersPlayerScript.CallCmdAddForceByName(hitInfo.collider.gameObject.name, 50 * transform.forward * forceMultiplier);
+						ShootersPlayerScript.CmdAddForceByName(hitInfo.collider.gameObject.name, 50 * transform.forward * forceMultiplier);
 						
 					}
 					
@@ -652,7 +652,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						
 						thisBulletHoleScale.transform.parent = hitInfo.collider.transform;
 						
-						ShootersPlayerScript.CallCmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+						ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
 						                                        hitInfo.normal, hitInfo.collider.transform.name, true);
 
 
@@ -666,7 +666,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						thisFrag1.transform.localEulerAngles = thisFrag1.transform.localEulerAngles + new Vector3(0, 0, _zRotate);;
 						
 						
-						ShootersPlayerScript.CallCmdDamageTree(hitInfo.collider.GetComponentInParent<Environment_Tree>().gameObject.name, damage);
+						ShootersPlayerScript.CmdDamageTree(hitInfo.collider.GetComponentInParent<Environment_Tree>().gameObject.name, damage);
 						
 					}
 					
@@ -697,7 +697,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							// Vehicle damage adds 1.5 times its speed, so a 20 m/s vehicle hit for
 							// 80 takes 110.
 							int velocity = Mathf.RoundToInt(hitInfo.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.5f);
-							ShootersPlayerScript.CallCmdTellServerBiplaneWasShot(vehicleName, Mathf.RoundToInt ((damage + velocity)));
+							ShootersPlayerScript.CmdTellServerBiplaneWasShot(vehicleName, Mathf.RoundToInt ((damage + velocity)));
 						}
 					}
 					
@@ -709,7 +709,7 @@ public class Weapon_Bullet : MonoBehaviour {
 					
 						if(hitInfo.rigidbody != null){
 							hitInfo.rigidbody.AddForceAtPosition(transform.forward * 50 * forceMultiplier, hitInfo.point, ForceMode.Impulse);
-							ShootersPlayerScript.CallCmdAddForceByName(hitInfo.collider.gameObject.name, (transform.forward * 50 * forceMultiplier));
+							ShootersPlayerScript.CmdAddForceByName(hitInfo.collider.gameObject.name, (transform.forward * 50 * forceMultiplier));
 					
 						}
 						
@@ -723,7 +723,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
 							thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 							
-							ShootersPlayerScript.CallCmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+							ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
 							                                        hitInfo.normal, hitInfo.collider.transform.name, true);
 							
 							
@@ -735,7 +735,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
 							thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 							
-							ShootersPlayerScript.CallCmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+							ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
 							                                        hitInfo.normal, hitInfo.collider.transform.name, false);
 
 
@@ -882,7 +882,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				
 				thisBloodEffect.transform.parent = hitInfoExit.collider.transform;
 				
-				ShootersPlayerScript.CallCmdCharacterBloodEffect(thisBloodEffect.transform.localPosition, hitInfoExit.normal, 
+				ShootersPlayerScript.CmdCharacterBloodEffect(thisBloodEffect.transform.localPosition, hitInfoExit.normal, 
 				                                                 hitInfoExit.collider.transform.name, bloodPrefsIndex);
 				
 				float _scale = Random.Range (0.03f, 0.032f);
@@ -912,7 +912,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				
 				
 				// Exit holes are always sent as silent, so only entry impacts carry sound.
-				ShootersPlayerScript.CallCmdBulletHoles(thisBulletHole.transform.localPosition, 
+				ShootersPlayerScript.CmdBulletHoles(thisBulletHole.transform.localPosition, 
 				                                        hitInfoExit.normal, hitInfoExit.collider.transform.name, false);
 				float _scale = Random.Range (0.8f, 1.2f);
 				float _zRotate = Random.Range (-200f, 200f);

@@ -143,7 +143,7 @@ public class Weapon_LiveGrenade : NetworkBehaviour
 
                         if (dist < 3.5f)
                         {
-                            _h.hitBoxPScripts.playerShootScript.CallRpcKnockOverPlayerAndApplyForce(Vector3.zero, Vector3.zero);
+                            _h.hitBoxPScripts.playerShootScript.RpcKnockOverPlayerAndApplyForce(Vector3.zero, Vector3.zero);
                         }
 
                     }
@@ -201,7 +201,7 @@ public class Weapon_LiveGrenade : NetworkBehaviour
 
                 // Vehicle damage is sent through the thrower's shoot script, looked up by name,
                 // using the vehicle object's name.
-                GameObject.Find(nameOfPlayerThatThrewMe).GetComponent<Player_Shoot_secondAttempt>().CallCmdTellServerBiplaneWasShot(biplaneName, damage);
+                GameObject.Find(nameOfPlayerThatThrewMe).GetComponent<Player_Shoot_secondAttempt>().CmdTellServerBiplaneWasShot(biplaneName, damage);
 
                 h.attachedRigidbody.AddExplosionForce(100, gameObject.transform.position, explotionRadius, 0.0f, ForceMode.Impulse);
 
@@ -216,7 +216,7 @@ public class Weapon_LiveGrenade : NetworkBehaviour
 
 
         // Sent after all server-side damage so clients spawn the effect and break pieces locally.
-        CallRpcGrenadeDetinate_2_ClientEffectsSide();
+        RpcGrenadeDetinate_2_ClientEffectsSide();
     }
 
     [ClientRpc]

@@ -95,14 +95,14 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 string hitPlayerName = hitbox.playerID.transform.name;
                 // Damage is the shooter's damage scaled by the hitbox multiplier and rounded; a 2x
                 // head multiplier on 30 damage sends 60.
-                ShootersPlayerScript.CallCmdTellServerWhoWasShot(Player.name, hitPlayerName, Mathf.RoundToInt(ShootersPlayerScript.damage * hitbox.DamageMultiplier), 50 * transform.forward /3);
+                ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, hitPlayerName, Mathf.RoundToInt(ShootersPlayerScript.damage * hitbox.DamageMultiplier), 50 * transform.forward /3);
 
                 hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
 
                 GameObject ChBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 ChBloodHit.transform.parent = hit.collider.transform;
 
-                ShootersPlayerScript.CallCmdCharacterBloodEffect(ChBloodHit.transform.localPosition, hit.normal, hit.collider.transform.name, 0);
+                ShootersPlayerScript.CmdCharacterBloodEffect(ChBloodHit.transform.localPosition, hit.normal, hit.collider.transform.name, 0);
 
                 //create bigger blood sprites atm
                 float bloodSpriteSizeMod = UnityEngine.Random.Range(0.03f, 0.032f);
@@ -121,7 +121,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
             {
                 hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(50 * transform.forward / 3, 0);
 
-                ShootersPlayerScript.CallCmdShootAIPlayer(hit.collider.GetComponent<Player_Hitboxes>().playerID.name, 50 * transform.forward / 3, 0);
+                ShootersPlayerScript.CmdShootAIPlayer(hit.collider.GetComponent<Player_Hitboxes>().playerID.name, 50 * transform.forward / 3, 0);
 
                 transform.position = hit.point;
                 bulletHasHit = true;
@@ -131,7 +131,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
             if (hit.collider.tag == "CoopEnemy")
             {
                 _LevelSettingsToPlayer coopLS = FindObjectOfType<_LevelSettingsToPlayer>();
-                coopLS.NetworkCOOPEnemiesKilledCount = coopLS.COOPEnemiesKilledCount + 1;
+                coopLS.COOPEnemiesKilledCount = coopLS.COOPEnemiesKilledCount + 1;
                 coopLS.COOP_EnemiesKilledText.text = coopLS.COOPEnemiesKilledCount.ToString();
                 hit.collider.GetComponentInParent<AI_CoopEnemy>().isDead = true;
                 // Retagging stops later steps or other bullets from counting the same kill again.
@@ -149,7 +149,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
             {
                 if (hit.collider.gameObject.GetComponent<Weapon_M4>().isOwned == true)
                 {
-                    ShootersPlayerScript.CallCmdShootGunOutOfHand(hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name,
+                    ShootersPlayerScript.CmdShootGunOutOfHand(hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name,
                         hit.collider.gameObject.name, 2);
                 }
             }
@@ -161,7 +161,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 // component.
                 if (hit.collider.gameObject.GetComponent<Weapon_M4>().isOwned == true)
                 {
-                    ShootersPlayerScript.CallCmdShootGunOutOfHand(hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name,
+                    ShootersPlayerScript.CmdShootGunOutOfHand(hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name,
                         hit.collider.gameObject.name, 2);
                 }
             }
@@ -172,7 +172,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(ShootersPlayerScript.damage);
 
                 //TellEveryoneToDamagePiece
-                ShootersPlayerScript.CallCmdBreakableObjectGeneric(hit.collider.name, ShootersPlayerScript.damage, 0);
+                ShootersPlayerScript.CmdBreakableObjectGeneric(hit.collider.name, ShootersPlayerScript.damage, 0);
 
                 GameObject BulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 GameObject ImpactFragments = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
@@ -181,7 +181,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 BulletHole.transform.parent = hit.collider.transform;
 
                 //TellEveryoneToCreateBulletHoles
-                ShootersPlayerScript.CallCmdBulletHoles(BulletHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+                ShootersPlayerScript.CmdBulletHoles(BulletHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 
                 // One random size and rotation is shared by the hole and the fragments so they
                 // line up.
@@ -197,7 +197,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 // rigidbody.
                 hit.rigidbody.AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
 
-                ShootersPlayerScript.CallCmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
+                ShootersPlayerScript.CmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
 
                 transform.position = hit.point;
                 bulletHasHit = true;
@@ -210,7 +210,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 GameObject ImpactFragments = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 BulletHole.transform.parent = hit.collider.transform;
 
-                ShootersPlayerScript.CallCmdBulletHoles(BulletHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+                ShootersPlayerScript.CmdBulletHoles(BulletHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 
                 float bulletHoleSizeMod = UnityEngine.Random.Range(0.8f, 1.2f);
                 float BulletHoleRotMod = UnityEngine.Random.Range(-200f, 200f);
@@ -220,7 +220,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 ImpactFragments.transform.localScale += new Vector3(bulletHoleSizeMod, bulletHoleSizeMod, bulletHoleSizeMod);
                 ImpactFragments.transform.localEulerAngles += new Vector3(0, 0, BulletHoleRotMod);
 
-                ShootersPlayerScript.CallCmdDamageTree(hit.collider.GetComponentInParent<Environment_Tree>().gameObject.name, ShootersPlayerScript.damage);
+                ShootersPlayerScript.CmdDamageTree(hit.collider.GetComponentInParent<Environment_Tree>().gameObject.name, ShootersPlayerScript.damage);
 
                 transform.position = hit.point;
                 bulletHasHit = true;
@@ -236,21 +236,21 @@ public class Weapon_M4_Bullet : MonoBehaviour
                     // A moving vehicle takes extra damage from its own speed: at 20 units/s, 20 *
                     // 1.7 = 34 is added.
                     var velocityDamage = Mathf.RoundToInt(hit.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.7f);
-                    ShootersPlayerScript.CallCmdTellServerBiplaneWasShot(_name, Mathf.RoundToInt(ShootersPlayerScript.damage + velocityDamage));
+                    ShootersPlayerScript.CmdTellServerBiplaneWasShot(_name, Mathf.RoundToInt(ShootersPlayerScript.damage + velocityDamage));
                 }
 
                 if (hit.collider.GetComponent<Rigidbody>() != null)
                 {
                     hit.rigidbody.AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
 
-                    ShootersPlayerScript.CallCmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
+                    ShootersPlayerScript.CmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
                 }
 
                 GameObject BulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 GameObject ImpactFragments = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 BulletHole.transform.parent = hit.collider.transform;
 
-                ShootersPlayerScript.CallCmdBulletHoles(BulletHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+                ShootersPlayerScript.CmdBulletHoles(BulletHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 
                 float bulletHoleSizeMod = UnityEngine.Random.Range(0.8f, 1.2f);
                 float BulletHoleRotMod = UnityEngine.Random.Range(-200f, 200f);

@@ -102,7 +102,7 @@ public class Weapon_Rocket : MonoBehaviour
                     if (hitbox.hitBoxPScripts.playerPushedByRocketScript.isPlayerBeingPushedByRocket == false)
                     {
                         //Pass control to the next player and bullet path:
-                        pScripts.playerPushedByRocketScript.CallCmdPushPlayerByRocket(transform.name,
+                        pScripts.playerPushedByRocketScript.CmdPushPlayerByRocket(transform.name,
                                                                          hitbox.playerID.name,
                                                                         hit.point,
                                                                         transform.forward,

@@ -385,7 +385,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
             inputFieldPlayerName.GetComponentInChildren<Text>().fontSize = 14;
             if (localPlayer != null)
             {
-                CallCmdChangePlayerName(playerName, localPlayer.name);
+                CmdChangePlayerName(playerName, localPlayer.name);
             }
         }
         else
@@ -564,11 +564,11 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
         {
             if (spawnPointBiplane1 != null)
             {
-                CallCmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
+                CmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
             }
             if (spawnPointBiplane2 != null)
             {
-                CallCmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
+                CmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
             }
         }
 
@@ -843,7 +843,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
 
             friendlyFire = _bool;
         }
-        CallCmdSyncHUDServerSettingsForNewClients();
+        CmdSyncHUDServerSettingsForNewClients();
     }
 
     void OnToggleToolTipChange(bool _bool)
@@ -878,7 +878,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
         playerName = _string;
         if (localPlayer != null)
         {
-            CallCmdChangePlayerName(playerName, localPlayer.name);
+            CmdChangePlayerName(playerName, localPlayer.name);
         }
 
         escapePressed = false;
@@ -1113,7 +1113,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
                         biplanes = FindObjectsOfType<Biplane>();
                         if (biplanes.Length < MaxNumOfBiplanes)
                         {
-                            CallCmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
+                            CmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
                             biplaneLastSpawn1or2 = 2;
                         }
                     }
@@ -1128,7 +1128,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
                         biplanes = FindObjectsOfType<Biplane>();
                         if (biplanes.Length < MaxNumOfBiplanes)
                         {
-                            CallCmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
+                            CmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
                             biplaneLastSpawn1or2 = 1;
                         }
                     }
@@ -1153,7 +1153,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
                     biplanes1 = FindObjectsOfType<Biplane>();
                     if (biplanes1.Length < MaxNumOfBiplanes)
                     {
-                        CallCmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
+                        CmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
                     }
                 }
             }
@@ -1175,7 +1175,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
                     biplanes2 = FindObjectsOfType<Biplane>();
                     if (biplanes2.Length < MaxNumOfBiplanes)
                     {
-                        CallCmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
+                        CmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
                     }
                 }
             }
@@ -1195,10 +1195,10 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
 
         GameObject go = Instantiate(cloudPrefab, new Vector3(Random.Range(500, 550), Random.Range(120, 220), Random.Range(-500, 500)), transform.rotation);
         float multiplyScale = Random.Range(0.2f, 1.1f);
-        go.GetComponent<Environment_Cloud>().NetworkcloudScaleX = (Mathf.RoundToInt(Random.Range(200, 280) * multiplyScale));
-        go.GetComponent<Environment_Cloud>().NetworkcloudScaleY = (Mathf.RoundToInt(Random.Range(90, 120) * multiplyScale));
-        go.GetComponent<Environment_Cloud>().NetworkcloudScaleZ = (Mathf.RoundToInt(Random.Range(180, 220) * multiplyScale));
-        go.GetComponent<Environment_Cloud>().NetworkcloudSpeed = Random.Range(-0.08f, -0.12f);
+        go.GetComponent<Environment_Cloud>().cloudScaleX = (Mathf.RoundToInt(Random.Range(200, 280) * multiplyScale));
+        go.GetComponent<Environment_Cloud>().cloudScaleY = (Mathf.RoundToInt(Random.Range(90, 120) * multiplyScale));
+        go.GetComponent<Environment_Cloud>().cloudScaleZ = (Mathf.RoundToInt(Random.Range(180, 220) * multiplyScale));
+        go.GetComponent<Environment_Cloud>().cloudSpeed = Random.Range(-0.08f, -0.12f);
 
         go.GetComponent<Environment_Cloud>().ApplySizeValues();
         NetworkServer.Spawn(go);
@@ -1211,7 +1211,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
         {
             return;
         }
-        CallCmdSpawnCloud();
+        CmdSpawnCloud();
     }
 
     //paracrate spawner
@@ -1232,7 +1232,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
     {
         if (numOfParaCrate <= maxNumOfParaCrate)
         {
-            CallCmdSpawnParaCrate();
+            CmdSpawnParaCrate();
             numOfParaCrate++;
         }
         yield return new WaitForSeconds(Random.Range(paraCratetSpawnTimeMin, paraCratetSpawnTimeMax));
@@ -1451,23 +1451,23 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
             {
                 if(CTF_SCORE_TEAM1 > CTF_SCORE_TEAM2)
                 {
-                    CallCmdEndGame("Green");
+                    CmdEndGame("Green");
                     //end game green team wins
                 }
                 if(CTF_SCORE_TEAM1 < CTF_SCORE_TEAM2)
                 {
-                    CallCmdEndGame("Red");
+                    CmdEndGame("Red");
                     //end game red team wins
                 }
                 if(CTF_SCORE_TEAM1 == CTF_SCORE_TEAM2)
                 {
-                    CallCmdEndGame("Tie");
+                    CmdEndGame("Tie");
                     //its a tie
                 }
             }
             else
             {
-                CallCmdEndGame(string.Empty);
+                CmdEndGame(string.Empty);
             }
             
             Invoke("CmdBackToLobby", 8);
@@ -1545,7 +1545,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
             DebugConsole.Log("CmdChangePlayerName in lvl settings to player script couldn't find player on server by name");
             return;
         }
-        playerToChange.GetComponent<Player_ID>().NetworkplayerCustomName = _custName;
+        playerToChange.GetComponent<Player_ID>().playerCustomName = _custName;
     }
 
     public Vector3 RayCastForPlayerSpawnPos(string _team0_team1_team2)
@@ -1694,7 +1694,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
         if (checkPlayersForConnIterator < player_TestConn.Length)
         {
             
-            player_TestConn[checkPlayersForConnIterator].CallRpcTestConn();
+            player_TestConn[checkPlayersForConnIterator].RpcTestConn();
             playerBeingTestedForConn = player_TestConn[checkPlayersForConnIterator].name;
             Invoke("ServerRemovePlayerWithoutConnIfNoReplyIn", 3f);
         }

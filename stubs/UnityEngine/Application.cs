@@ -69,6 +69,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        static SceneManager() { Engine.Resetting += () => sceneLoaded = null; }
         public static Scene GetActiveScene() { return new Scene { name = Engine.CurrentScene }; }
         public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName); }

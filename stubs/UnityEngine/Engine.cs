@@ -241,6 +241,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
             catch (ArgumentException ex) { Debug.LogException(ex); }
+            RunAfterCallbacks();
             return true;
         }
 

@@ -2,7 +2,14 @@
 // their value.
 namespace UnityEngine
 {
-    public class GUIStyle { public int fontSize; public GUIStyle() { } public GUIStyle(GUIStyle other) { } }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public class GUIStyleState { public Color textColor; }
+    public class GUIStyle
+    {
+        public int fontSize;
+        public TextAnchor alignment;
+        public GUIStyleState normal = new GUIStyleState();
+    }
     public class GUIContent { public string text; public GUIContent(string text) { this.text = text; } }
 
     public static class GUI

@@ -243,3 +243,10 @@ namespace UnityEngine
     public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 }
+
+namespace UnityEngine
+{
+    /// <summary>The legacy network's remote procedure attribute.</summary>
+    [System.AttributeUsage(System.AttributeTargets.Method)]
+    public class RPC : System.Attribute { }
+}

@@ -146,6 +146,7 @@ namespace UnityEngine
     {
         [System.NonSerialized] bool playing;
         public bool isPlaying { get { return playing; } }
+        public bool isStopped { get { return !playing; } }
         public void Play() { playing = true; }
         public void Stop() { playing = false; }
         public void Emit(int count) { }
