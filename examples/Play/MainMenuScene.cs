@@ -15,6 +15,7 @@ public static partial class Scenes
         NetworkManager net = Add<NetworkManager>("_NetworkManager");
         net.onlineScene = "Level0_Lobby";
         net.offlineScene = "MainMenu";
+        net.playerPrefab = PlayerPrefab();
 
         Camera cam = Add<Camera>("Main Camera", null, new Vector3(0f, 1.6f, 4f));
         cam.tag = "MainCamera";

@@ -11,10 +11,12 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.RegisterScene("MainMenu", MainMenuScene);
+        Engine.RegisterScene("Level0_Lobby", LobbyScene);
+        Engine.RegisterScene("Level1_Town_CTF", TownCtfScene);
     }
 
     // ---- building helpers ----
-    static GameObject Obj(string name, Transform parent = null, Vector3? position = null)
+    public static GameObject Obj(string name, Transform parent = null, Vector3? position = null)
     {
         var go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent, false);
@@ -22,26 +24,26 @@ public static partial class Scenes
         return go;
     }
 
-    static T Add<T>(string name, Transform parent = null, Vector3? position = null) where T : Component
+    public static T Add<T>(string name, Transform parent = null, Vector3? position = null) where T : Component
     {
         return Obj(name, parent, position).AddComponent<T>();
     }
 
-    static GameObject UI(string name, Transform parent)
+    public static GameObject UI(string name, Transform parent)
     {
         var go = new GameObject(name, typeof(RectTransform));
         if (parent != null) go.transform.SetParent(parent, false);
         return go;
     }
 
-    static Text MakeText(string name, Transform parent, string content = "")
+    public static Text MakeText(string name, Transform parent, string content = "")
     {
         Text t = UI(name, parent).AddComponent<Text>();
         t.text = content;
         return t;
     }
 
-    static Button MakeButton(string name, Transform parent, string label)
+    public static Button MakeButton(string name, Transform parent, string label)
     {
         Button b = UI(name, parent).AddComponent<Button>();
         MakeText(name + " Label", b.transform, label);
@@ -49,7 +51,7 @@ public static partial class Scenes
     }
 
     /// <summary>An InputField with its two children, as Unity makes it: the placeholder first, then the text.</summary>
-    static InputField MakeInputField(string name, Transform parent, string placeholder)
+    public static InputField MakeInputField(string name, Transform parent, string placeholder)
     {
         InputField f = UI(name, parent).AddComponent<InputField>();
         MakeText(name + " Placeholder", f.transform, placeholder);
@@ -57,28 +59,28 @@ public static partial class Scenes
         return f;
     }
 
-    static Slider MakeSlider(string name, Transform parent, float min, float max, float value, bool wholeNumbers)
+    public static Slider MakeSlider(string name, Transform parent, float min, float max, float value, bool wholeNumbers)
     {
         Slider s = UI(name, parent).AddComponent<Slider>();
         s.minValue = min; s.maxValue = max; s.wholeNumbers = wholeNumbers; s.value = value;
         return s;
     }
 
-    static Toggle MakeToggle(string name, Transform parent, bool on)
+    public static Toggle MakeToggle(string name, Transform parent, bool on)
     {
         Toggle t = UI(name, parent).AddComponent<Toggle>();
         t.isOn = on;
         return t;
     }
 
-    static Dropdown MakeDropdown(string name, Transform parent, params string[] options)
+    public static Dropdown MakeDropdown(string name, Transform parent, params string[] options)
     {
         Dropdown d = UI(name, parent).AddComponent<Dropdown>();
         foreach (string o in options) d.options.Add(new Dropdown.OptionData(o));
         return d;
     }
 
-    static Light MakeLight(string name, Transform parent, LightType type, float intensity, Vector3 position)
+    public static Light MakeLight(string name, Transform parent, LightType type, float intensity, Vector3 position)
     {
         Light l = Add<Light>(name, parent, position);
         l.type = type;
@@ -87,7 +89,7 @@ public static partial class Scenes
     }
 
     /// <summary>A blank placeholder for a piece of art: a mesh renderer and a box of the given size.</summary>
-    static GameObject Blank(string name, Transform parent, Vector3 position, Vector3 size)
+    public static GameObject Blank(string name, Transform parent, Vector3 position, Vector3 size)
     {
         GameObject go = Obj(name, parent, position);
         go.AddComponent<MeshFilter>();

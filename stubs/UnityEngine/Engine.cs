@@ -335,8 +335,13 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.BeginFrame(dt);
-            foreach (Behaviour b in behaviours.ToArray())
-                if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); RunAfterCallbacks(); }
+            // Objects made by a Start (a spawned player) start in the same pass, before the physics.
+            for (bool started = true; started;)
+            {
+                started = false;
+                foreach (Behaviour b in behaviours.ToArray())
+                    if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; started = true; Call(b, "Start"); }
+            }
 
             fixedAccumulator += Time.deltaTime;
             while (fixedAccumulator >= Time.fixedDeltaTime)

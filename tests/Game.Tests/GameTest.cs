@@ -35,6 +35,18 @@ public abstract class GameTest : IDisposable
         Engine.Step(Frame);
     }
 
+    /// <summary>Hosts from the menu with a scene the test builds as the online scene (for objects no level holds).</summary>
+    protected void HostScene(string name, Action build)
+    {
+        Engine.RegisterScene(name, build);
+        Load("MainMenu");
+        Find<UnityEngine.Networking.NetworkManager>("_NetworkManager").onlineScene = name;
+        Click("Button Host First");
+        Click("Button Host");
+        Run(0.1f);
+        Assert.Equal(name, Application.loadedLevelName);
+    }
+
     protected static void Run(float seconds) { Engine.Run(seconds, Frame); }
 
     protected static GameObject Find(string name)

@@ -73,10 +73,15 @@ public class MainMenuTests : GameTest
         Type("InputField Server Name", "Ann's Game");
         Click("Button Host First");
         Click("Button Host Internet");
-        NetworkManager net = Find<NetworkManager>("_NetworkManager");
-        Run(2.1f);
+        Run(0.5f);
         Assert.True(NetworkServer.active);
-        Assert.Contains(net.matches, m => m.name == "Ann's Game");
+        Assert.Equal("Level0_Lobby", Application.loadedLevelName);
+
+        // Back in the menu, its 2 s check lists the match.
+        Click("Button Exit To Menu");
+        Run(2.1f);
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+        Assert.Contains(Find<NetworkManager>("_NetworkManager").matches, m => m.name == "Ann's Game");
     }
 
     [Fact]
@@ -100,10 +105,15 @@ public class MainMenuTests : GameTest
         Load("MainMenu");
         Press(KeyCode.F12);
         Assert.True(NetworkServer.active && Network.isServer);
-        Assert.Equal(7777, Find<NetworkManager>("_NetworkManager").networkPort);
+        Assert.Equal(7777, NetworkManager.singleton.networkPort);
         MasterServer.RequestHostList("plaToonDedServer");
         Assert.Equal("plaToon Public Server", Assert.Single(MasterServer.PollHostList()).gameName);
-        Run(7f);
+
+        // A client's menu polls the master list and keeps the host's address.
+        Run(0.5f);
+        Click("Button Exit To Menu");
+        Run(7.1f);
+        Assert.Equal("MainMenu", Application.loadedLevelName);
         Assert.Equal("127.0.0.1", PlayerPrefs.GetString("LastDedServerIP"));
     }
 

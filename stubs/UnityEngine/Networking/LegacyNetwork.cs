@@ -65,9 +65,7 @@ namespace UnityEngine
         public static void Disconnect()
         {
             if (peerType == NetworkPeerType.Disconnected) return;
-            bool wasServer = isServer;
             peerType = NetworkPeerType.Disconnected;
-            if (wasServer) MasterServer.hosts.Clear();
             Engine.SendToAll("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
         }
         public static void Disconnect(int timeout) { Disconnect(); }

@@ -1,0 +1,91 @@
+// The level's own jobs (N): hosting leads into the lobby; the world objects of the level.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Xunit;
+
+public class LevelTests : GameTest
+{
+    /// <summary>From the menu: the first host button, then Host; the lobby is loaded.</summary>
+    protected void HostLobby()
+    {
+        Load("MainMenu");
+        Click("Button Host First");
+        Click("Button Host");
+        Run(0.5f);
+        Assert.Equal("Level0_Lobby", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void N11_NetworkObjectsAndTheirCollidersGetUniqueNames()
+    {
+        HostLobby();
+        Run(0.5f);
+        GameObject crate = Object.FindObjectsOfType<NetworkIDSync>().Single().gameObject;
+        string name = "u" + crate.GetComponent<NetworkIdentity>().netId;
+        Assert.Equal(name, crate.name);
+        Assert.Equal(name + "c0", crate.GetComponentInChildren<BoxCollider>().name);
+    }
+
+    [Fact]
+    public void N16_TheSunTurnsAndTheLightsSwitchAtNight()
+    {
+        HostLobby();
+        Light sun = Find<Light>("Directional Light");
+        Vector3 start = sun.transform.forward;
+        Run(2f);
+        Assert.InRange(Vector3.Angle(start, sun.transform.forward), 6.5f, 7.5f);
+        Assert.True(Logged("Spring") && Logged("Summer"));
+        Assert.True(sun.enabled && !Find<Light>("Street Light 1").enabled);
+        Run(6f);
+        Assert.True(Logged("Night"));
+        Assert.False(sun.enabled);
+        Assert.True(Find<Light>("Street Light 1").enabled && Find<Light>("Moon").enabled);
+        Assert.Equal(0.2f, RenderSettings.ambientIntensity);
+    }
+
+    [Fact]
+    public void N17_ABoundaryWallPushesABodyBack()
+    {
+        HostLobby();
+        var body = new GameObject("Falling Box");
+        body.transform.position = new Vector3(0f, 5f, -92f);
+        body.AddComponent<BoxCollider>();
+        Rigidbody rb = body.AddComponent<Rigidbody>();
+        rb.useGravity = false;
+        rb.velocity = new Vector3(0f, 0f, -2f);
+        Run(1f);
+        Assert.InRange(rb.velocity.z, 7.9f, 8.1f);
+    }
+
+    [Fact]
+    public void N18_F7LabelsEveryNetworkedObject()
+    {
+        HostLobby();
+        Click("Button Load Town CTF");
+        Run(0.5f);
+        Press(KeyCode.F7);
+        int ids = Object.FindObjectsOfType<NetworkIdentity>().Length;
+        Assert.True(Logged("Number of Net IDs in scene :" + ids));
+        Assert.Equal(ids, GameObject.FindGameObjectsWithTag("Debug").Length);
+        Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == "FlagBaseTeam1_Prefab");
+        Press(KeyCode.F7);
+        Run(0.1f);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Debug"));
+    }
+
+    [Fact]
+    public void N19_ATooltipShowsAndClears()
+    {
+        HostLobby();
+        _LevelSettingsToPlayer ls = Object.FindObjectOfType<_LevelSettingsToPlayer>();
+        Run(3f);
+        ls.ToolTip("Press E to start lift", 2f, 1);
+        Assert.Equal("Press E to start lift (Tool Tip)", Find<Text>("ToolTip Text").text);
+        ls.ToolTip("Another", 2f, 1);
+        Assert.Equal("Press E to start lift (Tool Tip)", Find<Text>("ToolTip Text").text);
+        Run(2.1f);
+        Assert.Equal("", Find<Text>("ToolTip Text").text);
+    }
+}
