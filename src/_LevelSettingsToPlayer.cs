@@ -1694,8 +1694,9 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
         if (checkPlayersForConnIterator < player_TestConn.Length)
         {
             
-            player_TestConn[checkPlayersForConnIterator].RpcTestConn();
+            // The name is set before the test goes out, so that an answer that comes at once counts.
             playerBeingTestedForConn = player_TestConn[checkPlayersForConnIterator].name;
+            player_TestConn[checkPlayersForConnIterator].RpcTestConn();
             Invoke("ServerRemovePlayerWithoutConnIfNoReplyIn", 3f);
         }
         else

@@ -151,7 +151,7 @@ public static partial class Scenes
         MakeText("Coin Text", UI("Coin set", hud).transform, "0");
         MakeText("TreeSeed Text", UI("TreeSeed set", hud).transform, "0");
         ls.GrenadeText = MakeText("Grenade Text", UI("Grenade HUD Set", hud).transform, "0");
-        ls.AmmoHudSet = UI("Ammo HUD Set", hud);
+        ls.AmmoHudSet = UI("Ammo Set", hud);
         MakeText("Ammo Text", ls.AmmoHudSet.transform, "0");
         MakeText("Clips Text", ls.AmmoHudSet.transform, "0");
 

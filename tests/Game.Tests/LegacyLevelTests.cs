@@ -65,4 +65,52 @@ public class LegacyLevelTests : GameTest
         Assert.False(NetworkServer.active);
         Assert.Equal("MainMenu", Application.loadedLevelName);
     }
+
+    [Fact]
+    public void N14_SceneManagerHudAndTheOlderSpawnerAddThePlayer()
+    {
+        HostScene("Legacy Level", () =>
+        {
+            // The older HUD manager starts first: it hides its own ammo set, and reads the level's texts.
+            SceneManager hud = Obj("SceneManager").AddComponent<SceneManager>();
+            Transform options = MakeCanvas("Legacy Options");
+            hud.playerMouseSensitivity = MakeSlider("Legacy Slider player sens", options, 0.01f, 1f, 0.1f, false);
+            hud.biplaneMouseSensitivity = MakeSlider("Legacy Slider biplane sens", options, 0.01f, 1f, 0.1f, false);
+            hud.playerMouseText = MakeText("Legacy Text player mouse", options);
+            hud.biplaneMouseText = MakeText("Legacy Text biplane mouse", options);
+            hud.buttonGraphics0 = MakeButton("Graphics 0", options, "");
+            hud.buttonGraphics1 = MakeButton("Graphics 1", options, "");
+            hud.buttonGraphics2 = MakeButton("Graphics 2", options, "");
+            hud.buttonGraphics3 = MakeButton("Graphics 3", options, "");
+            hud.buttonGraphics4 = MakeButton("Graphics 4", options, "");
+            hud.buttonGraphics5 = MakeButton("Graphics 5", options, "");
+            hud.GrenadeHudSet = UI("Legacy Grenade HUD Set", options);
+            UI("Ammo HUD Set", options);
+            hud.playerSpawnerScript = Spawner();
+            // The level gives spawned players their team.
+            Level(false).team1or2 = 1;
+        });
+        SceneManager sceneManager = Find<SceneManager>("SceneManager");
+        Assert.Equal("Ultra", Find("Graphics 5").GetComponentInChildren<Text>().text);
+        Click("Graphics 1");
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Find<Slider>("Legacy Slider player sens").value = 0.4f;
+        Assert.Equal("Player Mouse Sensitivity 0.40", Find<Text>("Legacy Text player mouse").text);
+        Assert.Equal(0.4f, PlayerPrefs.GetFloat("playerMouseSensitivity"));
+        sceneManager.KillTextUpdate(2);
+        Assert.Equal("2 Kills", sceneManager.killsText.text);
+
+        Click("Legacy Green Team");
+        Run(1.5f);
+        Player_ID player = Object.FindObjectsOfType<Player_ID>().Single();
+        Assert.Same(player.gameObject, sceneManager.localPlayer);
+        Assert.Null(GameObject.Find("Legacy Green Team"));
+        Assert.Null(GameObject.Find("Legacy Scene Camera"));
+
+        Press(KeyCode.Escape);
+        Assert.True(Cursor.visible);
+        Assert.Equal(player.playerCustomName + "\n", Find<Text>("Legacy Green List").text);
+        Press(KeyCode.Escape);
+        Assert.False(Find<Text>("Legacy Green List").enabled);
+    }
 }

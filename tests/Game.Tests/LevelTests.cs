@@ -17,6 +17,97 @@ public class LevelTests : GameTest
         Assert.Equal("Level0_Lobby", Application.loadedLevelName);
     }
 
+    protected static Player_ID LocalPlayer()
+    {
+        return Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer);
+    }
+
+    [Fact]
+    public void N1_HostingSpawnsTheNamedPlayerInTheLobby()
+    {
+        Load("MainMenu");
+        Type("InputField Player Name", "Ann");
+        Click("Button Host First");
+        Click("Button Host");
+        Run(1f);
+        Player_ID player = LocalPlayer();
+        Assert.Equal("Player " + player.netId, player.name);
+        Assert.Equal("Ann", player.playerCustomName);
+        Assert.Equal("0 Kills", Object.FindObjectOfType<_LevelSettingsToPlayer>().killsText.text);
+        Assert.Null(GameObject.Find("CanvasEscapeMenu"));
+        Press(KeyCode.Escape);
+        Assert.Equal("Players:\nAnn\n", Find<Text>("Text Players").text);
+    }
+
+    [Fact]
+    public void N2_TheNameFieldRenamesThePlayer()
+    {
+        HostLobby();
+        Type("InputField Player Name", "Bob");
+        Assert.Equal("Bob", LocalPlayer().playerCustomName);
+        Assert.Equal("Bob", PlayerPrefs.GetString("Player Name"));
+        Assert.Null(GameObject.Find("CanvasEscapeMenu"));
+        Press(KeyCode.Escape);
+        Assert.Equal("Players:\nBob\n", Find<Text>("Text Players").text);
+    }
+
+    [Fact]
+    public void N4_EscapeAndTabOpenAndCloseTheMenu()
+    {
+        PlayerPrefs.SetString("Player Name", "Ann");
+        HostLobby();
+        Assert.Null(GameObject.Find("CanvasEscapeMenu"));
+        Press(KeyCode.Escape);
+        Assert.NotNull(GameObject.Find("CanvasEscapeMenu"));
+        Assert.True(Cursor.visible);
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        Assert.Equal("Ping: 0", Find<Text>("Ping Text").text);
+        Assert.Equal("Server IP 127.0.0.1", Find<Text>("ServerIP Text").text);
+        Assert.StartsWith("FPS ", Find<Text>("Text FPS").text);
+        Press(KeyCode.Escape);
+        Assert.Null(GameObject.Find("CanvasEscapeMenu"));
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+        Input.Press(KeyCode.Tab);
+        Run(0.2f);
+        Assert.NotNull(GameObject.Find("CanvasEscapeMenu"));
+        Input.Release(KeyCode.Tab);
+        Run(0.1f);
+        Assert.Null(GameObject.Find("CanvasEscapeMenu"));
+    }
+
+    [Fact]
+    public void N5_InGameOptionsAreSavedAndTakeEffect()
+    {
+        HostLobby();
+        Find<Slider>("Slider player sens").value = 0.3f;
+        Assert.Equal(0.3f, PlayerPrefs.GetFloat("playerMouseSensitivity"));
+        Assert.Equal(30f, LocalPlayer().GetComponent<PlayerMovement>().rotateSpeed, 3);
+        Assert.Equal("Player Mouse Sensitivity 0.30", Find<Text>("Text player mouse").text);
+        Find<Slider>("Slider Audio Volume").value = 0.5f;
+        Assert.Equal(0.5f, AudioListener.volume);
+
+        new GameObject("Blood Splat").tag = "Blood";
+        Find<Toggle>("Toggle Blood Effects").isOn = false;
+        Run(0.1f);
+        Assert.Null(GameObject.Find("Blood Splat"));
+        Assert.Equal(0, PlayerPrefs.GetInt("BloodEffects_0off_1on"));
+        Find<Toggle>("Toggle ToolTips").isOn = false;
+        Assert.Null(GameObject.Find("CanvasToolTip"));
+        Assert.Equal(0, PlayerPrefs.GetInt("ToolTip"));
+    }
+
+    [Fact]
+    public void N9_TheExitButtonStopsTheHostAndShowsTheMenu()
+    {
+        HostLobby();
+        Click("Button Exit To Menu");
+        Run(0.2f);
+        Assert.False(NetworkServer.active || NetworkClient.active);
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+        Assert.NotNull(GameObject.Find("Button Host First"));
+    }
+
     [Fact]
     public void N11_NetworkObjectsAndTheirCollidersGetUniqueNames()
     {
