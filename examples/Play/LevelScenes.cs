@@ -83,8 +83,21 @@ public static partial class Scenes
         ls.musicNegAudioS = lsGo.AddComponent<AudioSource>();
         ls.particleSysGenImpact = Add<ParticleSystem>("General Impact Particles", lsGo.transform);
         Hud(ls);
+        OnFootWorld(ls, lobby);
+        WeaponWorld(ls, lobby);
+        ItemWorld(ls, lobby);
+        VehicleWorld(ls, lobby);
+        NatureWorld(ls, lobby);
         return ls;
     }
+
+    // What each part of the game adds to every level, in its own file: the player on foot, the
+    // weapons, the items and match play, the vehicles, and the world and its AI.
+    static partial void OnFootWorld(_LevelSettingsToPlayer ls, bool lobby);
+    static partial void WeaponWorld(_LevelSettingsToPlayer ls, bool lobby);
+    static partial void ItemWorld(_LevelSettingsToPlayer ls, bool lobby);
+    static partial void VehicleWorld(_LevelSettingsToPlayer ls, bool lobby);
+    static partial void NatureWorld(_LevelSettingsToPlayer ls, bool lobby);
 
     static MeshRenderer SpawnArea(string name, Vector3 position)
     {
