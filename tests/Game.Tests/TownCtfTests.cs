@@ -156,4 +156,20 @@ public class TownCtfTests : LevelTests
         Run(0.2f);
         Assert.Equal(drops + 5, GameObject.FindGameObjectsWithTag("Drop").Length);
     }
+
+    [Fact]
+    public void N15_AdminButtonsLoadTheLevelThroughThePlayersCommands()
+    {
+        PlayerPrefs.SetString("Player Name", "Ann");
+        HostLobby();
+        Run(0.5f);
+        _LevelSettingsToPlayer ls = Object.FindObjectOfType<_LevelSettingsToPlayer>();
+        // On a client the level's own listener does nothing for an admin; only the player's commands load.
+        ls.buttonLoadDesertTownCTF.onClick.RemoveAllListeners();
+        LocalPlayer().GetComponent<Player_Admin>().SetButtonsForAdmin();
+        Press(KeyCode.Escape);
+        Click("Button Load Town CTF");
+        Run(0.5f);
+        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
+    }
 }
