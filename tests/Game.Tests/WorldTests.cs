@@ -1,0 +1,267 @@
+// The world and its AI in the Town CTF level (E1-E7): breakable buildings, trees and seeds, clouds
+// and dust, the tornado, the tower, the impact sound, the cat, the co-op enemy and the gunner.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests : GameTest
+{
+    /// <summary>Hosts from the menu, then loads the Town CTF level from the server settings in the escape menu.</summary>
+    void HostTownCtf()
+    {
+        PlayerPrefs.SetString("Player Name", "Ann");
+        Load("MainMenu");
+        Click("Button Host First");
+        Click("Button Host");
+        Run(0.5f);
+        Press(KeyCode.Escape);
+        Click("Button Load Town CTF");
+        Run(0.5f);
+        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
+    }
+
+    /// <summary>Joins the green team; returns the spawned local player.</summary>
+    static Player_ScriptsRef Spawn()
+    {
+        Click("Green Team");
+        Run(1f);
+        return Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer).GetComponent<Player_ScriptsRef>();
+    }
+
+    static Envi_BreakBuildingPiece[] Pieces(Environment_BuildingBreakable building)
+    {
+        return building.GetComponentsInChildren<Envi_BreakBuildingPiece>();
+    }
+
+    static Environment_BuildingBreakable House()
+    {
+        return Object.FindObjectsOfType<Environment_BuildingBreakable>().Single(b => b.transform.position.x < 0f);
+    }
+
+    [Fact]
+    public void E1_ShotsAndCollisionsBreakPiecesAndTheHouseFallsPast70Percent()
+    {
+        HostTownCtf();
+        Player_Shoot_secondAttempt shoot = Spawn().playerShootScript;
+        Environment_BuildingBreakable house = House();
+        Assert.Equal("BreakableBuilding " + house.netId, house.name);
+        Envi_BreakBuildingPiece[] pieces = Pieces(house);
+        Assert.Equal(13, pieces.Length);
+        Assert.Equal("BB" + house.netId + "0", pieces[0].name);
+        Assert.Equal(35f, pieces[0].GetComponent<Rigidbody>().mass);
+
+        // Shot as the M4's bullet reports it: damage here, the others told by name.
+        Envi_BreakBuildingPiece shot = pieces[0];
+        Vector3 scale = shot.transform.localScale;
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.False(shot.isBroken);
+            shot.DamagePiece(25);
+            shoot.CmdBreakableObjectGeneric(shot.name, 25, 0);
+        }
+        Assert.True(shot.isBroken);
+        Assert.False(shot.GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal("Untagged", shot.tag);
+        Assert.Equal(scale.x * 0.91f, shot.transform.localScale.x, 4);
+        Assert.True(house.audioSource.isPlaying);
+        Assert.False(house.BeforeBrokenModels[0].enabled);
+        Assert.True(house.BrokenMeshRenderers[0].enabled);
+
+        // A barrel thrown hard at the door breaks it off its hinge.
+        Envi_BreakBuildingPiece door = pieces.Single(p => p.isDoor);
+        Rigidbody barrel = Find<Rigidbody>("Barrel");
+        barrel.position = barrel.transform.position = door.transform.position - new Vector3(0f, 0f, 0.75f);
+        barrel.velocity = new Vector3(0f, 0f, 20f);
+        Run(0.1f);
+        Assert.True(door.isBroken);
+        Assert.Null(door.GetComponent<HingeJoint>());
+
+        Run(5f);
+        Assert.True(shot == null);
+        // The tenth broken piece (more than 70% of 13) brings the house down, and it is removed 20 s later.
+        foreach (Envi_BreakBuildingPiece p in pieces.Where(p => p != null && !p.isBroken).Take(8)) p.DamagePiece(75);
+        Assert.True(Pieces(house).All(p => p.isBroken));
+        Run(19f);
+        Assert.True(house != null);
+        Run(1.1f);
+        Assert.True(house == null);
+    }
+
+    [Fact]
+    public void E2_TreesGrowFallWhenDamagedAndTheSeedBecomesATree()
+    {
+        HostTownCtf();
+        Player_Shoot_secondAttempt shoot = Spawn().playerShootScript;
+        Environment_Tree oak = Object.FindObjectsOfType<Environment_Tree>().OrderBy(t => t.transform.position.z).First();
+        Assert.Equal("Tree " + oak.netId, oak.name);
+        float size = (float)Field(oak, "growToScaleOf");
+        Assert.True(size >= 0.7f && size <= 1.5f || size >= 4f && size <= 8f, "size " + size);
+        Assert.InRange(oak.health, 300 * size - 1, 500 * size);
+        Assert.InRange(oak.transform.localScale.x, 0.15f, 0.2f);
+
+        // Shot by the M4 as its bullet reports a tree: the server takes the damage.
+        shoot.CmdDamageTree(oak.name, oak.health);
+        Assert.False(oak.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(oak.trunk.GetComponent<MeshCollider>().convex);
+        Assert.Equal("Untagged", oak.trunk.tag);
+        Assert.False(oak.leaves.GetComponent<Collider>().enabled);
+
+        Vector3 seedAt = Find("Level Tree Seed").transform.position;
+        Run(2f);
+        Environment_TreeGrow trunk = Object.FindObjectsOfType<Environment_Tree>().OrderBy(t => t.transform.position.z).Last().trunk.GetComponent<Environment_TreeGrow>();
+        Assert.False(trunk.enabled);
+        Assert.True(trunk.transform.localScale.x >= 2f);
+        Run(1.6f);
+        Assert.Null(GameObject.Find("Level Tree Seed"));
+        Assert.Contains(Object.FindObjectsOfType<Environment_Tree>(), t => Vector3.Distance(t.transform.position, seedAt) < 0.2f);
+        Run(1.5f);
+        Assert.True(oak == null);
+    }
+
+    [Fact]
+    public void E3_CloudsDriftTheCloudFieldMovesAndRecyclesAndDustFollowsTheCamera()
+    {
+        HostTownCtf();
+        Transform cloud = Find("Cloud 400").transform;
+        Assert.Equal(new Vector3(100f, 100f, 100f), cloud.localScale);
+        Vector3 from = cloud.position;
+        Run(1f);
+        Assert.InRange(cloud.position.x, from.x - 5.1f, from.x - 4.9f);
+
+        Transform field = Find("Cloud System(Clone)").transform;
+        Assert.Equal(30, field.GetComponentsInChildren<Environment_Cloud2>().Length);
+        Transform first = field.GetComponentInChildren<Environment_Cloud2>().transform;
+        Assert.InRange(first.position.y, 50f, 80f);
+        Assert.Contains(first.localScale.x, new[] { 1f, 2f, 3f, 4f, 5f });
+        Assert.InRange(first.childCount, 1, 2);
+        Assert.InRange(field.position.z, 7f * 1.4f, 7f * 1.6f);
+
+        Transform dust = Find("Relative Motion Particles").transform;
+        Assert.Equal(500, dust.childCount);
+        Camera.main.transform.position += new Vector3(100f, 0f, 0f);
+        Run(1.3f);
+        Assert.All(dust.GetComponentsInChildren<Envi_RelMotionParticle>(), p =>
+            Assert.True(Vector3.Distance(p.transform.position, Camera.main.transform.position) < 41f));
+
+        // At 8 s a new cloud comes in at z -500; at 10 s the old cloud past x -500 and the field's past z 500 are gone.
+        Run(7.5f);
+        Assert.Null(GameObject.Find("Cloud -480"));
+        Assert.Contains(field.GetComponentsInChildren<Environment_Cloud2>(), c => c.transform.position.z < -480f);
+        Assert.All(field.GetComponentsInChildren<Environment_Cloud2>(), c => Assert.True(c.transform.position.z <= 505f));
+
+        // The field runs on and jumps back to the start; its clouds stay where they are.
+        Transform last = field.GetComponentsInChildren<Environment_Cloud2>().Last().transform;
+        Vector3 before = last.position;
+        while (field.position.z > 1f) { before = last.position; Engine.Step(Frame); }
+        Assert.True(Time.time > 59f);
+        Assert.True(Vector3.Distance(before, last.position) < 1f);
+        Assert.Same(field, last.parent);
+    }
+
+    [Fact]
+    public void E4_TheTornadoFlingsBodiesAndBreaksTheShed()
+    {
+        HostTownCtf();
+        Rigidbody bale = Find<Rigidbody>("Hay Bale");
+        Run(2f);
+        Assert.True(bale.velocity.y > 10f, "bale " + bale.velocity);
+        Run(4f);
+        Environment_BuildingBreakable shed = Object.FindObjectsOfType<Environment_BuildingBreakable>().Single(b => b.transform.position.x > 0f);
+        Assert.True(Pieces(shed).All(p => p.isBroken));
+        Assert.Contains(Pieces(shed), p => p.transform.position.y > 5f);
+    }
+
+    [Fact]
+    public void E5_TwoHundredDamageBringsTheTowerDown()
+    {
+        HostTownCtf();
+        Player_Shoot_secondAttempt shoot = Spawn().playerShootScript;
+        Breakable_Wall[] walls = Find("Breakable tower").GetComponentsInChildren<Breakable_Wall>();
+        Assert.Equal(5, walls.Length);
+        // Each hit on a "BreakableWall" reports the shooter's damage to the tower.
+        while (Find<Breakable_Tower>("Breakable tower").damage + shoot.damage < 200) shoot.CmdDoDamageToTower(1);
+        Assert.All(walls, w => Assert.True(w.GetComponent<Rigidbody>().isKinematic));
+        shoot.CmdDoDamageToTower(1);
+        Run(0.1f);
+        Assert.All(walls, w => Assert.False(w.GetComponent<Rigidbody>().isKinematic));
+        Assert.All(walls, w => Assert.Null(w.GetComponent<FixedJoint>()));
+        Assert.True(walls[4].transform.position.y < 8.2f);
+        Run(20f);
+        Assert.All(walls, w => Assert.True(w == null));
+    }
+
+    [Fact]
+    public void E6_TheBarrelLandsWithItsSoundAndDust()
+    {
+        HostTownCtf();
+        Run(0.5f);
+        GameObject barrel = Find("Barrel");
+        AudioSource sound = barrel.GetComponent<AudioSource>();
+        Assert.True(sound.isPlaying);
+        Assert.StartsWith("Barrel Thud", sound.clip.name);
+        Assert.Equal(0.8f, sound.pitch);
+        Assert.InRange(sound.volume, 0.1f, 1f);
+        ParticleSystem dust = Object.FindObjectOfType<_LevelSettingsToPlayer>().particleSysGenImpact;
+        Assert.True(dust.isPlaying);
+        Assert.True(Vector3.Distance(dust.transform.position, new Vector3(-10f, 0f, 40f)) < 0.6f, "dust at " + dust.transform.position);
+    }
+
+    [Fact]
+    public void E7_TheCatFollowsAndTheCoopEnemyHurtsUntilDead()
+    {
+        HostTownCtf();
+        Player_ScriptsRef player = Spawn();
+        Animal_Cat cat = Find<Animal_Cat>("Cat");
+        player.rb.position = player.transform.position = cat.transform.position + new Vector3(0f, 0.9f, -3f);
+        Run(2.1f);
+        Assert.Same(player.transform, cat.TargetTrans);
+        player.rb.position = player.transform.position = cat.transform.position + new Vector3(0f, 0.9f, -9f);
+        Run(4f);
+        Assert.InRange(Vector3.Distance(cat.transform.position, player.transform.position), 0f, 4.5f);
+
+        AI_CoopEnemy enemy = Find<AI_CoopEnemy>("Coop Enemy");
+        player.rb.position = player.transform.position = enemy.transform.position + new Vector3(8f, 0f, -8f);
+        int health = player.playerHealthScript.health;
+        Run(8f);
+        Assert.Same(player.transform, enemy.TargetTrans);
+        Assert.True(player.playerHealthScript.health <= health - 10, "health " + player.playerHealthScript.health);
+
+        // Shot dead by the M4 (Weapon_M4_Bullet's "CoopEnemy" hit): it no longer chases.
+        enemy.isDead = true;
+        Rigidbody body = enemy.GetComponent<Rigidbody>();
+        body.velocity = Vector3.zero;
+        player.rb.position = player.transform.position = enemy.transform.position + new Vector3(10f, 0f, 0f);
+        Vector3 at = enemy.transform.position;
+        health = player.playerHealthScript.health;
+        Run(2f);
+        Assert.True(Mathf.Abs(enemy.transform.position.x - at.x) < 0.1f);
+        Assert.Equal(health, player.playerHealthScript.health);
+    }
+
+    [Fact]
+    public void E7_TheGunnerApproachesAndFiresAndStuckAIBreakPieces()
+    {
+        HostTownCtf();
+        Player_ScriptsRef player = Spawn();
+        AI_Gunner gunner = Find<AI_Gunner>("Gunner");
+        player.rb.position = player.transform.position = gunner.transform.position + new Vector3(0f, 0f, 16f);
+        Run(9f);
+        Assert.Same(player.transform, gunner.TargetTrans);
+        Assert.InRange(Vector3.Distance(gunner.transform.position, player.transform.position), 6.5f, 8.5f);
+        Assert.True(Vector3.Angle(gunner.gun.transform.forward, player.transform.position - gunner.gun.transform.position) < 5f);
+        Assert.True(Object.FindObjectsOfType<Weapon_Bullet>().Any(b => b.name == "Gunner Tracer(Clone)"));
+
+        // The cat loses its player (more than 5 away at its 5 s check) and walks into the house.
+        Animal_Cat cat = Find<Animal_Cat>("Cat");
+        player.rb.position = player.transform.position = cat.transform.position + new Vector3(0f, 0.9f, -3f);
+        Run(2.1f);
+        player.rb.position = player.transform.position = new Vector3(-20f, 1f, 30f);
+        for (int i = 0; i < 330 && !cat.isStuck; i++) Engine.Step(Frame);
+        Assert.True(cat.isStuck);
+        Envi_BreakBuildingPiece wall = Pieces(House()).First(p => !p.isDoor);
+        cat.transform.position = wall.transform.position - new Vector3(0f, 1.3f, 0.5f);
+        cat.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 5f);
+        Run(0.1f);
+        Assert.True(wall.isBroken);
+    }
+}
