@@ -1,5 +1,7 @@
 // The world and its AI in the Town CTF level (E1-E7): breakable buildings, trees and seeds, clouds
-// and dust, the tornado, the tower, the impact sound, the cat, the co-op enemy and the gunner.
+// and dust, the tornado, the tower, the impact sound, the cat, the co-op enemy and the gunner. The
+// test scripts (E8), each in the small scene it is made for.
+using Action = System.Action;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -263,5 +265,204 @@ public class WorldTests : GameTest
         cat.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 5f);
         Run(0.1f);
         Assert.True(wall.isBroken);
+    }
+
+    // ---- E8: the test scripts, each in its own small scene ----
+
+    void TestScene(Action build)
+    {
+        Engine.RegisterScene("Test Scene", build);
+        Load("Test Scene");
+    }
+
+    static GameObject Floor() { return Scenes.Blank("Floor", null, new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f)); }
+
+    static Camera MainCamera(Vector3 position)
+    {
+        Camera cam = Scenes.Add<Camera>("Camera", null, position);
+        cam.tag = "MainCamera";
+        return cam;
+    }
+
+    [Fact]
+    public void E8_PhysicsTesterPutsItsObjectsBackEvery14Seconds()
+    {
+        PhysicsTester tester = null;
+        TestScene(() =>
+        {
+            Floor();
+            tester = Scenes.Add<PhysicsTester>("Physics Tester");
+            tester.testOBJs = new GameObject[2];
+            tester.testOBJsSpawnTrans = new Transform[2];
+            for (int i = 0; i < 2; i++)
+            {
+                tester.testOBJsSpawnTrans[i] = Scenes.Obj("Spawn " + i, null, new Vector3(3f * i, 4f, 0f)).transform;
+                tester.testOBJs[i] = Scenes.Blank("Test Body " + i, null, new Vector3(3f * i, 4f, 0f), Vector3.one);
+                tester.testOBJs[i].AddComponent<Rigidbody>();
+            }
+        });
+        Rigidbody body = tester.testOBJs[1].GetComponent<Rigidbody>();
+        body.velocity = new Vector3(5f, 0f, 0f);
+        Run(13.9f);
+        Assert.True(body.position.x > 20f);
+        while (body.position.x > 20f && Time.time < 15f) Engine.Step(Frame);
+        Assert.InRange(Time.time, 14f, 14.05f);
+        Assert.True(Vector3.Distance(body.position, new Vector3(3f, 4f, 0f)) < 0.01f);
+        Assert.Equal(Vector3.zero, body.velocity);
+    }
+
+    /// <summary>Every mover, the switched-off ones too (found through their boxes).</summary>
+    static ProcedualMovement_1[] Chain()
+    {
+        return Object.FindObjectsOfType<BoxCollider>().Select(b => b.GetComponent<ProcedualMovement_1>()).Where(p => p != null).ToArray();
+    }
+
+    [Fact]
+    public void E8_ProcedualMovementClonesItselfOncePerFrame()
+    {
+        TestScene(() =>
+        {
+            ProcedualMovement_1 p = Scenes.Blank("Mover", null, Vector3.zero, Vector3.one).AddComponent<ProcedualMovement_1>();
+            p.SelfToClone = p.gameObject;
+            p.maxIterations = 5;
+        });
+        for (int frame = 1; frame <= 4; frame++)
+        {
+            ProcedualMovement_1[] chain = Chain();
+            Assert.Equal(frame + 1, chain.Length);
+            Assert.Single(chain, p => p.enabled);
+            Engine.Step(Frame);
+        }
+        Run(0.2f);
+        ProcedualMovement_1[] all = Chain().OrderBy(p => p.iterations).ToArray();
+        Assert.Equal(6, all.Length);
+        Assert.Equal(5, all.Last().iterations);
+        Assert.All(all, p => Assert.False(p.enabled));
+        Assert.True(Vector3.Distance(all[4].transform.position, all[5].transform.position) < 0.01f);
+    }
+
+    [Fact]
+    public void E8_RotateByMouseTurnsAndTheWheelZooms()
+    {
+        RotateByMouseInputTest rotate = null;
+        TestScene(() =>
+        {
+            rotate = Scenes.Add<RotateByMouseInputTest>("Rotator");
+            rotate.cam = MainCamera(new Vector3(0f, 0f, -5f));
+        });
+        Input.MoveMouse(30f, 0f, 2f);
+        Engine.Step(Frame);
+        Assert.Equal(30f * 0.1f * 100f * Frame, rotate.transform.eulerAngles.y, 2);
+        Assert.Equal(60f - 2f * 0.1f * 25f, rotate.cam.fieldOfView, 3);
+        Input.MoveMouse(0f, 0f, -100f);
+        Engine.Step(Frame);
+        Assert.Equal(100f, rotate.cam.fieldOfView);
+        Assert.Equal(0f, rotate.transform.eulerAngles.z);
+    }
+
+    [Fact]
+    public void E8_TheObjectLooksAtTheMousePoint()
+    {
+        Test_LookAtMousePointer look = null;
+        TestScene(() =>
+        {
+            MainCamera(Vector3.zero);
+            look = Scenes.Add<Test_LookAtMousePointer>("Looker", null, new Vector3(0f, 0f, 1f));
+        });
+        Input.MoveMouse(400f, 100f);
+        Engine.Step(Frame);
+        Vector3 point = Camera.main.ScreenPointToRay(Input.mousePosition).GetPoint(4f);
+        Assert.True(Vector3.Angle(look.transform.forward, point - look.transform.position) < 0.5f);
+    }
+
+    /// <summary>The ray prefab: a line, a start cube and a finish cube (tagged "Snow") under it.</summary>
+    static GameObject RayPrefab()
+    {
+        GameObject go = Scenes.Obj("Ray To Floor");
+        Test_RayCastToFloor ray = go.AddComponent<Test_RayCastToFloor>();
+        ray.lr = go.AddComponent<LineRenderer>();
+        ray.cubeStart = Scenes.Blank("Cube Start", go.transform, Vector3.zero, Vector3.one);
+        ray.cubeFinish = Scenes.Blank("Cube Finish", go.transform, Vector3.zero, Vector3.one);
+        ray.cubeFinish.tag = "Snow";
+        return go;
+    }
+
+    [Fact]
+    public void E8_TheRayPlacesACubeOnTheFloorAndTheSpawnerMakesAGrid()
+    {
+        Test_RayCastToFloor ray = null;
+        Test_RayCastToFloorSpawer grid = null;
+        TestScene(() =>
+        {
+            Floor();
+            GameObject one = RayPrefab();
+            one.transform.position = new Vector3(-10f, 5f, 0f);
+            ray = one.GetComponent<Test_RayCastToFloor>();
+            grid = Scenes.Add<Test_RayCastToFloorSpawer>("Ray Spawner", null, new Vector3(0f, 5f, 0f));
+            grid.rayCastToFloorPrefab = Engine.MakePrefab(RayPrefab());
+            grid.matrixSize = 3;
+        });
+        Transform cube = ray.cubeFinish.transform;
+        Assert.Equal(new Vector3(-10f, 0f, 0f), cube.position);
+        Assert.Same(Find("Floor").transform, cube.parent);
+        Assert.InRange(cube.localScale.x, 1.5f * 0.8f, 1.5f * 1.4f);
+        Assert.Equal(cube.localScale.x / 1.5f, cube.localScale.z, 3);
+        Assert.True(ray.lr == null && ray.cubeStart == null);
+
+        // The spawner's grid and its clean-up are called by name, as an animation event calls them.
+        grid.gameObject.SendMessage("GenerateInstant");
+        Engine.Step(Frame);
+        GameObject[] snow = GameObject.FindGameObjectsWithTag("Snow");
+        Assert.Equal(10, snow.Length);
+        Assert.Contains(snow, s => s.transform.position == new Vector3(3f, 0f, 3f));
+        grid.gameObject.SendMessage("DeleteSnow");
+        Engine.Step(Frame);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Snow"));
+    }
+
+    [Fact]
+    public void E8_StressTestIKAndCharacterSpinLerpJumpAndWalk()
+    {
+        aStressTestCharacter c = null;
+        aStressTestAnimIK ik = null;
+        TestScene(() =>
+        {
+            Floor();
+            GameObject body = Scenes.Blank("Stress Character", null, new Vector3(0f, 1f, 0f), new Vector3(0.6f, 2f, 0.6f));
+            c = body.AddComponent<aStressTestCharacter>();
+            c.rb = body.AddComponent<Rigidbody>();
+            c.rb.mass = 50f;
+            c.rb.constraints = RigidbodyConstraints.FreezeRotation;
+            c.anim = body.AddComponent<Animator>();
+            c.mask = 1;
+            c.lerpTrans_1 = Scenes.Obj("Pivot 1", null, new Vector3(5f, 3f, 5f)).transform;
+            c.lerpTrans_1_Target = Scenes.Obj("Target 1", c.lerpTrans_1, new Vector3(2f, 0f, 0f)).transform;
+            c.lerpTrans_2 = Scenes.Obj("Pivot 2", null, new Vector3(-5f, 3f, 5f)).transform;
+            c.lerpTrans_2_Target = Scenes.Obj("Target 2", c.lerpTrans_2, new Vector3(0f, 0f, 2f)).transform;
+            c.lerpOBJ_1 = Scenes.Obj("Lerp Object 1").transform;
+            c.lerpOBJ_2 = Scenes.Obj("Lerp Object 2").transform;
+            c.rayHitObj = Scenes.Obj("Marker 1").transform;
+            c.rayHitObj2 = Scenes.Obj("Marker 2").transform;
+            GameObject figure = Scenes.Obj("IK Figure", null, new Vector3(0f, 0f, 3f));
+            ik = figure.AddComponent<aStressTestAnimIK>();
+            ik.anim = figure.AddComponent<Animator>();
+            ik.lerpOBJ_1 = c.lerpOBJ_1;
+        });
+        Run(1f);
+        Assert.Equal(70f * Time.time, c.lerpTrans_1.eulerAngles.y, 1);
+        Assert.True(Vector3.Distance(c.lerpOBJ_1.position, c.lerpTrans_1_Target.position) < 0.5f);
+        Assert.Equal(0f, c.rayHitObj.position.y, 3);
+        Assert.Equal(c.lerpTrans_2_Target.position.x, c.rayHitObj2.position.x, 3);
+        Assert.Equal(Frame, (float)Field(c, "deltaTime"), 3);
+        Assert.Equal(c.lerpOBJ_1.position, ik.anim.lookAtPosition);
+        Assert.Equal(c.lerpOBJ_1.position, ik.anim.GetIKPosition(AvatarIKGoal.LeftHand));
+        Assert.Equal(c.lerpOBJ_1.rotation, ik.anim.GetIKRotation(AvatarIKGoal.RightHand));
+        Assert.Equal(1f, ik.anim.GetIKPositionWeight(AvatarIKGoal.RightHand));
+
+        Press(KeyCode.Space);
+        Assert.True(c.rb.velocity.y > 8f, "jump " + c.rb.velocity);
+        Press(KeyCode.W, 0.5f);
+        Assert.True(c.anim.GetBool("Walk"));
+        Assert.True(c.rb.velocity.z > 3f, "walk " + c.rb.velocity);
     }
 }
