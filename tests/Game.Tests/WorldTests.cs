@@ -44,7 +44,7 @@ public class WorldTests : GameTest
     public void E1_ShotsAndCollisionsBreakPiecesAndTheHouseFallsPast70Percent()
     {
         HostTownCtf();
-        Player_Shoot_secondAttempt shoot = Spawn().playerShootScript;
+        Player_ScriptsRef player = Spawn();
         Environment_BuildingBreakable house = House();
         Assert.Equal("BreakableBuilding " + house.netId, house.name);
         Envi_BreakBuildingPiece[] pieces = Pieces(house);
@@ -52,15 +52,19 @@ public class WorldTests : GameTest
         Assert.Equal("BB" + house.netId + "0", pieces[0].name);
         Assert.Equal(35f, pieces[0].GetComponent<Rigidbody>().mass);
 
-        // Shot as the M4's bullet reports it: damage here, the others told by name.
+        // A punch dents the front wall's first piece; a shot from the M4 breaks it off.
         Envi_BreakBuildingPiece shot = pieces[0];
         Vector3 scale = shot.transform.localScale;
-        for (int i = 0; i < 3; i++)
-        {
-            Assert.False(shot.isBroken);
-            shot.DamagePiece(25);
-            shoot.CmdBreakableObjectGeneric(shot.name, 25, 0);
-        }
+        player.rb.position = player.transform.position = shot.transform.position + new Vector3(0f, -0.5f, -0.8f);
+        Run(0.3f);
+        Press(KeyCode.F);
+        Run(1f);
+        Assert.InRange((int)Field(shot, "health"), 1, 74);
+        Assert.False(shot.isBroken);
+        player.rb.position = player.transform.position = shot.transform.position + new Vector3(0f, -0.5f, -6f);
+        Run(0.3f);
+        Press(KeyCode.Mouse0);
+        Run(0.5f);
         Assert.True(shot.isBroken);
         Assert.False(shot.GetComponent<Rigidbody>().isKinematic);
         Assert.Equal("Untagged", shot.tag);
@@ -228,16 +232,20 @@ public class WorldTests : GameTest
         Assert.Same(player.transform, enemy.TargetTrans);
         Assert.True(player.playerHealthScript.health <= health - 10, "health " + player.playerHealthScript.health);
 
-        // Shot dead by the M4 (Weapon_M4_Bullet's "CoopEnemy" hit): it no longer chases.
-        enemy.isDead = true;
-        Rigidbody body = enemy.GetComponent<Rigidbody>();
-        body.velocity = Vector3.zero;
+        // Shot dead by the M4, it no longer chases, and its body goes 5 s later.
+        player.rb.position = player.transform.position = enemy.transform.position + new Vector3(0f, 0f, -6f);
+        Press(KeyCode.Mouse0);
+        Run(1f);
+        Assert.True(enemy.isDead);
+        Assert.Equal(1, Object.FindObjectOfType<_LevelSettingsToPlayer>().COOPEnemiesKilledCount);
         player.rb.position = player.transform.position = enemy.transform.position + new Vector3(10f, 0f, 0f);
         Vector3 at = enemy.transform.position;
         health = player.playerHealthScript.health;
         Run(2f);
-        Assert.True(Mathf.Abs(enemy.transform.position.x - at.x) < 0.1f);
+        Assert.True(Vector3.Distance(enemy.transform.position, at) < 0.1f);
         Assert.Equal(health, player.playerHealthScript.health);
+        Run(2.1f);
+        Assert.True(enemy == null);
     }
 
     [Fact]
