@@ -106,7 +106,7 @@ namespace UnityEngine
         }
 
         /// <summary>For the host: the first object of that name, active or not (GameObject.Find sees active ones only).</summary>
-        public static GameObject FindAny(string name) { return AllObjects().FirstOrDefault(g => g.name == name && !g.isPrefab); }
+        public static GameObject FindAny(string name) { return AllObjects().FirstOrDefault(g => g.name == name && !g.transform.root.gameObject.isPrefab); }
 
         // ---- registry ----
         internal static bool IsLive(GameObject go) { return !go.destroyed; }
@@ -120,7 +120,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) found.Add(go);
                 foreach (Component c in go.components.ToArray())
-                    if (!c.destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabledField)) found.Add(c);
+                    if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
             }
             return found;
         }
