@@ -1,6 +1,6 @@
 // The levels "Level0_Lobby" and "Level1_Town_CTF": the level settings object with its HUD and
 // menus (every object it finds by name), the scene camera, the ground and spawn areas, the day and
-// night, the boundary walls, and what each level adds (the lobby pads; the flag bases).
+// night, the boundary walls, and what each level adds (the lobby pads).
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -25,8 +25,6 @@ public static partial class Scenes
     {
         _LevelSettingsToPlayer ls = Level(false);
         ls.isCTF = true;
-        FlagBase<Flag_Base_Team1>("FlagBaseTeam1_Prefab", new Vector3(-30f, 0f, 0f), true).DropFlagPrefab = DropFlag(true);
-        FlagBase<Flag_Base_Team2>("FlagBaseTeam2_Prefab", new Vector3(30f, 0f, 0f), false).DropFlagPrefab = DropFlag(false);
     }
 
     /// <summary>What every level holds; returns its level settings object.</summary>
@@ -121,35 +119,6 @@ public static partial class Scenes
         day.StreetLights = new[] {
             MakeLight("Street Light 1", null, LightType.Point, 1f, new Vector3(10f, 4f, 10f)),
             MakeLight("Street Light 2", null, LightType.Point, 1f, new Vector3(-10f, 4f, -10f)) };
-    }
-
-    static T FlagBase<T>(string name, Vector3 position, bool team1) where T : NetworkBehaviour
-    {
-        GameObject go = Blank(name, null, position, new Vector3(2f, 0.2f, 2f));
-        go.tag = "Drop";
-        go.AddComponent<NetworkIdentity>();
-        go.AddComponent<Rigidbody>().isKinematic = true;
-        DropItem drop = go.AddComponent<DropItem>();
-        drop.isFlagBaseT1 = team1;
-        drop.isFlagBaseT2 = !team1;
-        drop.isDetroyedAfterSeconds = false;
-        T flagBase = go.AddComponent<T>();
-        Transform attach = Obj(name + " Flag Attach", go.transform, new Vector3(0f, 1.5f, 0f)).transform;
-        if (flagBase is Flag_Base_Team1 b1) b1.flagAttachTrans = attach;
-        if (flagBase is Flag_Base_Team2 b2) b2.flagAttachTrans = attach;
-        return flagBase;
-    }
-
-    static GameObject DropFlag(bool team1)
-    {
-        GameObject flag = Blank(team1 ? "Drop Flag Green" : "Drop Flag Red", null, Vector3.zero, new Vector3(0.3f, 2f, 0.3f));
-        flag.tag = "Drop";
-        flag.AddComponent<NetworkIdentity>();
-        flag.AddComponent<Rigidbody>();
-        DropItem drop = flag.AddComponent<DropItem>();
-        drop.isFlagT1 = team1;
-        drop.isFlagT2 = !team1;
-        return Engine.MakePrefab(flag);
     }
 
     /// <summary>The level's canvases: HUD, tooltip, escape menu with the server settings, CTF, DM, COOP, debug and end of match.</summary>

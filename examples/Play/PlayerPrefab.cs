@@ -131,6 +131,7 @@ public static partial class Scenes
         Player_ImpactSounds impactSounds = root.AddComponent<Player_ImpactSounds>();
         ps.playerHitBoxLimitScript = root.AddComponent<Player_HitboxLimitHits>();
         ps.playerBotsScript = root.AddComponent<Player_Bots>();
+        root.AddComponent<Player_SpawnBot>().aiPlayerPrefab = AiBotPrefab();
         ps.playerAdminScript = root.AddComponent<Player_Admin>();
         ps.player2dScalingScript = root.AddComponent<Player_2DScaling>();
         root.AddComponent<Player_TreeSeeds>();

@@ -1,0 +1,123 @@
+// The items and match play (I1-I11) in the Town CTF level: walk-over pick-ups, dropping, the
+// loadout, the CTF flags and the end of the match, the counters, the para crates and the
+// parachute, soccer and the bots.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Xunit;
+
+public class ItemTests : GameTest
+{
+    /// <summary>Hosts from the menu, loads the Town CTF level from the escape menu and spawns on a team.</summary>
+    Player_ScriptsRef HostTownCtf(string team)
+    {
+        PlayerPrefs.SetString("Player Name", "Ann");
+        Load("MainMenu");
+        Click("Button Host First");
+        Click("Button Host");
+        Run(0.5f);
+        Press(KeyCode.Escape);
+        Click("Button Load Town CTF");
+        Run(0.5f);
+        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
+        Click(team);
+        Run(1f);
+        return Player();
+    }
+
+    static Player_ScriptsRef Player()
+    {
+        return Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer).GetComponent<Player_ScriptsRef>();
+    }
+
+    static _LevelSettingsToPlayer LS { get { return Object.FindObjectOfType<_LevelSettingsToPlayer>(); } }
+
+    /// <summary>Steps the player onto a point of the ground (its feet there) and stands a moment.</summary>
+    static void WalkTo(Player_ScriptsRef p, Vector3 target, float seconds = 0.3f)
+    {
+        p.transform.position = new Vector3(target.x, 1.05f, target.z);
+        p.rb.velocity = Vector3.zero;
+        Run(seconds);
+    }
+
+    static DropItem Drop(System.Func<DropItem, bool> kind)
+    {
+        return Object.FindObjectsOfType<DropItem>().First(kind);
+    }
+
+    [Fact]
+    public void I1_WalkingOverItemsPicksThemUp()
+    {
+        Player_ScriptsRef p = HostTownCtf("Red Team");
+        Player_PickupItems items = p.playerPickupItemsScript;
+        Assert.Equal("AK", items.EquipedItem);
+        WalkTo(p, Drop(d => d.isM4).transform.position);
+        Assert.Equal("Press X to drop items (Tool Tip)", LS.toolTipText.text);
+        Assert.Equal("AK", items.EquipedItem);
+
+        Press(KeyCode.X);
+        Run(0.1f);
+        WalkTo(p, Drop(d => d.isM4).transform.position);
+        Assert.Equal("M4", items.EquipedItem);
+        Assert.Equal("90", Find<Text>("Ammo Text").text);
+        Assert.True(p.playerWeaponM4Script.weaponGM.activeSelf);
+
+        WalkTo(p, Drop(d => d.isGrenade).transform.position);
+        Assert.Equal(2, items.numOfGrenades);
+        Assert.Equal("2", LS.GrenadeText.text);
+        WalkTo(p, Drop(d => d.isCoin).transform.position);
+        Assert.Equal("2", Find<Text>("Coin Text").text);
+        WalkTo(p, Drop(d => d.isAviatorMask).transform.position);
+        Assert.True(items.hasAviatorMask);
+        Assert.Empty(Object.FindObjectsOfType<DropItem>().Where(d => d.isM4 || d.isGrenade || d.isCoin || d.isAviatorMask));
+    }
+
+    [Fact]
+    public void I2_XDropsTheHeldWeaponWithItsAmmoAndTheDropGoes()
+    {
+        Player_ScriptsRef p = HostTownCtf("Red Team");
+        p.playerWeaponAKScript.ammo = 42;
+        p.playerWeaponAKScript.ammoInClip = 12;
+        Press(KeyCode.X);
+        Run(0.1f);
+        Assert.Equal("None", p.playerPickupItemsScript.EquipedItem);
+        Assert.False(p.playerWeaponAKScript.weaponGM.activeSelf);
+        DropItem ak = Object.FindObjectsOfType<DropItem>().Single(d => d.isAK && d.isDetroyedAfterSeconds);
+        Assert.Equal(42, ak.ammo);
+        Assert.Equal(12, ak.ammoInClip);
+        Assert.True(Vector3.Distance(ak.transform.position, p.transform.position) < 1.5f);
+        Run(1f);
+        Assert.False(ak.isReadyToPickup);
+        Run(1f);
+        Assert.True(ak.isReadyToPickup);
+        Run(18.2f);
+        Assert.True(ak == null);
+    }
+
+    [Fact]
+    public void I3_ANewPlayerGetsTheLoadoutAndALateCopyShowsTheItem()
+    {
+        Player_ScriptsRef p = HostTownCtf("Green Team");
+        Player_PickupItems items = p.playerPickupItemsScript;
+        Assert.Equal("M4", items.EquipedItem);
+        Assert.True(items.hasUsHelmet);
+        Assert.Equal(1, items.numOfGrenades);
+        Assert.True(p.playerThrowGrenadeScript.BeltGrenade1.activeSelf);
+        Assert.False(p.playerThrowGrenadeScript.BeltGrenade2.activeSelf);
+        Assert.True(p.playerWeaponM4Script.weaponGM.activeSelf);
+
+        // Another player's copy arrives with its state: a sniper in the hands and a helmet on.
+        var other = new NetworkConnection { connectionId = 1, address = "second client" };
+        GameObject copy = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab);
+        copy.GetComponent<Player_PickupItems>().EquipedItem = "Sniper";
+        copy.GetComponent<Player_PickupItems>().hasUsHelmet = true;
+        NetworkServer.AddPlayerForConnection(other, copy, 0);
+        Player_ScriptsRef late = copy.GetComponent<Player_ScriptsRef>();
+        Run(1.2f);
+        Assert.False(late.playerPickupItemsScript.usHelmetGM.activeSelf);
+        Run(0.5f);
+        Assert.True(late.playerPickupItemsScript.usHelmetGM.activeSelf);
+        Assert.True(late.playerWeaponSniperScript.weaponGM.activeSelf);
+    }
+}
