@@ -120,4 +120,75 @@ public class ItemTests : GameTest
         Assert.True(late.playerPickupItemsScript.usHelmetGM.activeSelf);
         Assert.True(late.playerWeaponSniperScript.weaponGM.activeSelf);
     }
+
+    static DropItem Flag(bool team1)
+    {
+        return Object.FindObjectsOfType<DropItem>().SingleOrDefault(d => team1 ? d.isFlagT1 : d.isFlagT2);
+    }
+
+    [Fact]
+    public void I4_TheEnemyFlagCarriedHomeScoresAndFlagsComeBack()
+    {
+        Player_ScriptsRef p = HostTownCtf("Green Team");
+        Player_PickupItems items = p.playerPickupItemsScript;
+        Vector3 base1 = LS.flagBaseTeam1Script.flagAttachTrans.position, base2 = LS.flagBaseTeam2Script.flagAttachTrans.position;
+        Run(1f);
+        WalkTo(p, Flag(false).transform.position);
+        Assert.True(items.hasFlagTeam2);
+        Assert.True(items.flagTeam2.activeSelf);
+        Assert.Null(Flag(false));
+
+        int coins = Object.FindObjectsOfType<DropItem>().Count(d => d.isCoin);
+        WalkTo(p, LS.flagBaseTeam1Script.transform.position);
+        Assert.Equal("1", Find<Text>("Text Team1").text);
+        Assert.False(items.hasFlagTeam2);
+        Assert.False(items.flagTeam2.activeSelf);
+        Assert.True(LS.musicPosAudioS.isPlaying);
+        Assert.Equal(coins + 16, Object.FindObjectsOfType<DropItem>().Count(d => d.isCoin));
+        Assert.True(Vector3.Distance(Flag(false).transform.position, base2) < 1f);
+
+        // A second capture within 5 s is not counted.
+        Run(1.5f);
+        WalkTo(p, Flag(false).transform.position);
+        WalkTo(p, LS.flagBaseTeam1Script.transform.position);
+        Assert.Equal("1", Find<Text>("Text Team1").text);
+
+        // X drops a carried flag; the own flag walked over goes back to its base.
+        Run(1.5f);
+        WalkTo(p, Flag(false).transform.position);
+        p.transform.position = new Vector3(0f, 1.05f, -5f);
+        Press(KeyCode.X);
+        Assert.False(items.hasFlagTeam2);
+        Assert.True(Vector3.Distance(Flag(false).transform.position, p.transform.position) < 2f);
+        Flag(true).transform.position = new Vector3(-10f, 0.5f, -5f);
+        Run(1f);
+        WalkTo(p, Flag(true).transform.position);
+        Assert.True(Vector3.Distance(Flag(true).transform.position, base1) < 0.5f);
+
+        // A lost flag comes back at its base within 5 s; Flag_Team2's return puts one there too.
+        NetworkServer.Destroy(Flag(false).gameObject);
+        Run(5.1f);
+        Assert.True(Vector3.Distance(Flag(false).transform.position, base2) < 1f);
+        Flag(false).transform.position = new Vector3(10f, 0.5f, -5f);
+        Flag(false).GetComponent<Flag_Team2>().CmdReturnFlag();
+        Assert.Equal(base2, Flag(false).transform.position);
+    }
+
+    [Fact]
+    public void I5_ReachingTheCapEndsTheMatchWithTheWinnerAndLoadsTheLobby()
+    {
+        PlayerPrefs.SetInt("serverFlagCapLimit", 1);
+        Player_ScriptsRef p = HostTownCtf("Red Team");
+        Run(1f);
+        WalkTo(p, Flag(true).transform.position);
+        WalkTo(p, LS.flagBaseTeam2Script.transform.position);
+        Assert.Equal("1", Find<Text>("Text Team2").text);
+        Assert.NotNull(GameObject.Find("CanvasEndGame"));
+        Assert.NotNull(GameObject.Find("Text Red Wins"));
+        Assert.Null(GameObject.Find("Text Green Wins"));
+        Run(7.5f);
+        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
+        Run(1f);
+        Assert.Equal("Level0_Lobby", Application.loadedLevelName);
+    }
 }
