@@ -191,4 +191,82 @@ public class ItemTests : GameTest
         Run(1f);
         Assert.Equal("Level0_Lobby", Application.loadedLevelName);
     }
+
+    [Fact]
+    public void I7_ACrateLandsOpensUnderfootSpawnsItsItemsAndGoes()
+    {
+        Player_ScriptsRef p = HostTownCtf("Green Team");
+        ParaCrate crate = Object.FindObjectsOfType<ParaCrate>().Single();
+        Assert.StartsWith("u", crate.name);
+        Run(3f);
+        Assert.True(crate.CrateStatic.transform.position.y < 1f);
+        Assert.Null(crate.CrateStatic.GetComponent<SpringJoint>());
+        Assert.True(crate.GetComponent<SyncTransCust2>().enabled);
+        Assert.Equal("CrateOpen", crate.CrateStatic.GetComponent<Collider>().tag);
+        Assert.True(crate.FabricAudio.isPlaying);
+        Vector3 chute = crate.rbCenter.velocity;
+        Assert.True(new Vector2(chute.x, chute.z).magnitude > 0.5f);
+
+        int drops = Object.FindObjectsOfType<DropItem>().Length;
+        WalkTo(p, crate.CrateStatic.transform.position, 0.1f);
+        Assert.False(crate.CrateStatic.activeSelf);
+        Assert.True(crate.CrateBroken.activeSelf);
+        Assert.True(crate.BreakAudio.isPlaying);
+        int spawned = Object.FindObjectsOfType<DropItem>().Length - drops + Object.FindObjectsOfType<Item_PogoStick>().Length;
+        Assert.InRange(spawned, 3, 4);
+        p.transform.position = new Vector3(0f, 1.05f, 0f);
+        Run(10f);
+        Assert.True(crate == null);
+    }
+
+    [Fact]
+    public void I8_TheParachuteOpensAndGoesTenSecondsAfterDestroyChute()
+    {
+        HostTownCtf("Green Team");
+        Item_Parachute chute = Object.FindObjectOfType<Item_Parachute>();
+        // Its wearer opens it and later lets it go (nothing in the scripts calls these yet).
+        chute.OpenChute();
+        Assert.False(chute.packBeforeOpened.GetComponent<MeshRenderer>().enabled);
+        Assert.True(chute.packOpened.activeSelf);
+        Assert.Null(chute.packOpened.transform.parent);
+        Run(0.4f);
+        Assert.InRange(chute.ChuteMorph.GetBlendShapeWeight(0), 40f, 60f);
+        Run(0.5f);
+        Assert.True(chute.ChuteMorph.GetBlendShapeWeight(0) <= 0f);
+        chute.DestroyChute();
+        Run(9.8f);
+        Assert.True(chute != null);
+        Run(0.3f);
+        Assert.True(chute == null);
+    }
+
+    [Fact]
+    public void I9_TheBallIsKickedScoresInAGoalAndComesBack()
+    {
+        Player_ScriptsRef p = HostTownCtf("Green Team");
+        Rigidbody ball = GameObject.FindGameObjectWithTag("Ball").GetComponent<Rigidbody>();
+        SoccorGoal green = Find<SoccorGoal>("Soccer Goal Green");
+        Vector3 rest = green.ballRestTrans.position;
+        Run(1f);
+        Assert.True(ball.GetComponent<SoccorBall>().bounceSoundAudio.isPlaying);
+
+        // Running into the ball kicks it.
+        p.transform.position = ball.position + new Vector3(0f, 0.75f, -0.4f);
+        p.rb.velocity = new Vector3(0f, 0f, 3f);
+        Run(0.1f);
+        Assert.True(ball.velocity.z > 2f);
+
+        // In the green goal it scores for red and goes back to its rest point.
+        ball.position = green.transform.position;
+        Run(0.1f);
+        Assert.Equal("1", Find<Text>("Soccer Score Red Text").text);
+        Assert.Equal("0", Find<Text>("Soccer Score Green Text").text);
+        Assert.True(green.goalPosAudio.isPlaying);
+        Assert.True(Vector3.Distance(ball.position, rest) < 0.5f);
+
+        // Farther than 10 m it is reset within 3 s.
+        ball.position = rest + new Vector3(0f, 0f, -15f);
+        Run(3.1f);
+        Assert.True(Vector3.Distance(ball.position, rest) < 0.5f);
+    }
 }
