@@ -239,8 +239,8 @@ public static partial class Scenes
     }
 
     /// <summary>The bot F2 spawns (Player_SpawnBot): named after its netId, a body that walks
-    /// (rigidbody, box and capsule), the animated character (Player_Animation reads the movement
-    /// of its root, kept off), and the ragdoll bones that are its hitboxes.</summary>
+    /// (rigidbody, box and capsule), its animation (Player_Animation reads a movement script, kept
+    /// off), the character and the ragdoll bones that are its hitboxes.</summary>
     static GameObject AiBotPrefab()
     {
         if (aiBotPrefab != null) return aiBotPrefab;
@@ -259,13 +259,15 @@ public static partial class Scenes
         ps.rb = rb;
         ps.playerMovementScript = go.AddComponent<PlayerMovement>();
         ps.playerMovementScript.enabled = false;
+        // The animation sits on the root, ahead of the walker, so that it has found the movement
+        // script when the walker's Start plays the walk sound.
+        Player_Animation pa = go.AddComponent<Player_Animation>();
+        pa.anim = go.AddComponent<Animator>();
         AI_Player_Movement move = go.AddComponent<AI_Player_Movement>();
         AI_Player_Death death = go.AddComponent<AI_Player_Death>();
         go.AddComponent<Player_Ragdoll>();
 
         GameObject character = Obj("AI Bot Character", go.transform, new Vector3(0f, -1f, 0f));
-        Player_Animation pa = character.AddComponent<Player_Animation>();
-        pa.anim = character.AddComponent<Animator>();
         pa.audioSource = MakeSound("AI Bot Footsteps Audio", character.transform);
         SetField(pa, "audioSourceJump", MakeSound("AI Bot Jump Audio", character.transform));
         SetField(pa, "audioClip", new[] { MakeClip("Footsteps"), MakeClip("Jump") });

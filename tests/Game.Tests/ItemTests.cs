@@ -247,8 +247,12 @@ public class ItemTests : GameTest
         Rigidbody ball = GameObject.FindGameObjectWithTag("Ball").GetComponent<Rigidbody>();
         SoccorGoal green = Find<SoccorGoal>("Soccer Goal Green");
         Vector3 rest = green.ballRestTrans.position;
-        Run(1f);
-        Assert.True(ball.GetComponent<SoccorBall>().bounceSoundAudio.isPlaying);
+        // A bounce plays its sound, louder the harder it lands.
+        AudioSource bounce = ball.GetComponent<SoccorBall>().bounceSoundAudio;
+        ball.position = rest + Vector3.up * 4f;
+        Run(1.2f);
+        Assert.True(bounce.isPlaying);
+        Assert.InRange(bounce.volume, 0.02f, 1f);
 
         // Running into the ball kicks it.
         p.transform.position = ball.position + new Vector3(0f, 0.75f, -0.4f);
@@ -268,5 +272,33 @@ public class ItemTests : GameTest
         ball.position = rest + new Vector3(0f, 0f, -15f);
         Run(3.1f);
         Assert.True(Vector3.Distance(ball.position, rest) < 0.5f);
+    }
+
+    [Fact]
+    public void I10_F2SpawnsABotThatWalksToItsPlayerAndAShotBotRagdollsAndGoes()
+    {
+        Player_ScriptsRef p = HostTownCtf("Green Team");
+        p.transform.position = new Vector3(0f, 1.05f, -10f);
+        Run(0.3f);
+        Press(KeyCode.F2);
+        AI_Player_Movement bot = Object.FindObjectOfType<AI_Player_Movement>();
+        Assert.StartsWith("u", bot.name);
+        Assert.Equal(p.name, bot.nameOfTransToFollow);
+        Assert.Same(p.transform, bot.moveToTargetTrans);
+
+        p.transform.position = new Vector3(0f, 1.05f, 10f);
+        p.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Run(5f);
+        Assert.True(bot.transform.position.z > -7f);
+        Assert.True(bot.GetComponentInChildren<Animator>().GetBool("Walk"));
+
+        Press(KeyCode.Mouse0, 0.3f);
+        Run(0.5f);
+        Assert.False(bot.enabled);
+        Assert.True(bot.GetComponent<Rigidbody>().isKinematic);
+        Assert.False(bot.GetComponent<CapsuleCollider>().enabled);
+        Assert.False(bot.GetComponent<AI_Player_Death>().BonesParent.GetComponentInChildren<Rigidbody>().isKinematic);
+        Run(9.6f);
+        Assert.True(bot == null);
     }
 }
