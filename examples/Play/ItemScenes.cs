@@ -160,22 +160,22 @@ public static partial class Scenes
         meet.radius = 3f;
         meet.isTrigger = true;
         go.layer = 2;
-        GameObject body = Blank("FriendBot Body", go.transform, new Vector3(0f, 0.6f, 0f), new Vector3(0.5f, 1.2f, 0.5f));
+        GameObject body = Blank("FriendBot Body", go.transform, new Vector3(0f, 0.85f, 0f), new Vector3(0.5f, 1.7f, 0.5f));
         body.tag = "FriendBot";
-        bot.armsPivTrans = Obj("FriendBot Arms", go.transform, new Vector3(0f, 0.9f, 0f)).transform;
+        bot.armsPivTrans = Obj("FriendBot Arms", go.transform, new Vector3(0f, 1.2f, 0f)).transform;
         MakeShape("FriendBot Arm L", bot.armsPivTrans, new Vector3(-0.35f, 0f, 0f));
         MakeShape("FriendBot Arm R", bot.armsPivTrans, new Vector3(0.35f, 0f, 0f));
         bot.eyesTrans = new[] {
-            MakeShape("FriendBot Eye L", go.transform, new Vector3(-0.1f, 1.1f, 0.26f)).transform,
-            MakeShape("FriendBot Eye R", go.transform, new Vector3(0.1f, 1.1f, 0.26f)).transform };
-        bot.mouthTrans = MakeShape("FriendBot Mouth", go.transform, new Vector3(0f, 0.95f, 0.26f)).transform;
+            MakeShape("FriendBot Eye L", go.transform, new Vector3(-0.1f, 1.5f, 0.26f)).transform,
+            MakeShape("FriendBot Eye R", go.transform, new Vector3(0.1f, 1.5f, 0.26f)).transform };
+        bot.mouthTrans = MakeShape("FriendBot Mouth", go.transform, new Vector3(0f, 1.35f, 0.26f)).transform;
         bot.eyesMat = new Material { name = "FriendBot Eyes", color = Color.white };
         bot.eyesMatAngry = new Material { name = "FriendBot Eyes Angry", color = Color.red };
         bot.eyesMatFriendly = new Material { name = "FriendBot Eyes Friendly", color = Color.green };
         bot.normalText = Color.white;
         bot.angryText = Color.red;
         Transform bubble = UI("FriendBot Speech Bubble", go.transform).transform;
-        bubble.localPosition = new Vector3(0f, 1.8f, 0f);
+        bubble.localPosition = new Vector3(0f, 2.1f, 0f);
         bubble.gameObject.AddComponent<Canvas>();
         bot.talkText = MakeText("FriendBot Talk Text", bubble);
     }

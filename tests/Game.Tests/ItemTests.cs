@@ -301,4 +301,44 @@ public class ItemTests : GameTest
         Run(9.6f);
         Assert.True(bot == null);
     }
+
+    [Fact]
+    public void I11_TheFriendBotTalksBefriendsOnYesAndChasesWhoPunchesIt()
+    {
+        Player_ScriptsRef p = HostTownCtf("Green Team");
+        friendBot bot = Object.FindObjectOfType<friendBot>();
+        p.transform.position = bot.transform.position + new Vector3(0f, 1.05f, 2.5f);
+        Run(1.7f);
+        Assert.Same(p, bot.targetsPscripts);
+        Assert.Equal("Hello \n", bot.talkText.text);
+        Run(4f);
+        Assert.Equal("Hello \nMy name is Botty.\n", bot.talkText.text);
+        Run(41f);
+        Assert.Equal("Is your name Lanrinia?", bot.talkText.text);
+        Run(2f);
+        Assert.Equal("Press T to answer Botty's question. (Tool Tip)", LS.toolTipText.text);
+
+        // Answering yes in the speech bubble makes a friend, who gives coins.
+        int coins = Object.FindObjectsOfType<DropItem>().Count(d => d.isCoin);
+        Press(KeyCode.T);
+        Type("InputField Speech Bubble", "Yes");
+        Run(10.2f);
+        Assert.Equal("Then we are best friends.", bot.talkText.text);
+        Assert.Same(bot.eyesMatFriendly, bot.eyesTrans[0].GetComponent<MeshRenderer>().material);
+        Assert.InRange(Object.FindObjectsOfType<DropItem>().Count(d => d.isCoin) - coins, 1, 9);
+
+        // A punch turns it on the puncher: it chases and swings at them.
+        p.transform.position = bot.transform.position + bot.transform.forward * 0.6f + Vector3.up * 1.05f;
+        p.transform.LookAt(new Vector3(bot.transform.position.x, p.transform.position.y, bot.transform.position.z));
+        Input.Press(KeyCode.F);
+        Run(0.3f);
+        Input.Release(KeyCode.F);
+        Run(0.3f);
+        Assert.True(bot.isSeekAndDestroy);
+        Assert.Same(bot.eyesMatAngry, bot.eyesTrans[0].GetComponent<MeshRenderer>().material);
+        p.transform.position += p.transform.forward * -3f;
+        Vector3 before = bot.transform.position;
+        Run(1f);
+        Assert.True(Vector3.Distance(before, bot.transform.position) > 2f);
+    }
 }
