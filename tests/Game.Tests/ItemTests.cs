@@ -341,4 +341,52 @@ public class ItemTests : GameTest
         Run(1f);
         Assert.True(Vector3.Distance(before, bot.transform.position) > 2f);
     }
+
+    /// <summary>Puts the local player at a point facing +z, with a target 4 m ahead at the same height.</summary>
+    static void FaceTarget(Player_ScriptsRef p, Transform target, float x)
+    {
+        p.transform.position = new Vector3(x, 1.05f, 0f);
+        p.transform.rotation = Quaternion.identity;
+        p.rb.velocity = Vector3.zero;
+        target.position = new Vector3(x, 1.05f, 4f);
+    }
+
+    [Fact]
+    public void I6_AKillCountsInTheKillsTextAndACoopEnemyInTheCounter()
+    {
+        // A co-op level (none of the two levels is one) with a co-op enemy in it.
+        HostScene("Coop Test", () =>
+        {
+            Scenes.Level(false).isCoOp = true;
+            GameObject enemy = Scenes.Obj("Coop Enemy", null, new Vector3(20f, 1f, 20f));
+            enemy.AddComponent<NetworkIdentity>();
+            enemy.AddComponent<Rigidbody>().isKinematic = true;
+            enemy.AddComponent<AI_CoopEnemy>();
+            GameObject body = Scenes.Blank("Coop Enemy Body", enemy.transform, Vector3.zero, new Vector3(0.6f, 1.8f, 0.6f));
+            body.tag = "CoopEnemy";
+            body.layer = Scenes.HitboxLayer;
+        });
+        Run(1f);
+        Player_ScriptsRef p = Player();
+        Text counter = LS.COOP_EnemiesKilledText;
+        Assert.Equal("0", counter.text);
+        FaceTarget(p, Find("Coop Enemy").transform, 0f);
+        Press(KeyCode.Mouse0, 0.1f);
+        Run(0.5f);
+        Assert.Equal("1", counter.text);
+        Assert.Equal(1, LS.COOPEnemiesKilledCount);
+        Assert.True(Find<AI_CoopEnemy>("Coop Enemy").isDead);
+
+        // Another player killed by this one: "1 Kills".
+        var other = new NetworkConnection { connectionId = 1, address = "second client" };
+        GameObject victim = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab);
+        NetworkServer.AddPlayerForConnection(other, victim, 0);
+        Run(1f);
+        FaceTarget(p, victim.transform, 10f);
+        Run(0.1f);
+        for (int i = 0; i < 20 && !victim.GetComponent<Player_Health>().isDead; i++) { FaceTarget(p, victim.transform, 10f); Press(KeyCode.Mouse0, 0.15f); Run(0.2f); }
+        Assert.True(victim.GetComponent<Player_Health>().isDead);
+        Run(0.5f);
+        Assert.Equal("1 Kills", LS.killsText.text);
+    }
 }
