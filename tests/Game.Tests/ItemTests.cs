@@ -33,8 +33,9 @@ public class ItemTests : GameTest
 
     static _LevelSettingsToPlayer LS { get { return Object.FindObjectOfType<_LevelSettingsToPlayer>(); } }
 
-    /// <summary>Steps the player onto a point of the ground (its feet there) and stands a moment.</summary>
-    static void WalkTo(Player_ScriptsRef p, Vector3 target, float seconds = 0.3f)
+    /// <summary>Steps the player onto a point of the ground (its feet there) and stands a moment: the
+    /// pick-up cast sees what is underfoot, however the player got there.</summary>
+    static void StepOnto(Player_ScriptsRef p, Vector3 target, float seconds = 0.3f)
     {
         p.transform.position = new Vector3(target.x, 1.05f, target.z);
         p.rb.velocity = Vector3.zero;
@@ -52,23 +53,23 @@ public class ItemTests : GameTest
         Player_ScriptsRef p = HostTownCtf("Red Team");
         Player_PickupItems items = p.playerPickupItemsScript;
         Assert.Equal("AK", items.EquipedItem);
-        WalkTo(p, Drop(d => d.isM4).transform.position);
+        StepOnto(p, Drop(d => d.isM4).transform.position);
         Assert.Equal("Press X to drop items (Tool Tip)", LS.toolTipText.text);
         Assert.Equal("AK", items.EquipedItem);
 
         Press(KeyCode.X);
         Run(0.1f);
-        WalkTo(p, Drop(d => d.isM4).transform.position);
+        StepOnto(p, Drop(d => d.isM4).transform.position);
         Assert.Equal("M4", items.EquipedItem);
         Assert.Equal("90", Find<Text>("Ammo Text").text);
         Assert.True(p.playerWeaponM4Script.weaponGM.activeSelf);
 
-        WalkTo(p, Drop(d => d.isGrenade).transform.position);
+        StepOnto(p, Drop(d => d.isGrenade).transform.position);
         Assert.Equal(2, items.numOfGrenades);
         Assert.Equal("2", LS.GrenadeText.text);
-        WalkTo(p, Drop(d => d.isCoin).transform.position);
+        StepOnto(p, Drop(d => d.isCoin).transform.position);
         Assert.Equal("2", Find<Text>("Coin Text").text);
-        WalkTo(p, Drop(d => d.isAviatorMask).transform.position);
+        StepOnto(p, Drop(d => d.isAviatorMask).transform.position);
         Assert.True(items.hasAviatorMask);
         Assert.Empty(Object.FindObjectsOfType<DropItem>().Where(d => d.isM4 || d.isGrenade || d.isCoin || d.isAviatorMask));
     }
@@ -133,13 +134,13 @@ public class ItemTests : GameTest
         Player_PickupItems items = p.playerPickupItemsScript;
         Vector3 base1 = LS.flagBaseTeam1Script.flagAttachTrans.position, base2 = LS.flagBaseTeam2Script.flagAttachTrans.position;
         Run(1f);
-        WalkTo(p, Flag(false).transform.position);
+        StepOnto(p, Flag(false).transform.position);
         Assert.True(items.hasFlagTeam2);
         Assert.True(items.flagTeam2.activeSelf);
         Assert.Null(Flag(false));
 
         int coins = Object.FindObjectsOfType<DropItem>().Count(d => d.isCoin);
-        WalkTo(p, LS.flagBaseTeam1Script.transform.position);
+        StepOnto(p, LS.flagBaseTeam1Script.transform.position);
         Assert.Equal("1", Find<Text>("Text Team1").text);
         Assert.False(items.hasFlagTeam2);
         Assert.False(items.flagTeam2.activeSelf);
@@ -149,20 +150,20 @@ public class ItemTests : GameTest
 
         // A second capture within 5 s is not counted.
         Run(1.5f);
-        WalkTo(p, Flag(false).transform.position);
-        WalkTo(p, LS.flagBaseTeam1Script.transform.position);
+        StepOnto(p, Flag(false).transform.position);
+        StepOnto(p, LS.flagBaseTeam1Script.transform.position);
         Assert.Equal("1", Find<Text>("Text Team1").text);
 
         // X drops a carried flag; the own flag walked over goes back to its base.
         Run(1.5f);
-        WalkTo(p, Flag(false).transform.position);
+        StepOnto(p, Flag(false).transform.position);
         p.transform.position = new Vector3(0f, 1.05f, -5f);
         Press(KeyCode.X);
         Assert.False(items.hasFlagTeam2);
         Assert.True(Vector3.Distance(Flag(false).transform.position, p.transform.position) < 2f);
         Flag(true).transform.position = new Vector3(-10f, 0.5f, -5f);
         Run(1f);
-        WalkTo(p, Flag(true).transform.position);
+        StepOnto(p, Flag(true).transform.position);
         Assert.True(Vector3.Distance(Flag(true).transform.position, base1) < 0.5f);
 
         // A lost flag comes back at its base within 5 s; Flag_Team2's return puts one there too.
@@ -180,8 +181,8 @@ public class ItemTests : GameTest
         PlayerPrefs.SetInt("serverFlagCapLimit", 1);
         Player_ScriptsRef p = HostTownCtf("Red Team");
         Run(1f);
-        WalkTo(p, Flag(true).transform.position);
-        WalkTo(p, LS.flagBaseTeam2Script.transform.position);
+        StepOnto(p, Flag(true).transform.position);
+        StepOnto(p, LS.flagBaseTeam2Script.transform.position);
         Assert.Equal("1", Find<Text>("Text Team2").text);
         Assert.NotNull(GameObject.Find("CanvasEndGame"));
         Assert.NotNull(GameObject.Find("Text Red Wins"));
@@ -208,7 +209,7 @@ public class ItemTests : GameTest
         Assert.True(new Vector2(chute.x, chute.z).magnitude > 0.5f);
 
         int drops = Object.FindObjectsOfType<DropItem>().Length;
-        WalkTo(p, crate.CrateStatic.transform.position, 0.1f);
+        StepOnto(p, crate.CrateStatic.transform.position, 0.1f);
         Assert.False(crate.CrateStatic.activeSelf);
         Assert.True(crate.CrateBroken.activeSelf);
         Assert.True(crate.BreakAudio.isPlaying);
