@@ -158,13 +158,13 @@ public class PlayerMovement : NetworkBehaviour
         {
             if (PlayerPrefs.HasKey("playerMouseSensitivity"))
             {
-                // The saved sensitivity is stored in the same units that are written on first run.
-                // It is multiplied by 100 when loaded.
+                // The saved sensitivity is in the options slider's units (0.01 to 1). It is
+                // multiplied by 100 when loaded.
                 rotateSpeed = PlayerPrefs.GetFloat("playerMouseSensitivity") * 100;
             }
             else
             {
-                PlayerPrefs.SetFloat("playerMouseSensitivity", rotateSpeed);
+                PlayerPrefs.SetFloat("playerMouseSensitivity", rotateSpeed / 100);
             }
             if (GameObject.Find("Envi_RelMotionParticlesPrefab") != null) {
                 // Points every relative-motion particle at this player's camera. FindObjectsOfType
@@ -227,7 +227,7 @@ public class PlayerMovement : NetworkBehaviour
             // Moves the transform directly, bypassing the rigidbody, so the player can climb low
             // steps that ShouldUseTransformTranslate found. Speed scales with pScale and the fixed
             // timestep.
-            rb.transform.Translate(shouldUseTransformTranslateRayCastTrans.forward * TransTranslateMoveSpeed * pScripts.pScale * Time.fixedDeltaTime);
+            rb.transform.Translate(shouldUseTransformTranslateRayCastTrans.forward * TransTranslateMoveSpeed * pScripts.pScale * Time.fixedDeltaTime, Space.World);
         }
         if (isLocalPlayer) {
             if (!isDriving) {
@@ -1046,14 +1046,14 @@ public class PlayerMovement : NetworkBehaviour
 
             if (Input.GetButton("Run") && is_grounded && Input.GetButton("Forward") && !Input.GetButton("Backwards")) {
                 current_max_speed = RunMaxSpeed * moveSpeedMultiplyer * pScripts.pScale * movementMultiplyer;
-                // current_force is per-frame velocity change (VelocityChange times deltaTime), so
-                // acceleration does not depend on frame rate. current_max_speed is a cap, which is
-                // why it is not multiplied by deltaTime.
-                current_force = RunForce * moveSpeedMultiplyer * 1f * movementMultiplyer * Time.deltaTime;
+                // current_force is the per-frame velocity change of the force on the body's mass
+                // (force times deltaTime over mass), so acceleration does not depend on frame rate.
+                // current_max_speed is a cap, which is why it is not multiplied by deltaTime.
+                current_force = RunForce * moveSpeedMultiplyer * 1f * movementMultiplyer * Time.deltaTime / rb.mass;
             }
             else {
                 current_max_speed = WalkMaxSpeed * moveSpeedMultiplyer * pScripts.pScale * movementMultiplyer;
-                current_force = WalkForce * moveSpeedMultiplyer * 1f * movementMultiplyer * Time.deltaTime;
+                current_force = WalkForce * moveSpeedMultiplyer * 1f * movementMultiplyer * Time.deltaTime / rb.mass;
             }
             if (is_grounded) {
                 if (relVelocity.z < current_max_speed && is_grounded && Input.GetButton("Forward")) {
@@ -1104,16 +1104,16 @@ public class PlayerMovement : NetworkBehaviour
                 if (Input.GetButton("Forward") && relVelocity.z < current_max_speed) {
                     // In the air, a separate fixed InAirControl replaces the walk or run force.
                     // The caps still use the current max speed.
-                    rb.AddRelativeForce(Vector3.forward * InAirControl * Mathf.Clamp(transform.up.y,0,1) * Time.deltaTime, ForceMode.VelocityChange);
+                    rb.AddRelativeForce(Vector3.forward * InAirControl * Mathf.Clamp(transform.up.y,0,1) * Time.deltaTime / rb.mass, ForceMode.VelocityChange);
                 }
                 if (Input.GetButton("Backwards") && relVelocity.z > -current_max_speed) {
-                    rb.AddRelativeForce(-Vector3.forward * InAirControl * Mathf.Clamp(transform.up.y, 0, 1) * Time.deltaTime, ForceMode.VelocityChange);
+                    rb.AddRelativeForce(-Vector3.forward * InAirControl * Mathf.Clamp(transform.up.y, 0, 1) * Time.deltaTime / rb.mass, ForceMode.VelocityChange);
                 }
                 if (Input.GetButton("Strafe Left") && relVelocity.x > -current_max_speed) {
-                    rb.AddRelativeForce(Vector3.left * InAirControl * Mathf.Clamp(transform.up.y, 0, 1) * Time.deltaTime, ForceMode.VelocityChange);
+                    rb.AddRelativeForce(Vector3.left * InAirControl * Mathf.Clamp(transform.up.y, 0, 1) * Time.deltaTime / rb.mass, ForceMode.VelocityChange);
                 }
                 if (Input.GetButton("Strafe Right") && relVelocity.x < current_max_speed) {
-                    rb.AddRelativeForce(-Vector3.left * InAirControl * Mathf.Clamp(transform.up.y, 0, 1) * Time.deltaTime, ForceMode.VelocityChange);
+                    rb.AddRelativeForce(-Vector3.left * InAirControl * Mathf.Clamp(transform.up.y, 0, 1) * Time.deltaTime / rb.mass, ForceMode.VelocityChange);
                 }
             }
         }

@@ -72,6 +72,8 @@ public static partial class Scenes
         Rigidbody rb = root.AddComponent<Rigidbody>();
         rb.mass = 50f;
         rb.angularDrag = 4f;
+        // The plain physics has no friction: the drag is what stops a player who lets go of the keys.
+        rb.drag = 1f;
         rb.constraints = RigidbodyConstraints.FreezeRotation;
 
         // Movement colliders: the pivot is the body's middle, 1 m above the feet. The first one
@@ -80,17 +82,18 @@ public static partial class Scenes
         body.center = new Vector3(0f, -0.1f, 0f); body.radius = 0.3f; body.height = 1.8f;
         CapsuleCollider upperBody = root.AddComponent<CapsuleCollider>();
         upperBody.center = new Vector3(0f, 0.3f, 0f); upperBody.radius = 0.3f; upperBody.height = 1f;
-        BoxCollider feet = root.AddComponent<BoxCollider>();
-        feet.center = new Vector3(0f, -0.7f, 0f); feet.size = new Vector3(0.5f, 0.6f, 0.5f);
+        // The box is the chest: lower down it would stop the round foot of the body riding up steps.
+        BoxCollider chest = root.AddComponent<BoxCollider>();
+        chest.center = new Vector3(0f, 0.1f, 0f); chest.size = new Vector3(0.5f, 0.8f, 0.35f);
         PhysicMaterial matDefault = new PhysicMaterial { name = "Player Default", dynamicFriction = 0.6f, staticFriction = 0.6f };
         PhysicMaterial matUpperBody = new PhysicMaterial { name = "Player Upper Body" };
         PhysicMaterial matDive = new PhysicMaterial { name = "Player Dive", bounciness = 0.1f, dynamicFriction = 0.2f, staticFriction = 0.2f };
-        body.material = matDefault; upperBody.material = matUpperBody; feet.material = matDefault;
+        body.material = matDefault; upperBody.material = matUpperBody; chest.material = matDefault;
 
         // Every script of the player, on the root (the animation ones go on the character below).
         Player_ScriptsRef ps = root.AddComponent<Player_ScriptsRef>();
         ps.rb = rb;
-        ps.playerCol = new Collider[] { body, upperBody, feet };
+        ps.playerCol = new Collider[] { body, upperBody, chest };
         ps.playerIDScript = root.AddComponent<Player_ID>();
         ps.playerTeamScript = root.AddComponent<Player_Team>();
         ps.playerMovementScript = root.AddComponent<PlayerMovement>();
@@ -330,7 +333,7 @@ public static partial class Scenes
         move.playerPhysicsMatDive = matDive;
         move.playerMovementCol1Cap = body;
         move.playerMovementCol0CapUpperBody = upperBody;
-        move.playerMovementCol2Box = feet;
+        move.playerMovementCol2Box = chest;
         SetField(move, "audioSource", pa.audioSource);
         SetField(move, "audioClip", new[] { MakeClip("Footsteps") });
         move.groundedMask = World | 1 << RemotePlayerLayer | 1 << ItemLayer;

@@ -283,6 +283,15 @@ namespace UnityEngine
                 {
                     Bounds mb = Shifted(m.bounds, off);
                     if (!Penetrating(mb, s.bounds) || ignored.Contains(Key(m.c, s.c))) continue;
+                    // A capsule or sphere goes out along the line from the box to its core, as PhysX
+                    // does: against a step's edge below its round end, that is up and back.
+                    if (!m.shape.isBox && s.shape.isBox && m.shape.Moved(off).OutOfBox(s.shape, out Vector3 push))
+                    {
+                        off += push; fix += push;
+                        float into = Vector3.Dot(v, push);
+                        if (into < 0f) v -= push * (into / push.sqrMagnitude);
+                        continue;
+                    }
                     int axis = 0; float least = float.MaxValue;
                     for (int i = 0; i < 3; i++)
                     {
@@ -478,6 +487,24 @@ namespace UnityEngine
                 if (Distance(Vector3.Lerp(p, q, m1)) <= Distance(Vector3.Lerp(p, q, m2))) hi = m2; else lo = m1;
             }
             return Distance(Vector3.Lerp(p, q, (lo + hi) * 0.5f));
+        }
+
+        // A capsule or sphere against a box: the push that takes it out (zero if it only touches).
+        // False when its core is inside the box, which has no such line.
+        public bool OutOfBox(PhysicsShape box, out Vector3 push)
+        {
+            push = Vector3.zero;
+            float lo = 0f, hi = 1f;
+            for (int i = 0; i < 40 && (b - a).sqrMagnitude > 1e-12f; i++)
+            {
+                float m1 = lo + (hi - lo) / 3f, m2 = hi - (hi - lo) / 3f;
+                if (box.Distance(Vector3.Lerp(a, b, m1)) <= box.Distance(Vector3.Lerp(a, b, m2))) hi = m2; else lo = m1;
+            }
+            Vector3 core = Vector3.Lerp(a, b, (lo + hi) * 0.5f), d = core - box.Closest(core);
+            float dist = d.magnitude;
+            if (dist < 1e-5f) return false;
+            if (dist < r - 0.001f) push = d / dist * (r - dist);
+            return true;
         }
 
         public static bool Overlap(PhysicsShape s, PhysicsShape t, float tol)
