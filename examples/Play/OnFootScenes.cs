@@ -18,7 +18,7 @@ public static partial class Scenes
         Blank("Low Step", null, new Vector3(-24f, 0.1f, -24f), new Vector3(4f, 0.2f, 4f));
 
         // The box H pushes: a rigidbody with a unique name (Player_Push finds it by its collider's name).
-        GameObject box = Blank("Push Box", null, new Vector3(-36f, 0.5f, -20f), Vector3.one);
+        GameObject box = Blank("Push Box", null, new Vector3(-36f, 0.8f, -20f), new Vector3(1f, 1.6f, 1f));
         box.AddComponent<NetworkIdentity>();
         Rigidbody boxRb = box.AddComponent<Rigidbody>();
         boxRb.mass = 20f;

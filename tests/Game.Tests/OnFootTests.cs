@@ -18,6 +18,7 @@ public class OnFootTests : GameTest
 
     void Host()
     {
+        PlayerPrefs.SetString("Player Name", "Ann");
         Load("MainMenu");
         Click("Button Host First");
         Click("Button Host");
@@ -86,6 +87,7 @@ public class OnFootTests : GameTest
         Engine.Step(Frame);
         Assert.Equal(90f, m.CameraRotatePivot.localEulerAngles.x, 1);
 
+        Press(KeyCode.Escape);
         Click("Button Exit To Menu");
         Run(0.2f);
         Host();
@@ -218,5 +220,213 @@ public class OnFootTests : GameTest
         Assert.InRange(p.transform.position.x, -25.5f, -22f);
         Assert.InRange(p.transform.position.y, 1.18f, 1.25f);
         Assert.InRange(p.transform.position.z, -24.1f, -23.9f);
+    }
+
+    [Fact]
+    public void P8_AnimatorBoolsSoundsAndHandIkFollowTheKeysAndTheWeapon()
+    {
+        HostTownCtf("Green Team");
+        Place(Open, 0f);
+        Player_Animation pa = p.playerAnimScript;
+        Hold(0.3f, KeyCode.W);
+        Assert.True(pa.anim.GetBool("Walk") && pa.audioSource.isPlaying);
+        Hold(0.3f, KeyCode.LeftShift);
+        Assert.True(pa.anim.GetBool("Run"));
+        Let(KeyCode.W, KeyCode.LeftShift);
+        Assert.False(pa.anim.GetBool("Run") || pa.audioSource.isPlaying);
+        Press(KeyCode.Space);
+        Assert.True(((AudioSource)Field(pa, "audioSourceJump")).isPlaying);
+        Assert.Same(p.playerWeaponM4Script.handTargetL, pa.ikTargetLeftHand);
+        Assert.Equal(pa.ikTargetLeftHand.position, pa.anim.GetIKPosition(AvatarIKGoal.LeftHand));
+        Assert.Equal(pa.LookAtTarget.position, pa.anim.lookAtPosition);
+    }
+
+    [Fact]
+    public void P9_Keys123ChangeTheViewTheThirdPersonCameraStopsAtAWallAndTheHeadHides()
+    {
+        Host();
+        // Back to the wall (its far face at z -29.5): the third-person point is behind it.
+        Place(new Vector3(-30f, 0f, -28.3f), 0f);
+        Player_Camera cam = p.playerCamScript;
+        Run(1f);
+        Assert.InRange(cam.PlayerCam.transform.position.z, -29.6f, -29.3f);
+        Press(KeyCode.Alpha1);
+        Run(1f);
+        Assert.Equal(1, PlayerPrefs.GetInt("PlayerView"));
+        Assert.Same(cam.CamTransFP, cam.CamTargetTrans);
+        Assert.False(cam.HeadMeshesToHideInFP.activeSelf || cam.headColMeshRenderToHideInFP.enabled);
+        Press(KeyCode.Alpha2);
+        Run(1f);
+        Assert.Equal(2, PlayerPrefs.GetInt("PlayerView"));
+        Assert.Same(cam.CamTransFP2, cam.CamTargetTrans);
+        Press(KeyCode.Alpha3);
+        Run(1f);
+        Assert.Equal(3, PlayerPrefs.GetInt("PlayerView"));
+        Assert.True(cam.HeadMeshesToHideInFP.activeSelf);
+    }
+
+    [Fact]
+    public void P10_PlayerNetworkSyncVarsFollowThePlayerAndACopyReadingThemMoves()
+    {
+        Host();
+        Place(Open, 0f);
+        Player_Network net = p.playerNetworkScript;
+        Hold(1f, KeyCode.W);
+        Input.MoveMouse(0f, 300f);
+        Engine.Step(Frame);
+        Let(KeyCode.W);
+        Run(4f);
+        Assert.InRange((float)Field(net, "syncPlayerLocalPosZ") - p.transform.localPosition.z, -0.1f, 0.1f);
+        Assert.Equal(p.transform.localEulerAngles.y, (float)Field(net, "syncPlayerRotationY"), 0);
+        Assert.Equal(m.v3Rotate.x, (float)Field(net, "syncPlayerWeaponRotationX"), 0);
+
+        // Another client's copy of this player, given the SyncVars as UNet's transport would.
+        GameObject copy = Object.Instantiate(Find<NetworkManager>("_NetworkManager").playerPrefab, Open + new Vector3(0f, 1f, -3f), Quaternion.identity);
+        Run(0.1f);
+        Player_Network copyNet = copy.GetComponent<Player_Network>();
+        for (int i = 0; i < 60; i++)
+        {
+            foreach (FieldInfo f in typeof(Player_Network).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (f.IsDefined(typeof(SyncVarAttribute))) f.SetValue(copyNet, f.GetValue(net));
+            Engine.Step(Frame);
+        }
+        Assert.Equal(RemotePlayerLayer(), copy.layer);
+        // From 3 m away up to the player, whose hitboxes hold it off (no layer matrix here).
+        Assert.True((copy.transform.position - p.transform.position).magnitude < 0.5f);
+        Assert.Equal(m.v3Rotate.x, copy.GetComponent<PlayerMovement>().v3Rotate.x, 0);
+    }
+
+    static int RemotePlayerLayer() { return Scenes.RemotePlayerLayer; }
+
+    [Fact]
+    public void P11_HPushesTheBoxInFront()
+    {
+        Host();
+        Place(new Vector3(-36f, 0f, -21.2f), 0f);
+        Rigidbody box = Find<Rigidbody>("Push Box");
+        Press(KeyCode.H);
+        Assert.True(box.velocity.z > 5f);
+        Run(2f);
+        Assert.True(box.position.z > -18f);
+    }
+
+    [Fact]
+    public void P12_TOpensTheBubbleTypingShowsInItEnterClosesItAndItHides()
+    {
+        Host();
+        Player_SpeechBubble bubble = p.playerSpeechBubble;
+        Press(KeyCode.T);
+        Assert.True(bubble.SpeechBubbleTrans.gameObject.activeSelf && bubble.isTyping);
+        Assert.False(m.enabled);
+        Type("InputField Speech Bubble", "Over here");
+        Assert.Equal("Over here", bubble.TypedText);
+        Assert.Equal("Over here", bubble.SpeechBubbleText.text);
+        Assert.True(m.enabled && !bubble.isTyping);
+        Run(13f);
+        Assert.False(bubble.SpeechBubbleTrans.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void P13_FiringAndBeingHitChangeTheFaceAndFiringWobblesTheHelmet()
+    {
+        HostTownCtf("Green Team");
+        SkinnedMeshRenderer face = p.playerFaceAnimScript.model1FaceAnim;
+        Transform helmet = p.playerHelmetWobbleScript.helmetWobbleTrans;
+        Quaternion still = helmet.localRotation;
+        Press(KeyCode.Mouse0);
+        Run(0.3f);
+        Assert.True(face.GetBlendShapeWeight(0) > 50f);
+        Assert.True(Angle(still, helmet.localRotation) > 10f);
+        Run(3f);
+        Assert.True(face.GetBlendShapeWeight(0) < 10f);
+        float calm = face.GetBlendShapeWeight(1);
+        p.playerHealthScript.TakeDamage(60, "Falling", 0, 0, 0, Vector3.zero);
+        Run(1f);
+        Assert.True(face.GetBlendShapeWeight(1) < calm);
+    }
+
+    [Fact]
+    public void P14_AHardLandingPlaysAnImpactSoundAndFallingDamageKills()
+    {
+        Host();
+        Place(Open + Vector3.up * 40f, 0f);
+        Run(6f);
+        Assert.True(p.GetComponent<Player_ImpactSounds>().audioSource.isPlaying);
+        int health = p.playerHealthScript.health;
+        Assert.InRange(health, 1, 90);
+        Assert.Equal(health.ToString(), Object.FindObjectOfType<_LevelSettingsToPlayer>().healthText.text);
+        // Worn down by earlier hits, a second fall kills.
+        p.playerHealthScript.health = 20;
+        Place(Open + Vector3.up * 40f, 0f);
+        Run(6f);
+        Assert.True(p.playerHealthScript.isDead);
+        Assert.Equal("Falling killed Ann", Object.FindObjectOfType<_LevelSettingsToPlayer>().causeOfDeathText.text);
+    }
+
+    [Fact]
+    public void P15_EStartsTheLiftWithThePlayerAndThePlatformCarriesItsRider()
+    {
+        Host();
+        GameObject lift = Find("Lift");
+        Place(new Vector3(-36f, 0.2f, -28f), 0f);
+        Assert.Same(lift.transform, p.transform.parent);
+        Assert.Equal("Press E to start lift (Tool Tip)", ToolTip);
+        Press(KeyCode.E);
+        Run(0.5f);
+        Assert.InRange(lift.transform.position.y, 3f, 4.1f);
+        Run(1.5f);
+        Assert.Equal(new Vector3(-36f, 4.1f, -32f), lift.transform.position);
+        Assert.InRange(p.transform.position.y - lift.transform.position.y, 1.05f, 1.15f);
+        Assert.InRange(p.transform.position.z, -32.5f, -31.5f);
+
+        Place(Open, 0f);
+        Place(new Vector3(-22f, 0.2f, -30f), 0f);
+        Transform platform = Find("Carrier Platform").transform;
+        Assert.Same(Find("Carrier Platform Rider Zone").transform, p.transform.parent);
+        Vector3 ride = p.transform.position - platform.position;
+        Run(2f);
+        Assert.InRange(platform.position.z, -28.4f, -27.4f);
+        Assert.True((p.transform.position - platform.position - ride).magnitude < 0.05f);
+    }
+
+    [Fact]
+    public void P16_TheTeamPicksTheModelAndTheLowDetailSwapShowsTheHitboxes()
+    {
+        HostTownCtf("Red Team");
+        Run(1f);
+        Player_Meshes meshes = p.GetComponent<Player_Meshes>();
+        Assert.Equal("Rebel", meshes.playerModel);
+        Assert.True(Find("Model Rebel") != null && GameObject.Find("Model US") == null);
+        p.GetComponent<Player_SimplifyCharactersForProformance>().RpcSimplifyAllMeshes();
+        Assert.Null(GameObject.Find("Model Rebel"));
+        MeshRenderer hips = Find<MeshRenderer>("Hitbox Hips");
+        Assert.True(hips.enabled);
+        Assert.Equal("Team Red", hips.material.name);
+    }
+
+    [Fact]
+    public void P17_TheDriftCorrectionResetsTheMeshEverySecond()
+    {
+        Host();
+        Transform mesh = p.playerAnimScript.transform;
+        Vector3 start = mesh.localPosition;
+        mesh.localPosition = start + new Vector3(0.3f, 0f, 0.2f);
+        mesh.localEulerAngles = new Vector3(0f, 30f, 0f);
+        Run(1.05f);
+        Assert.Equal(start, mesh.localPosition);
+        Assert.Equal(Vector3.zero, mesh.localEulerAngles);
+    }
+
+    [Fact]
+    public void P18_RunningFastIntoBreakablePiecesBreaksThem()
+    {
+        Host();
+        Place(new Vector3(-36f, 0f, -26.5f), 0f);
+        // As fast as a rocket push or a dive off a roof carries a player.
+        rb.velocity = new Vector3(0f, 0f, 15f);
+        Run(0.1f);
+        Envi_BreakBuildingPiece[] broken = Object.FindObjectsOfType<Envi_BreakBuildingPiece>().Where(b => b.isBroken).ToArray();
+        Assert.NotEmpty(broken);
+        Assert.All(broken, b => Assert.False(b.GetComponent<Rigidbody>().isKinematic || b.CompareTag("BBreakPiece")));
     }
 }
