@@ -12,8 +12,8 @@ public static partial class Scenes
     {
         if (!lobby) return;
 
-        // The wall: 2.7 m high, so that a jumping player's hands reach its top edge.
-        Blank("Ledge Wall", null, new Vector3(-30f, 1.35f, -30f), new Vector3(8f, 2.7f, 1f));
+        // The wall: 2.35 m high, so that a jumping player's hands reach its top edge.
+        Blank("Ledge Wall", null, new Vector3(-30f, 1.175f, -30f), new Vector3(8f, 2.35f, 1f));
         // The step: 0.2 m, between the step ray's two probes and under the round foot of the body.
         Blank("Low Step", null, new Vector3(-24f, 0.1f, -24f), new Vector3(4f, 0.2f, 4f));
 

@@ -318,8 +318,9 @@ public static partial class Scenes
         // ledges, the dust, the sounds and the masks (never the player's own layers).
         PlayerMovement move = ps.playerMovementScript;
         move.groundedRayPointTrans = Obj("Ground Ray Point", t, new Vector3(0f, -0.9f, 0f)).transform;
-        move.wallGrabRayPointTrans = Obj("Ledge Grab Ray Point", t, new Vector3(0f, 0.7f, 0f)).transform;
-        move.wallGrabTempBoxVis = MakeShape("Ledge Grab Marker", t, new Vector3(0f, 0.7f, 0.3f));
+        // The ledge ray at the chest: the hands take a ledge about 1.3 m above the feet.
+        move.wallGrabRayPointTrans = Obj("Ledge Grab Ray Point", t, new Vector3(0f, 0.3f, 0f)).transform;
+        move.wallGrabTempBoxVis = MakeShape("Ledge Grab Marker", t, new Vector3(0f, 0.3f, 0.3f));
         move.grabLedgeLHandTrans = Obj("Ledge Hand Target L", t, new Vector3(-0.25f, 0.8f, 0.35f)).transform;
         move.grabLedgeRHandTrans = Obj("Ledge Hand Target R", t, new Vector3(0.25f, 0.8f, 0.35f)).transform;
         move.shouldUseTransformTranslateRayCastTrans = Obj("Step Ray Point", t, new Vector3(0f, -0.85f, 0f)).transform;

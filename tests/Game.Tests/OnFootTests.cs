@@ -191,13 +191,13 @@ public class OnFootTests : GameTest
         Assert.True(m.isGrabbingLedge);
         Assert.NotNull(p.GetComponent<HingeJoint>());
         Assert.Same(m.grabLedgeLHandTrans, p.playerAnimScript.ikTargetLeftHand);
-        Assert.InRange(m.grabLedgeLHandTrans.position.y, 2.7f, 2.8f);
+        Assert.InRange(m.grabLedgeLHandTrans.position.y, 2.35f, 2.45f);
         Let(KeyCode.W);
         Press(KeyCode.W);
         Assert.False(m.isGrabbingLedge);
         Assert.InRange(rb.velocity.y, 4.5f, 5f);
-
         Run(2f);
+
         Place(new Vector3(-30f, 0f, -29.15f), 180f);
         Input.Press(KeyCode.W);
         Press(KeyCode.Space);
