@@ -293,7 +293,9 @@ public class OnFootTests : GameTest
         Assert.Equal(RemotePlayerLayer(), copy.layer);
         // From 3 m away up to the player, whose hitboxes hold it off (no layer matrix here).
         Assert.True((copy.transform.position - p.transform.position).magnitude < 0.5f);
-        Assert.Equal(m.v3Rotate.x, copy.GetComponent<PlayerMovement>().v3Rotate.x, 0);
+        PlayerMovement copyMove = copy.GetComponent<PlayerMovement>();
+        Assert.Equal(m.v3Rotate.x, copyMove.v3Rotate.x, 0);
+        Assert.True(Angle(Quaternion.Euler(m.v3Rotate.x, 0f, 0f), copyMove.WeaponHolder.transform.localRotation) < 1f);
     }
 
     static int RemotePlayerLayer() { return Scenes.RemotePlayerLayer; }
