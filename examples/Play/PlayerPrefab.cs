@@ -342,7 +342,9 @@ public static partial class Scenes
         ps.playerPushedByRocketScript.castForWallMask = World;
         ps.playerPreBreakWallsScript.relVelPosTrans = Obj("Relative Velocity Point", t).transform;
         ps.playerPreBreakWallsScript.relVelArrowTrans = Obj("Relative Velocity Arrow", t).transform;
-        ps.playerPogoStickScript.bounceTrans = Obj("Pogo Bounce Point", t, new Vector3(0f, -1f, 0f)).transform;
+        // The pogo stick's ray points down from just above the feet.
+        ps.playerPogoStickScript.bounceTrans = Obj("Pogo Bounce Point", t, new Vector3(0f, -0.7f, 0f)).transform;
+        ps.playerPogoStickScript.bounceTrans.localRotation = Quaternion.Euler(90f, 0f, 0f);
         ps.playerPogoStickScript.pogoAudioS = MakeSound("Pogo Audio", t);
         ps.playerPogoStickScript.mask = move.groundedMask;
 
@@ -618,7 +620,8 @@ public static partial class Scenes
     {
         GameObject go = Obj("Biplane Bullet", parent);
         Biplane_PlayerBullet b = go.AddComponent<Biplane_PlayerBullet>();
-        b.mask = ShotMask;
+        // The wing guns also hit the biplanes (on their two pairing layers).
+        b.mask = ShotMask | 1 << BiplaneLayer1 | 1 << BiplaneLayer2;
         SetField(b, "Player", player);
         SetField(b, "ShootersPlayerScript", shoot);
         SetField(b, "bulletTracer", MakeShape("Biplane Bullet Tracer", go.transform, Vector3.zero));
@@ -633,7 +636,7 @@ public static partial class Scenes
     {
         GameObject go = Obj("Biplane Bullet FX", parent);
         Biplane_BulletFX b = go.AddComponent<Biplane_BulletFX>();
-        b.mask = ShotMask;
+        b.mask = ShotMask | 1 << BiplaneLayer1 | 1 << BiplaneLayer2;
         GameObject tracer = Obj("Biplane Bullet FX Tracer", go.transform);
         SetField(b, "bulletTracer", tracer);
         SetField(b, "bulletTracerMesh", MakeShape("Biplane Bullet FX Tracer Mesh", tracer.transform, Vector3.zero));

@@ -71,6 +71,12 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
         {
+            // As in Unity, a game object holds one Rigidbody: a second is not added.
+            if (type == typeof(Rigidbody) && GetComponent(type) != null)
+            {
+                Debug.LogWarning("Can't add component 'Rigidbody' to " + name + " because such a component is already added to the game object!");
+                return null;
+            }
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             if (c is Behaviour b) Engine.Awaken(b);

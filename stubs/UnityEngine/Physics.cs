@@ -339,6 +339,7 @@ namespace UnityEngine
             foreach (var (kind, k) in events)
             {
                 if (k.a.destroyed || k.b.destroyed) continue;   // as in Unity, a destroyed collider sends no Exit
+                if (kind == "Exit" && k.trigger && (!k.a.Active || !k.b.Active)) continue;   // nor one disabled or deactivated in a trigger
                 string name = (k.trigger ? "OnTrigger" : "OnCollision") + kind;
                 if (k.trigger)
                 {
