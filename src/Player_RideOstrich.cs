@@ -425,6 +425,8 @@ public class Player_RideOstrich : NetworkBehaviour {
 	void CmdEnter(string _goCartName)
 	{
 		RpcEnter(_goCartName);
+		// The local player (the host's own) has already entered; a second Enter would lower the weapon holder twice.
+		if(isLocalPlayer){return;}
 		Enter(_goCartName);
 	}	
 	[ClientRpc]

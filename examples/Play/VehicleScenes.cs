@@ -20,10 +20,12 @@ public static partial class Scenes
         ls.OstrichPrefab = OstrichPrefab();
         if (lobby) return;
 
-        // Two runways at the far end of the field, facing the middle.
+        // Two runways at the far end of the field, facing the middle, each with a hangar behind.
         ls.isSpawningBiplanes = true;
         ls.spawnPointBiplane1 = Obj("Biplane Spawn Point 1", null, new Vector3(-60f, 0.9f, -70f)).transform;
         ls.spawnPointBiplane2 = Obj("Biplane Spawn Point 2", null, new Vector3(60f, 0.9f, -70f)).transform;
+        Blank("Biplane Hangar 1", null, new Vector3(-60f, 2f, -86f), new Vector3(12f, 4f, 2f));
+        Blank("Biplane Hangar 2", null, new Vector3(60f, 2f, -86f), new Vector3(12f, 4f, 2f));
 
         GoKart("Go Kart", new Vector3(-10f, 0.2f, -20f));
         GameObject ostrich = (GameObject)Object.Instantiate(OstrichPrefab(), new Vector3(10f, 1f, -20f), Quaternion.identity);
