@@ -69,11 +69,12 @@ public static class Program
             case "press":
             case "hold":
                 {
+                    // KEY or KEY+KEY+... (keys held together, e.g. dev mode's Alpha7+Alpha8+Alpha9+Alpha0).
                     string[] q = rest.Split(' ');
-                    KeyCode key = Key(q[0]);
-                    Input.Press(key);
+                    KeyCode[] keys = Array.ConvertAll(q[0].Split('+'), Key);
+                    foreach (KeyCode key in keys) Input.Press(key);
                     Frames(q.Length > 1 ? float.Parse(q[1], CultureInfo.InvariantCulture) : FrameTime);
-                    Input.Release(key);
+                    foreach (KeyCode key in keys) Input.Release(key);
                     Frames(FrameTime);
                     break;
                 }

@@ -243,7 +243,8 @@ public static partial class Scenes
         return Engine.MakePrefab(root);
     }
 
-    /// <summary>The ostrich: a body standing on the ground, the ride trigger around it, the saddle, the camera point and the jump ray.</summary>
+    /// <summary>The ostrich (its origin 1 above the ground): a body standing on the ground, the ride
+    /// trigger around it, the saddle, the camera point and the jump ray (ahead of the body, which it would start in).</summary>
     static GameObject BuildOstrich()
     {
         GameObject root = Obj("Ostrich");
@@ -253,8 +254,10 @@ public static partial class Scenes
         Rigidbody rb = root.AddComponent<Rigidbody>();
         rb.mass = 1000f;
         rb.constraints = RigidbodyConstraints.FreezeRotation;
+        // The body stands on thin legs, below the rider's feet (a rider's kinematic hitboxes would push it).
         BoxCollider body = root.AddComponent<BoxCollider>();
-        body.size = new Vector3(0.8f, 2f, 1.4f);
+        body.center = new Vector3(0f, -0.7f, 0f);
+        body.size = new Vector3(0.8f, 0.6f, 1.4f);
         SphereCollider trigger = root.AddComponent<SphereCollider>();
         trigger.radius = 1.5f;
         trigger.isTrigger = true;
@@ -269,10 +272,10 @@ public static partial class Scenes
         hitbox.GetComponent<BoxCollider>().isTrigger = true;
         o.hitBoxColliders = new Collider[] { hitbox.GetComponent<BoxCollider>() };
         o.colArray = new Rigidbody[0];
-        o.playterAttachTrans = Obj("Ostrich Saddle", t, new Vector3(0f, 1.6f, -0.2f)).transform;
+        o.playterAttachTrans = Obj("Ostrich Saddle", t, new Vector3(0f, 0.7f, -0.2f)).transform;
         o.camTransPiv = Obj("Ostrich Cam Pivot", t, new Vector3(0f, 2f, 0f)).transform;
         o.camTrans = Obj("Ostrich Cam", o.camTransPiv, new Vector3(0f, 1f, -4f)).transform;
-        o.rayCastForGroundedJumpTrans = Obj("Ostrich Jump Ray Point", t, new Vector3(0f, -0.9f, 0f)).transform;
+        o.rayCastForGroundedJumpTrans = Obj("Ostrich Jump Ray Point", t, new Vector3(0f, -0.9f, 0.8f)).transform;
         o.jumpMask = World;
         // Its colliders are on the root, which the name already covers.
         root.AddComponent<NetworkIDSync>().ColThatNeedsUID = new Collider[0];
