@@ -148,6 +148,17 @@ public class VehicleTests : GameTest
         Assert.Null(target.FuselageBack.transform.parent);
         Assert.NotNull(target.FuselageBack.GetComponent<Rigidbody>());
         Assert.Contains(Object.FindObjectsOfType<BulletHoles>(), h => h.transform.parent != null && h.transform.parent.GetComponentInParent<Biplane>() == target);
+
+        // Another player's shot reaches this copy of that player as a tracer that flies on its own.
+        GameObject other = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab);
+        NetworkServer.AddPlayerForConnection(new NetworkConnection { connectionId = 1, address = "second client" }, other, 0);
+        Run(0.5f);
+        other.GetComponent<Player_Shoot_secondAttempt>().CmdBulletTracer(new Vector3(0f, 30f, 0f), Quaternion.identity, other.name, 1, "L");
+        Biplane_BulletFX tracer = Object.FindObjectOfType<Biplane_BulletFX>();
+        Run(0.5f);
+        Assert.True(tracer.transform.position.z > 50f);
+        Run(2f);
+        Assert.True(tracer == null);
     }
 
     [Fact]
