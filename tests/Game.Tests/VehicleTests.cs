@@ -367,7 +367,7 @@ public class VehicleTests : GameTest
         Press(KeyCode.E);
         Player_AimWhileDrivingOrRiding aim = me.GetComponent<Player_AimWhileDrivingOrRiding>();
         Assert.True(aim.enabled);
-        for (int i = 0; i < 10; i++) { Input.MoveMouse(30f, 10f); Run(Frame); }
+        for (int i = 0; i < 10; i++) { Input.MoveMouse(300f, 100f); Run(Frame); }
         Vector3 turn = me.playerMovementScript.v3Rotate;
         Assert.True(turn.y > 20f && turn.x < -5f);
         Assert.Equal(Quaternion.Euler(turn), pivot.localRotation);
@@ -385,7 +385,7 @@ public class VehicleTests : GameTest
         Press(KeyCode.E);
         Assert.True(aim.enabled);
         Assert.True(Vector3.Distance(holderPos + new Vector3(0f, -0.1f, 0.1f), holder.localPosition) < 1e-4f);
-        for (int i = 0; i < 20; i++) { Input.MoveMouse(100f, 0f); Run(Frame); }
+        for (int i = 0; i < 20; i++) { Input.MoveMouse(1000f, 0f); Run(Frame); }
         Assert.Equal(100f, me.playerMovementScript.v3Rotate.y);
         Run(1f);
         Input.Press(KeyCode.E);
