@@ -209,6 +209,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
   [ClientRpc]
   public void RpcExplodeBletGrenade(string _whoGetsCreditForKills)
   {
+    this.nameOfPlayerWhoShotGrenadeOnBlet = _whoGetsCreditForKills;
     if (this.isLocalPlayer)
       this.pScripts.levelSettingsToPlayerScript.ToolTip("A grenade on your belt was shot!", 4f, 1);
     this.Explode(this.BeltGrenade1.transform.position, 0, this.pScripts.pScale);

@@ -578,7 +578,10 @@ public static partial class Scenes
         b.bulletWizzAudio = MakeSound(name + " Whizz Audio", go.transform);
         b.bulletTracer = Obj(name + " Tracer", go.transform);
         SetField(b, "bulletTracerMesh", MakeShape(name + " Tracer Mesh", b.bulletTracer.transform, Vector3.zero));
-        SetField(b, "ExitHoleRayCastTrans", Obj(name + " Exit Hole Ray Point", go.transform).transform);
+        // The exit hole ray looks back from 2 m ahead, onto the far side of what was hit.
+        Transform exit = Obj(name + " Exit Hole Ray Point", go.transform, new Vector3(0f, 0f, 2f)).transform;
+        exit.localRotation = Quaternion.Euler(0f, 180f, 0f);
+        SetField(b, "ExitHoleRayCastTrans", exit);
         SetField(b, "BulletHolePrefab", fx.bulletHole);
         SetField(b, "BulletHoleNoSoundPrefab", fx.bulletHoleNoSound);
         SetField(b, "ImpactFragmentsPrefab", fx.impactChips);
