@@ -343,7 +343,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
             //makes camera attach to bullet! :)
             if (_isBulletCam) {
-                pScripts.playerCamScript.BulletCamTargetTrans = newBullet.GetComponent<Weapon_Bullet>().bulletCamTrans;
+                pScripts.playerCamScript.BulletCamTargetTrans = newBullet.GetComponent<Weapon_Rocket>().bulletCamTrans;
                 pScripts.playerCamScript.PlayerCam.transform.parent = null;
             }
         } else { //if not local player spawn the client side tracer

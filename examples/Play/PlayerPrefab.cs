@@ -606,6 +606,8 @@ public static partial class Scenes
         r.bulletTracer = Obj(name + " Tracer", go.transform);
         GameObject rocketBody = Blank(name + " Body", r.bulletTracer.transform, Vector3.zero, new Vector3(0.1f, 0.1f, 0.6f));
         rocketBody.tag = "LiveRocket";
+        // Bullets see it; the blast's line of sight (the world) does not.
+        rocketBody.layer = HitboxLayer;
         rocketBody.GetComponent<BoxCollider>().isTrigger = true;
         ShootLiveRocketOutOfAir live = rocketBody.AddComponent<ShootLiveRocketOutOfAir>();
         live.pScripts = ps;

@@ -31,10 +31,10 @@ public class WeaponTests : GameTest
     }
 
     /// <summary>Puts the local player the given distance straight in front of the second one, facing it.</summary>
-    void Face(float distance)
+    void Face(float distance, float right = 0f)
     {
         me.rb.velocity = Vector3.zero;
-        me.transform.position = other.transform.position - new Vector3(0f, 0f, distance);
+        me.transform.position = other.transform.position + new Vector3(right, 0f, -distance);
         me.transform.rotation = Quaternion.identity;
         Run(0.3f);
     }
@@ -101,5 +101,184 @@ public class WeaponTests : GameTest
         Run(2.1f);
         int bullets = Object.FindObjectsOfType<Weapon_Bullet>().Count(b => b.isServerBullet);
         Assert.True(bullets >= 1);
+    }
+
+    static void Hold(KeyCode key, float seconds) { Input.Press(key); Run(seconds); Input.Release(key); Engine.Step(Frame); }
+
+    [Fact]
+    public void W2_HoldingFireShootsTheAkAboutTenTimesASecond()
+    {
+        Play();
+        me.playerPickupItemsScript.EquipedItem = "AK";
+        Face(6f);
+        Hold(KeyCode.Mouse0, 1f);
+        Assert.InRange(int.Parse(Text("Clips Text")), 19, 21);
+        Assert.True(other.playerHealthScript.isDead);
+    }
+
+    [Fact]
+    public void W4_TheSniperFiresOncePer1_4sAndRunWhileZoomedFollowsTheBullet()
+    {
+        Play();
+        me.playerPickupItemsScript.EquipedItem = "Sniper";
+        Run(0.2f);
+        Press(KeyCode.Mouse1);
+        Input.Press(KeyCode.LeftShift);
+        Press(KeyCode.Mouse0);
+        Input.Release(KeyCode.LeftShift);
+        Assert.Equal("6", Text("Clips Text"));
+        Assert.NotNull(me.playerCamScript.BulletCamTargetTrans);
+        Assert.Null(me.playerCamScript.PlayerCam.transform.parent);
+        Press(KeyCode.Mouse0);
+        Assert.Equal("6", Text("Clips Text"));
+        Run(1.4f);
+        Press(KeyCode.Mouse0);
+        Assert.Equal("5", Text("Clips Text"));
+    }
+
+    [Fact]
+    public void W5_TheRocketExplodesWithDamageByDistanceAndCarriesAPlayerItHits()
+    {
+        Play();
+        me.playerPickupItemsScript.EquipedItem = "Bazooka";
+        // 3 m from the wall, away from the others: the blast reaches the shooter.
+        me.transform.position = Find("Target Wall").transform.position + new Vector3(-6f, -0.5f, -3.5f);
+        me.transform.rotation = Quaternion.identity;
+        Run(0.3f);
+        Press(KeyCode.Mouse0);
+        Assert.Equal("0", Text("Clips Text"));
+        Run(1f);
+        Assert.NotNull(Object.FindObjectOfType<ExplosionFXMidSized>());
+        Assert.InRange(me.playerHealthScript.health, 40, 60);
+        Assert.Equal(me.playerHealthScript.health.ToString(), Text("Health Text"));
+        Assert.Equal(100, other.playerHealthScript.health);
+        Run(3f);
+        Assert.Equal("1", Text("Clips Text"));
+        Face(6f);
+        Press(KeyCode.Mouse0);
+        Run(0.5f);
+        Assert.True(other.playerPushedByRocketScript.isPlayerBeingPushedByRocket);
+        Assert.True(other.playerPushedByRocketScript.pushRocketGM.activeSelf);
+    }
+
+    [Fact]
+    public void W6_RReloadsAnEmptyClipReloadsItselfAndDryClicks()
+    {
+        Play();
+        Hold(KeyCode.Mouse0, 0.25f);
+        Assert.Equal("27", Text("Clips Text"));
+        Press(KeyCode.R);
+        Run(3.5f);
+        Assert.Equal("30", Text("Clips Text"));
+        Assert.Equal("87", Text("Ammo Text"));
+        Hold(KeyCode.Mouse0, 3.6f);
+        Assert.Equal("0", Text("Clips Text"));
+        Run(3.5f);
+        Assert.Equal("30", Text("Clips Text"));
+        Assert.Equal("57", Text("Ammo Text"));
+    }
+
+    [Fact]
+    public void W7_TheRightButtonZoomsAndTheLaserAndDotStopAtTheFirstHit()
+    {
+        Play();
+        Face(6f);
+        Press(KeyCode.Mouse1);
+        Run(0.2f);
+        Assert.True(me.playerWeaponM4Script.isZoomed);
+        Assert.True(me.playerWeaponM4Script.laserTrans.gameObject.activeInHierarchy);
+        Weapon_AimDot dot = me.playerWeaponM4Script.laserTrans.GetComponent<Weapon_AimDot>();
+        Assert.InRange(dot.dot.transform.position.z, other.transform.position.z - 0.4f, other.transform.position.z);
+        Press(KeyCode.Mouse1);
+        Assert.False(me.playerWeaponM4Script.isZoomed);
+        Assert.False(me.playerWeaponM4Script.laserTrans.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void W12_GThrowsAGrenadeThatExplodesAfterItsFuse()
+    {
+        Play();
+        me.playerPickupItemsScript.numOfGrenades = 2;
+        // The left hand throws: in line with the second player.
+        Face(6f, 0.3f);
+        Assert.Equal("2", Text("Grenade Text"));
+        Press(KeyCode.G);
+        Run(0.5f);
+        Assert.Equal("1", Text("Grenade Text"));
+        Run(0.5f);
+        Assert.True(me.playerThrowGrenadeScript.grenade1GM.activeSelf);
+        Run(3f);
+        Assert.False(me.playerThrowGrenadeScript.grenade1GM.activeSelf);
+        Assert.NotNull(Object.FindObjectOfType<Weapon_GrenadeFX>());
+        // It rolled to the second player's feet.
+        Assert.True(other.playerHealthScript.health < 100);
+    }
+
+    [Fact]
+    public void W13_TheMeleeKeyPunchesOncePerVictim()
+    {
+        Play();
+        Face(1f);
+        Hold(KeyCode.F, 0.5f);
+        Run(0.5f);
+        Assert.Equal(100 - 43, other.playerHealthScript.health);
+    }
+
+    [Fact]
+    public void W14_AKillIsCreditedAndTheDeadLookAtTheKiller()
+    {
+        Play();
+        Face(6f);
+        Press(KeyCode.Mouse0);
+        Run(1f);
+        Press(KeyCode.Mouse0);
+        Run(0.3f);
+        Assert.Equal("Ann killed Bob", Text("CaseOfDeath Text"));
+        Assert.Equal("1 Kills", Text("Kills Text"));
+        // The second client reports its hit on the host.
+        other.playerShootScript.CmdTellServerWhoWasShot(other.name, me.name, 200, Vector3.zero);
+        Run(0.2f);
+        Assert.Equal("0", Text("Health Text"));
+        Assert.Equal("Bob killed Ann", Text("CaseOfDeath Text"));
+        Assert.True(me.playerCamScript.isCamLookingAtTarget);
+    }
+
+    [Fact]
+    public void W15_TheDeadDropTheirLootGoRagdollAndANewPlayerSpawns()
+    {
+        Play();
+        int drops = GameObject.FindGameObjectsWithTag("Drop").Length;
+        Press(KeyCode.K);
+        Run(0.5f);
+        Assert.True(GameObject.FindGameObjectsWithTag("Drop").Length > drops);
+        Assert.Equal("None", me.playerPickupItemsScript.EquipedItem);
+        Assert.False(me.playerHitBoxCol[0].GetComponent<Rigidbody>().isKinematic);
+        Assert.StartsWith("Respawn in", Text("Reloading Text"));
+        Run(6f);
+        Player_ScriptsRef next = Object.FindObjectsOfType<Player_ScriptsRef>().Single(p => p.playerIDScript.isLocalPlayer);
+        Assert.NotSame(me, next);
+    }
+
+    [Fact]
+    public void W16_F2TakesTheHeadOff()
+    {
+        Play();
+        Press(KeyCode.F2);
+        Run(0.2f);
+        Assert.Null(me.playerDeathScript.Head.transform.parent);
+        Assert.NotNull(me.playerDeathScript.Head.GetComponent<Rigidbody>());
+    }
+
+    [Fact]
+    public void W20_ADroppedSniperIsGoneAfter20s()
+    {
+        Play();
+        me.playerPickupItemsScript.EquipedItem = "Sniper";
+        Run(0.2f);
+        Press(KeyCode.X);
+        Run(1f);
+        GameObject drop = Object.FindObjectOfType<Weapon_Drop_Sniper>().gameObject;
+        Run(19f);
+        Assert.True(drop == null);
     }
 }
