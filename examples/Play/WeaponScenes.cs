@@ -74,7 +74,7 @@ public static partial class Scenes
 }
 
 /// <summary>Stands for a second client joining the host: when the level starts on the server, it
-/// adds the player of connection 1 and sends its name (Bob) and the position that client's player stands at, as
+/// adds the player of connection 1 and sends its name (Bob) and the place that client's player stands at, facing the spawn, as
 /// that client's AddPlayer and Player_Network would.</summary>
 public class SecondClient : MonoBehaviour
 {
@@ -85,7 +85,7 @@ public class SecondClient : MonoBehaviour
         NetworkServer.AddPlayerForConnection(new NetworkConnection { connectionId = 1, address = "second client" }, player, 0);
         player.GetComponent<Player_ID>().playerCustomName = "Bob";
         Player_Network sync = player.GetComponent<Player_Network>();
-        foreach (var (field, value) in new[] { ("syncPlayerLocalPosX", transform.position.x), ("syncPlayerLocalPosY", transform.position.y), ("syncPlayerLocalPosZ", transform.position.z) })
+        foreach (var (field, value) in new[] { ("syncPlayerLocalPosX", transform.position.x), ("syncPlayerLocalPosY", transform.position.y), ("syncPlayerLocalPosZ", transform.position.z), ("syncPlayerRotationY", 180f) })
             typeof(Player_Network).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(sync, value);
     }
 }

@@ -281,4 +281,129 @@ public class WeaponTests : GameTest
         Run(19f);
         Assert.True(drop == null);
     }
+
+    /// <summary>Moves the mouse until the M4's muzzle points at the point.</summary>
+    void AimAt(Vector3 point)
+    {
+        for (int i = 0; i < 300; i++)
+        {
+            Transform muzzle = me.playerWeaponM4Script.bulletSpawnTrans;
+            Vector3 want = Quaternion.Inverse(muzzle.rotation) * (point - muzzle.position);
+            float yaw = Mathf.Atan2(want.x, want.z) * Mathf.Rad2Deg, pitch = Mathf.Atan2(want.y, want.z) * Mathf.Rad2Deg;
+            if (Mathf.Abs(yaw) < 0.2f && Mathf.Abs(pitch) < 0.2f) return;
+            Input.MoveMouse(Mathf.Clamp(yaw, -1f, 1f), Mathf.Clamp(pitch, -1f, 1f));
+            Engine.Step(Frame);
+        }
+    }
+
+    /// <summary>Stands the local player the distance in front of the point (at its height) with the M4 on it.</summary>
+    void Shoot(Vector3 point, float distance)
+    {
+        me.rb.velocity = Vector3.zero;
+        me.transform.position = new Vector3(point.x, 1f, point.z - distance);
+        Run(0.3f);
+        AimAt(point);
+        Press(KeyCode.Mouse0);
+        Run(0.5f);
+    }
+
+    /// <summary>The small things other parts of the game hold, added to the level: a loose box, a
+    /// breakable building with one piece, a tree, a go-kart body, a ball.</summary>
+    static void Range()
+    {
+        Scenes.Blank("Loose Box", null, new Vector3(-40f, 1.5f, 10f), new Vector3(1f, 3f, 1f)).AddComponent<Rigidbody>().mass = 5f;
+        GameObject building = Scenes.Obj("Building", null, new Vector3(-45f, 0f, 10f));
+        building.AddComponent<NetworkIdentity>();
+        Environment_BuildingBreakable bb = building.AddComponent<Environment_BuildingBreakable>();
+        bb.breakFX_Prefab = Engine.MakePrefab(Scenes.Obj("Break FX"));
+        bb.audioSource = building.AddComponent<AudioSource>();
+        bb.audioSourceTrans = building.transform;
+        bb.breakAndImpactSounds = new[] { new AudioClip { name = "Break" } };
+        bb.BeforeBrokenModels = bb.BrokenMeshRenderers = new MeshRenderer[0];
+        GameObject piece = Scenes.Blank("Piece", building.transform, new Vector3(0f, 1.5f, 0f), new Vector3(1f, 3f, 0.3f));
+        piece.tag = "BBreakPiece";
+        piece.AddComponent<Rigidbody>().isKinematic = true;
+        piece.AddComponent<Envi_BreakBuildingPiece>();
+        GameObject tree = Scenes.Obj("Tree", null, new Vector3(-50f, 0f, 10f));
+        tree.AddComponent<NetworkIdentity>();
+        tree.AddComponent<Rigidbody>().isKinematic = true;
+        Environment_Tree et = tree.AddComponent<Environment_Tree>();
+        et.trunk = Scenes.Blank("Trunk", tree.transform, new Vector3(0f, 2f, 0f), new Vector3(0.4f, 4f, 0.4f));
+        et.trunk.tag = "Tree";
+        et.leaves = Scenes.Obj("Leaves", tree.transform, new Vector3(0f, 4.5f, 0f));
+        GameObject kart = Scenes.Blank("Go Kart", null, new Vector3(-55f, 1.5f, 10f), new Vector3(1.5f, 3f, 2f));
+        kart.tag = "Vehicle";
+        kart.AddComponent<Rigidbody>().mass = 100f;
+        GameObject ball = Scenes.Blank("Ball", null, new Vector3(-60f, 1.4f, 10f), new Vector3(0.5f, 0.5f, 0.5f));
+        ball.tag = "Ball";
+        ball.AddComponent<Rigidbody>().useGravity = false;
+    }
+
+    void PlayRange()
+    {
+        Play();
+        Engine.Build(Range);
+        NetworkServer.Spawn(Object.FindObjectOfType<Environment_BuildingBreakable>().gameObject);
+        NetworkServer.Spawn(Object.FindObjectOfType<Environment_Tree>().gameObject);
+        Run(0.2f);
+    }
+
+    [Fact]
+    public void W9_BulletsLeaveHolesPushBodiesBreakPiecesAndDamageTrees()
+    {
+        PlayRange();
+        Shoot(Find("Target Wall").transform.position + new Vector3(-6f, 0f, -0.3f), 5f);
+        Assert.NotNull(Find("Target Wall").GetComponentInChildren<BulletHoles>());
+        Assert.NotNull(Object.FindObjectOfType<ImpactChips>());
+
+        Shoot(Find("Loose Box").transform.position, 5f);
+        Assert.True(Find<Rigidbody>("Loose Box").velocity.z > 0f);
+
+        Envi_BreakBuildingPiece piece = Object.FindObjectOfType<Envi_BreakBuildingPiece>();
+        Shoot(piece.transform.position, 5f);
+        Assert.True(piece.isBroken);
+        Assert.False(piece.GetComponent<Rigidbody>().isKinematic);
+
+        Environment_Tree tree = Object.FindObjectOfType<Environment_Tree>();
+        tree.transform.localScale = new Vector3(8.1f, 8.1f, 8.1f);
+        int health = tree.health;
+        Shoot(tree.transform.position + new Vector3(0f, 1.4f, 0f), 5f);
+        Assert.Equal(health - 80, tree.health);
+
+        Shoot(Find("Go Kart").transform.position, 5f);
+        Assert.True(Find<Rigidbody>("Go Kart").velocity.z > 0f);
+    }
+
+    [Fact]
+    public void W10_AShotBotRagdollsAndGoesAfter10s()
+    {
+        Play();
+        GameObject bot = Find("AI Bot");
+        Shoot(bot.transform.position + new Vector3(0f, 0.3f, 0f), 5f);
+        Assert.False(bot.GetComponentInChildren<Player_Hitboxes>().GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal("Untagged", bot.GetComponentInChildren<Player_Hitboxes>().tag);
+        Run(10f);
+        Assert.True(bot == null);
+    }
+
+    [Fact]
+    public void W11_ABulletKnocksTheBallShootsAGunOutOfAHandAndSetsOffABeltGrenade()
+    {
+        PlayRange();
+        Shoot(Find("Ball").transform.position, 5f);
+        Assert.True(Find<Rigidbody>("Ball").velocity.z > 0f);
+
+        other.playerPickupItemsScript.EquipedItem = "M4";
+        Run(0.2f);
+        Shoot(other.playerWeaponM4Script.weaponGM.GetComponentInChildren<ShootPlayerItem>().transform.position, 4f);
+        Assert.Equal("None", other.playerPickupItemsScript.EquipedItem);
+        Assert.NotNull(Object.FindObjectOfType<MetalHitEffect>());
+
+        Run(1f);
+        Shoot(other.playerThrowGrenadeScript.BeltGrenade2.transform.position, 6f);
+        Assert.Equal("You shot a grenade on Bob's belt! (Tool Tip)", Text("ToolTip Text"));
+        Run(0.2f);
+        Assert.True(other.playerHealthScript.isDead);
+        Assert.Equal("Ann killed Bob", Text("CaseOfDeath Text"));
+    }
 }
