@@ -614,6 +614,8 @@ public static partial class Scenes
         live.RocketGM = go;
         live.rocketScript = r;
         SetField(r, "bulletTracerMesh", rocketBody);
+        Add<SkinnedMeshRenderer>(name + " Trail", r.bulletTracer.transform, new Vector3(0f, 0f, -0.4f)).gameObject.AddComponent<RocketTrailTest>().smr =
+            r.bulletTracer.GetComponentInChildren<SkinnedMeshRenderer>();
         SetField(r, "bloodCharacterHitPrefab", fx.blood);
         go.SetActive(false);
         return go;
@@ -726,7 +728,18 @@ public static partial class Scenes
     {
         GameObject go = Obj("Impact Chips");
         ImpactChips chips = go.AddComponent<ImpactChips>();
-        chips.impactFragments = new GameObject[0];
+        // Two fragments that fly off and stick where they land (each shown half the time).
+        chips.impactFragments = new GameObject[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject frag = Blank("Impact Fragment " + (i + 1), go.transform, Vector3.zero, new Vector3(0.02f, 0.02f, 0.02f));
+            frag.AddComponent<Rigidbody>().mass = 0.01f;
+            ImpactFragment f = frag.AddComponent<ImpactFragment>();
+            SetField(f, "audioSource", frag.AddComponent<AudioSource>());
+            SetField(f, "audioClip", new[] { MakeClip("Fragment Impact") });
+            frag.SetActive(false);
+            chips.impactFragments[i] = frag;
+        }
         chips.particles = Obj("Impact Particles", go.transform);
         chips.impactLight = MakeLight("Impact Light", go.transform, LightType.Point, 1f, Vector3.zero);
         return Engine.MakePrefab(go);
@@ -798,6 +811,15 @@ public static partial class Scenes
     {
         GameObject go = Obj("Rocket Explosion");
         go.AddComponent<ExplosionFXMidSized>().SMR = Add<SkinnedMeshRenderer>("Rocket Explosion Mesh", go.transform);
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject piece = Blank("Explosion Debris " + (i + 1), go.transform, Vector3.zero, new Vector3(0.1f, 0.1f, 0.1f));
+            piece.layer = HitboxLayer; // out of the blast's line of sight
+            ExplosionDebris debris = piece.AddComponent<ExplosionDebris>();
+            debris.rb = piece.AddComponent<Rigidbody>();
+            SetField(debris, "audioSource", piece.AddComponent<AudioSource>());
+            SetField(debris, "audioClip", new[] { MakeClip("Debris Impact") });
+        }
         return Engine.MakePrefab(go);
     }
 

@@ -406,4 +406,127 @@ public class WeaponTests : GameTest
         Assert.True(other.playerHealthScript.isDead);
         Assert.Equal("Ann killed Bob", Text("CaseOfDeath Text"));
     }
+
+    static void Set(object target, string name, object value)
+    {
+        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+    }
+
+    /// <summary>A bullet of the given script as a scene would hold it: tracer, mesh and the player's effects.</summary>
+    GameObject BulletOf<T>(string name) where T : MonoBehaviour
+    {
+        Weapon_Bullet player = me.playerWeaponM4Script.bulletPrefab.GetComponent<Weapon_Bullet>();
+        GameObject go = Scenes.Obj(name);
+        T b = go.AddComponent<T>();
+        Set(b, "mask", player.mask);
+        Set(b, "Player", me.gameObject);
+        Set(b, "ShootersPlayerScript", me.playerShootScript);
+        GameObject tracer = Scenes.Obj(name + " Tracer", go.transform);
+        Set(b, "bulletTracer", tracer);
+        Set(b, "bulletTracerMesh", Scenes.Obj(name + " Tracer Mesh", tracer.transform));
+        Set(b, "BulletHolePrefab", Field(player, "BulletHolePrefab"));
+        Set(b, "ImpactFragmentsPrefab", Field(player, "ImpactFragmentsPrefab"));
+        if (typeof(T) == typeof(Weapon_M4_Bullet)) Set(b, "bloodCharacterHitPrefab", Field(player, "bloodCharacterHitPrefab"));
+        go.SetActive(false);
+        return go;
+    }
+
+    [Fact]
+    public void W18_TheLiveGrenadeTheWorldM4AndThePlayerBulletDamageWhatTheyHit()
+    {
+        Play();
+        Face(6f);
+        // A live grenade the server spawns at the second player's feet.
+        GameObject grenade = null;
+        Engine.Build(() =>
+        {
+            grenade = Scenes.Blank("Live Grenade", null, other.transform.position + new Vector3(3.5f, -0.9f, 0f), new Vector3(0.1f, 0.1f, 0.1f));
+            grenade.AddComponent<NetworkIdentity>();
+            Weapon_LiveGrenade live = grenade.AddComponent<Weapon_LiveGrenade>();
+            live.explotionMask = me.playerThrowGrenadeScript.explotionMask;
+            live.lineCastMask = me.playerThrowGrenadeScript.lineCastMask;
+            live.grenadeFxPrefab = me.playerThrowGrenadeScript.grenadeFxPrefab;
+            live.grenadeMeshToHideAfterExploding = new[] { grenade.GetComponent<MeshRenderer>() };
+            live.nameOfPlayerThatThrewMe = me.name;
+        });
+        NetworkServer.Spawn(grenade);
+        Run(3.1f);
+        Assert.False(grenade.GetComponent<MeshRenderer>().enabled);
+        Assert.InRange(other.playerHealthScript.health, 1, 99);
+        Assert.NotNull(Object.FindObjectOfType<Weapon_GrenadeFX>());
+        Run(2f);
+        Assert.True(grenade == null);
+
+        // A world M4 in front of the local player, aimed at the second one.
+        int health = other.playerHealthScript.health;
+        Weapon_M4 m4 = null;
+        Engine.Build(() =>
+        {
+            GameObject gun = Scenes.Obj("World M4", null, me.transform.position + new Vector3(0f, 0.4f, 1f));
+            gun.AddComponent<NetworkIdentity>();
+            gun.AddComponent<Rigidbody>().isKinematic = true;
+            m4 = gun.AddComponent<Weapon_M4>();
+            m4.bulletSpawnTrans = m4.shellEjectSpawnTrans = m4.muzzleFlashTrans = gun.transform;
+            m4.laserSpawnTrans = Scenes.Obj("World M4 Laser", gun.transform).transform;
+            m4.m4BulletPrefab = BulletOf<Weapon_M4_Bullet>("World M4 Bullet");
+            GameObject flash = Scenes.Obj("World M4 Flash");
+            flash.AddComponent<weapon_muzzleFlashMedium>().muzzleFlashes = new[] { Scenes.Obj("World M4 Flash Variant", flash.transform) };
+            flash.GetComponent<weapon_muzzleFlashMedium>().spriteFlash = Scenes.Obj("World M4 Flash Sprite", flash.transform);
+            m4.muzzleFlashPrefab = Engine.MakePrefab(flash);
+            m4.ShellPrefab = me.playerWeaponM4Script.shellPrefab;
+            Set(m4, "shootAudioSource", gun.AddComponent<AudioSource>());
+            Set(m4, "reloadAudioSource", gun.AddComponent<AudioSource>());
+            Set(m4, "dryFireClip", new AudioClip { name = "World M4 Dry Fire" });
+        });
+        NetworkServer.Spawn(m4.gameObject);
+        m4.ShootM4(0);
+        Run(0.3f);
+        Assert.Equal(29, m4.ammoInClip);
+        Assert.Equal(health - me.playerShootScript.damage, other.playerHealthScript.health);
+        m4.ammoInClip = 0;
+        m4.ShootM4(0);
+        Assert.Equal("World M4 Dry Fire", ((AudioSource)Field(m4, "reloadAudioSource")).clip.name);
+
+        // The legacy player bullet into the wall.
+        GameObject template = null;
+        Engine.Build(() => template = BulletOf<Player_Bullet>("Player Bullet"));
+        GameObject bullet = (GameObject)Object.Instantiate(template, Find("Target Wall").transform.position + new Vector3(-6f, 0f, -5f), Quaternion.identity);
+        bullet.SetActive(true);
+        Run(0.5f);
+        Assert.NotNull(Find("Target Wall").GetComponentInChildren<BulletHoles>());
+    }
+
+    [Fact]
+    public void W19_EachEffectShowsMorphsSpinsAndRemovesItselfOnTime()
+    {
+        Play();
+        Weapon_Bullet b = me.playerWeaponM4Script.bulletPrefab.GetComponent<Weapon_Bullet>();
+        GameObject hole = (GameObject)Object.Instantiate((GameObject)Field(b, "BulletHolePrefab"));
+        GameObject chips = (GameObject)Object.Instantiate((GameObject)Field(b, "ImpactFragmentsPrefab"));
+        GameObject metal = (GameObject)Object.Instantiate((GameObject)Field(b, "metalHitEffectPrefab"), Vector3.up, Quaternion.identity);
+        GameObject blood = (GameObject)Object.Instantiate((GameObject)Field(b, "bloodCharacterHitPrefab"), Vector3.up, Quaternion.identity);
+        blood.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(3, 1f);
+        GameObject shell = (GameObject)Object.Instantiate(me.playerWeaponM4Script.shellPrefab, Vector3.up, Quaternion.identity);
+        GameObject grenadeFx = (GameObject)Object.Instantiate(me.playerThrowGrenadeScript.grenadeFxPrefab, new Vector3(0f, 1f, 5f), Quaternion.identity);
+        GameObject boom = (GameObject)Object.Instantiate(me.playerBazookaScript.ExplosionPrefab, new Vector3(0f, 1f, -5f), Quaternion.identity);
+        Engine.Step(Frame);
+        Assert.Single(hole.GetComponentsInChildren<Transform>().Where(t => t != hole.transform && t.gameObject.activeSelf));
+        Assert.True(metal.GetComponent<MetalHitEffect>().light.enabled);
+        Assert.Equal(3, Object.FindObjectsOfType<Player_bloodSquirt>().Length);
+        Run(0.1f);
+        Assert.False(metal.GetComponent<MetalHitEffect>().light.enabled);
+        Assert.True(boom.GetComponent<ExplosionFXMidSized>().SMR.GetBlendShapeWeight(0) > 0f);
+        Assert.True(grenadeFx.GetComponent<Weapon_GrenadeFX>().explotionSphere.transform.localScale.x > 1f);
+        Run(2f);
+        Assert.True(metal == null);
+        Assert.True(shell.GetComponent<Rigidbody>().isKinematic || !shell.activeSelf || shell.GetComponent<BulletShells>().enabled);
+        Run(6.5f);
+        Assert.True(chips == null);
+        Assert.Empty(Object.FindObjectsOfType<ExplosionDebris>());
+        Run(2f);
+        Assert.True(grenadeFx == null);
+        Run(15f);
+        Assert.True(hole == null);
+        Assert.True(shell == null);
+    }
 }
