@@ -39,6 +39,15 @@ public class WeaponTests : GameTest
         Run(0.3f);
     }
 
+    /// <summary>Holds the item instead, by way of empty hands as a drop and a pick-up would.</summary>
+    void Equip(string item)
+    {
+        me.playerPickupItemsScript.EquipedItem = "None";
+        Run(0.1f);
+        me.playerPickupItemsScript.EquipedItem = item;
+        Run(0.1f);
+    }
+
     static string Text(string name) { return Find<Text>(name).text; }
 
     [Fact]
@@ -53,7 +62,7 @@ public class WeaponTests : GameTest
         Assert.Equal("None", me.playerPickupItemsScript.EquipedItem);
         Assert.False(me.playerWeaponM4Script.weaponGM.activeSelf);
         Assert.Null(GameObject.Find("Ammo Set"));
-        me.playerPickupItemsScript.EquipedItem = "AK";
+        Equip("AK");
         Run(0.2f);
         Assert.True(me.playerWeaponAKScript.weaponGM.activeSelf);
         Assert.NotNull(GameObject.Find("Ammo Set"));
@@ -63,14 +72,14 @@ public class WeaponTests : GameTest
     public void W3_HoldingFireShootsTheM4AboutTenTimesASecond()
     {
         Play();
-        Face(6f);
+        Face(2.5f);
         Input.Press(KeyCode.Mouse0);
         Run(0.5f);
         Input.Release(KeyCode.Mouse0);
         Run(0.5f);
         int fired = 30 - int.Parse(Text("Clips Text"));
         Assert.InRange(fired, 4, 6);
-        Assert.True(other.playerHealthScript.health <= 0 || other.playerHealthScript.isDead);
+        Assert.True(other.playerHealthScript.isDead);
     }
 
     [Fact]
@@ -109,8 +118,9 @@ public class WeaponTests : GameTest
     public void W2_HoldingFireShootsTheAkAboutTenTimesASecond()
     {
         Play();
-        me.playerPickupItemsScript.EquipedItem = "AK";
-        Face(6f);
+        Equip("AK");
+        // Close enough that the recoil's kick still hits.
+        Face(2.5f);
         Hold(KeyCode.Mouse0, 1f);
         Assert.InRange(int.Parse(Text("Clips Text")), 19, 21);
         Assert.True(other.playerHealthScript.isDead);
@@ -120,7 +130,7 @@ public class WeaponTests : GameTest
     public void W4_TheSniperFiresOncePer1_4sAndRunWhileZoomedFollowsTheBullet()
     {
         Play();
-        me.playerPickupItemsScript.EquipedItem = "Sniper";
+        Equip("Sniper");
         Run(0.2f);
         Press(KeyCode.Mouse1);
         Input.Press(KeyCode.LeftShift);
@@ -140,7 +150,7 @@ public class WeaponTests : GameTest
     public void W5_TheRocketExplodesWithDamageByDistanceAndCarriesAPlayerItHits()
     {
         Play();
-        me.playerPickupItemsScript.EquipedItem = "Bazooka";
+        Equip("Bazooka");
         // 3 m from the wall, away from the others: the blast reaches the shooter.
         me.transform.position = Find("Target Wall").transform.position + new Vector3(-6f, -0.5f, -3.5f);
         me.transform.rotation = Quaternion.identity;
@@ -273,7 +283,7 @@ public class WeaponTests : GameTest
     public void W20_ADroppedSniperIsGoneAfter20s()
     {
         Play();
-        me.playerPickupItemsScript.EquipedItem = "Sniper";
+        Equip("Sniper");
         Run(0.2f);
         Press(KeyCode.X);
         Run(1f);
@@ -282,15 +292,15 @@ public class WeaponTests : GameTest
         Assert.True(drop == null);
     }
 
-    /// <summary>Moves the mouse until the M4's muzzle points at the point.</summary>
-    void AimAt(Vector3 point)
+    /// <summary>Moves the mouse until the M4's muzzle points at the (moving) point.</summary>
+    void AimAt(System.Func<Vector3> at)
     {
         for (int i = 0; i < 300; i++)
         {
             Transform muzzle = me.playerWeaponM4Script.bulletSpawnTrans;
-            Vector3 want = Quaternion.Inverse(muzzle.rotation) * (point - muzzle.position);
+            Vector3 want = Quaternion.Inverse(muzzle.rotation) * (at() - muzzle.position);
             float yaw = Mathf.Atan2(want.x, want.z) * Mathf.Rad2Deg, pitch = Mathf.Atan2(want.y, want.z) * Mathf.Rad2Deg;
-            if (Mathf.Abs(yaw) < 0.2f && Mathf.Abs(pitch) < 0.2f) return;
+            if (Mathf.Abs(yaw) < 0.1f && Mathf.Abs(pitch) < 0.1f) return;
             Input.MoveMouse(Mathf.Clamp(yaw, -1f, 1f), Mathf.Clamp(pitch, -1f, 1f));
             Engine.Step(Frame);
         }
@@ -302,7 +312,7 @@ public class WeaponTests : GameTest
         me.rb.velocity = Vector3.zero;
         me.transform.position = new Vector3(point.x, 1f, point.z - distance);
         Run(0.3f);
-        AimAt(point);
+        AimAt(() => point);
         Press(KeyCode.Mouse0);
         Run(0.5f);
     }
@@ -528,5 +538,24 @@ public class WeaponTests : GameTest
         Run(15f);
         Assert.True(hole == null);
         Assert.True(shell == null);
+    }
+
+    [Fact]
+    public void W5_ShootingARocketInTheAirExplodesIt()
+    {
+        Play();
+        Equip("Bazooka");
+        me.transform.position = Find("Target Wall").transform.position + new Vector3(-6f, -0.5f, -40f);
+        me.transform.rotation = Quaternion.identity;
+        Run(0.3f);
+        Press(KeyCode.Mouse0);
+        Weapon_Rocket rocket = Object.FindObjectOfType<Weapon_Rocket>();
+        Transform body = rocket.bulletTracer.GetComponentInChildren<ShootLiveRocketOutOfAir>().transform;
+        Equip("M4");
+        Run(0.3f);
+        AimAt(() => body.position);
+        Press(KeyCode.Mouse0);
+        Assert.True(rocket == null);
+        Assert.NotNull(Object.FindObjectOfType<ExplosionFXMidSized>());
     }
 }
