@@ -14,6 +14,8 @@ public class WeaponTests : GameTest
     /// client's player stands in front.</summary>
     void Play()
     {
+        // The spawn point, recoil and spread are random: the same draws each run.
+        Random.InitState(6);
         PlayerPrefs.SetString("Player Name", "Ann");
         Load("MainMenu");
         Click("Button Host First");
@@ -131,7 +133,10 @@ public class WeaponTests : GameTest
     {
         Play();
         Equip("Sniper");
-        Run(0.2f);
+        // Beyond the bullet's first step: the camera is on the bullet when it hits.
+        me.transform.position = Find("Target Wall").transform.position + new Vector3(-6f, -0.5f, -30f);
+        me.transform.rotation = Quaternion.identity;
+        Run(0.3f);
         Press(KeyCode.Mouse1);
         Input.Press(KeyCode.LeftShift);
         Press(KeyCode.Mouse0);
@@ -139,6 +144,9 @@ public class WeaponTests : GameTest
         Assert.Equal("6", Text("Clips Text"));
         Assert.NotNull(me.playerCamScript.BulletCamTargetTrans);
         Assert.Null(me.playerCamScript.PlayerCam.transform.parent);
+        Run(0.3f);
+        Assert.Same(me.playerCamScript.playersPermBulletCamHitTrans, me.playerCamScript.BulletCamTargetTrans);
+        Assert.True(me.playerCamScript.PlayerCam.transform.position.z > me.transform.position.z + 20f);
         Press(KeyCode.Mouse0);
         Assert.Equal("6", Text("Clips Text"));
         Run(1.4f);
@@ -186,6 +194,11 @@ public class WeaponTests : GameTest
         Run(3.5f);
         Assert.Equal("30", Text("Clips Text"));
         Assert.Equal("57", Text("Ammo Text"));
+        Hold(KeyCode.Mouse0, 20f);
+        Assert.Equal("0", Text("Clips Text"));
+        Assert.Equal("0", Text("Ammo Text"));
+        Assert.Equal("Weapon M4 Dry Fire", ((AudioSource)Field(me.playerWeaponM4Script, "reloadAudioSource")).clip.name);
+        Assert.Equal("Out of ammo! Press X to drop weapon. (Tool Tip)", Text("ToolTip Text"));
     }
 
     [Fact]
@@ -277,6 +290,10 @@ public class WeaponTests : GameTest
         Run(0.2f);
         Assert.Null(me.playerDeathScript.Head.transform.parent);
         Assert.NotNull(me.playerDeathScript.Head.GetComponent<Rigidbody>());
+        // While headless the head's pose is sent as it falls.
+        Run(1f);
+        Assert.True(Vector3.Distance((Vector3)Field(me.playerDeathScript, "lastHeadSendPos"), me.playerDeathScript.Head.transform.position) <= 0.03f);
+        Assert.NotEqual(Vector3.zero, (Vector3)Field(me.playerDeathScript, "lastHeadSendPos"));
     }
 
     [Fact]
