@@ -1,5 +1,5 @@
 // What each level holds for the weapons: a second player to shoot at (the player of a second
-// client, joined to the host when the level starts), a wall for bullet holes, an AI bot that goes
+// client, joined to the host when a CTF level starts), a wall for bullet holes, an AI bot that goes
 // ragdoll when shot, and a server turret that fires into its backstop every two seconds. They stand
 // in front of the spawn area the local player starts in (team 0 in the lobby, team 1 in Town CTF).
 using UnityEngine;
@@ -73,14 +73,15 @@ public static partial class Scenes
     }
 }
 
-/// <summary>Stands for a second client joining the host: when the level starts on the server, it
+/// <summary>Stands for a second client joining the host: when a CTF level starts on the server, it
 /// adds the player of connection 1 and sends its name (Bob) and the place that client's player stands at, facing the spawn, as
 /// that client's AddPlayer and Player_Network would.</summary>
 public class SecondClient : MonoBehaviour
 {
     void Start()
     {
-        if (!NetworkServer.active || NetworkManager.singleton == null) return;
+        // It joins the capture-the-flag match, not the lobby.
+        if (!NetworkServer.active || NetworkManager.singleton == null || !FindObjectOfType<_LevelSettingsToPlayer>().isCTF) return;
         GameObject player = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab, transform.position, Quaternion.Euler(0f, 180f, 0f));
         NetworkServer.AddPlayerForConnection(new NetworkConnection { connectionId = 1, address = "second client" }, player, 0);
         player.GetComponent<Player_ID>().playerCustomName = "Bob";
