@@ -93,6 +93,14 @@ public class WeaponTests : GameTest
         Run(0.3f);
         Assert.Equal(20, other.playerHealthScript.health);
         Assert.NotNull(other.GetComponentInChildren<Player_bloodHitEffect>());
+        // A head shot: 80 x 2 is over 100.
+        Run(1f);
+        GameObject head = other.playerDeathScript.Head;
+        AimAt(() => head.transform.parent.position);
+        Press(KeyCode.Mouse0);
+        Run(0.2f);
+        Assert.Null(head.transform.parent);
+        Assert.True(other.playerHealthScript.isDead);
     }
 
     [Fact]
@@ -109,9 +117,14 @@ public class WeaponTests : GameTest
     public void W17_TheServerTurretFiresEveryTwoSeconds()
     {
         Play();
-        Run(2.1f);
-        int bullets = Object.FindObjectsOfType<Weapon_Bullet>().Count(b => b.isServerBullet);
-        Assert.True(bullets >= 1);
+        var fired = new System.Collections.Generic.HashSet<Weapon_Bullet>();
+        for (int i = 0; i < 240; i++)
+        {
+            Engine.Step(Frame);
+            fired.UnionWith(Object.FindObjectsOfType<Weapon_Bullet>().Where(b => b.isServerBullet && !b.isClientTracerDummy));
+        }
+        Assert.Equal(2, fired.Count);
+        Assert.NotNull(Object.FindObjectsOfType<Weapon_Bullet>().FirstOrDefault(b => b.isServerBullet && b.isClientTracerDummy));
     }
 
     static void Hold(KeyCode key, float seconds) { Input.Press(key); Run(seconds); Input.Release(key); Engine.Step(Frame); }
@@ -274,6 +287,11 @@ public class WeaponTests : GameTest
         Press(KeyCode.K);
         Run(0.5f);
         Assert.True(GameObject.FindGameObjectsWithTag("Drop").Length > drops);
+        DropItem[] loot = Object.FindObjectsOfType<DropItem>();
+        Assert.Contains(loot, d => d.isCoin);
+        Assert.Contains(loot, d => d.isGrenade);
+        Assert.Contains(loot, d => d.isM4);
+        Assert.NotNull(Object.FindObjectOfType<Environment_TreeSeed>());
         Assert.Equal("None", me.playerPickupItemsScript.EquipedItem);
         Assert.False(me.playerHitBoxCol[0].GetComponent<Rigidbody>().isKinematic);
         Assert.StartsWith("Respawn in", Text("Reloading Text"));
