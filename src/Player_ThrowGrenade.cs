@@ -209,10 +209,12 @@ public class Player_ThrowGrenade : NetworkBehaviour
   [ClientRpc]
   public void RpcExplodeBletGrenade(string _whoGetsCreditForKills)
   {
+    // The shooter gets the credit for this blast only; the wearer's own grenades stay his.
     this.nameOfPlayerWhoShotGrenadeOnBlet = _whoGetsCreditForKills;
     if (this.isLocalPlayer)
       this.pScripts.levelSettingsToPlayerScript.ToolTip("A grenade on your belt was shot!", 4f, 1);
     this.Explode(this.BeltGrenade1.transform.position, 0, this.pScripts.pScale);
+    this.nameOfPlayerWhoShotGrenadeOnBlet = string.Empty;
   }
 
   private void ExplodeLocalPlayerSide(Vector3 _pos, float _scaleFactor)
