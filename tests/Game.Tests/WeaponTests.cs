@@ -76,11 +76,15 @@ public class WeaponTests : GameTest
         Play();
         Face(2.5f);
         Input.Press(KeyCode.Mouse0);
+        Engine.Step(Frame);
+        Assert.True(me.playerWeaponM4Script.MuzzleFlashLight.enabled);
         Run(0.5f);
         Input.Release(KeyCode.Mouse0);
         Run(0.5f);
         int fired = 30 - int.Parse(Text("Clips Text"));
         Assert.InRange(fired, 4, 6);
+        Assert.False(me.playerWeaponM4Script.MuzzleFlashLight.enabled);
+        Assert.NotNull(Object.FindObjectOfType<BulletShells>());
         Assert.True(other.playerHealthScript.isDead);
     }
 
@@ -586,7 +590,11 @@ public class WeaponTests : GameTest
         Press(KeyCode.Mouse0);
         Weapon_Rocket rocket = Object.FindObjectOfType<Weapon_Rocket>();
         Transform body = rocket.bulletTracer.GetComponentInChildren<ShootLiveRocketOutOfAir>().transform;
+        RocketTrailTest trail = rocket.bulletTracer.GetComponentInChildren<RocketTrailTest>();
         Equip("M4");
+        // The trail spins a degree a frame and its starting shape is gone after ten frames.
+        Assert.InRange(trail.transform.localEulerAngles.z, 10f, 20f);
+        Assert.Equal(0f, trail.smr.GetBlendShapeWeight(3));
         Run(0.3f);
         AimAt(() => body.position);
         Press(KeyCode.Mouse0);
