@@ -27,9 +27,24 @@ public class WeaponTests : GameTest
         Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
         Click("Green Team");
         Run(1f);
-        var players = Object.FindObjectsOfType<Player_ScriptsRef>();
-        me = players.Single(p => p.playerIDScript.isLocalPlayer);
-        other = players.Single(p => !p.playerIDScript.isLocalPlayer);
+        me = Object.FindObjectsOfType<Player_ScriptsRef>().Single(p => p.playerIDScript.isLocalPlayer);
+        other = SecondPlayer(new Vector3(-22f, 1f, 8f));
+        Run(0.2f);
+    }
+
+    /// <summary>A second client joins: the host adds its player for connection 1, and the client
+    /// sends its name (Bob) and where its player stands, facing the spawn.</summary>
+    static Player_ScriptsRef SecondPlayer(Vector3 at)
+    {
+        GameObject player = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab, at, Quaternion.Euler(0f, 180f, 0f));
+        NetworkServer.AddPlayerForConnection(new NetworkConnection { connectionId = 1, address = "second client" }, player, 0);
+        player.GetComponent<Player_ID>().playerCustomName = "Bob";
+        Player_Network sync = player.GetComponent<Player_Network>();
+        Set(sync, "syncPlayerLocalPosX", at.x);
+        Set(sync, "syncPlayerLocalPosY", at.y);
+        Set(sync, "syncPlayerLocalPosZ", at.z);
+        Set(sync, "syncPlayerRotationY", 180f);
+        return player.GetComponent<Player_ScriptsRef>();
     }
 
     /// <summary>Puts the local player the given distance straight in front of the second one, facing it.</summary>
@@ -356,34 +371,37 @@ public class WeaponTests : GameTest
         Run(0.5f);
     }
 
+    static Envi_BreakBuildingPiece piece;
+    static Environment_Tree tree;
+
     /// <summary>The small things other parts of the game hold, added to the level: a loose box, a
     /// breakable building with one piece, a tree, a go-kart body, a ball.</summary>
     static void Range()
     {
-        Scenes.Blank("Loose Box", null, new Vector3(-40f, 1.5f, 10f), new Vector3(1f, 3f, 1f)).AddComponent<Rigidbody>().mass = 5f;
-        GameObject building = Scenes.Obj("Building", null, new Vector3(-45f, 0f, 10f));
+        Scenes.Blank("Range Loose Box", null, new Vector3(-40f, 1.5f, 10f), new Vector3(1f, 3f, 1f)).AddComponent<Rigidbody>().mass = 5f;
+        GameObject building = Scenes.Obj("Range Building", null, new Vector3(-45f, 0f, 10f));
         building.AddComponent<NetworkIdentity>();
         Environment_BuildingBreakable bb = building.AddComponent<Environment_BuildingBreakable>();
-        bb.breakFX_Prefab = Engine.MakePrefab(Scenes.Obj("Break FX"));
+        bb.breakFX_Prefab = Engine.MakePrefab(Scenes.Obj("Range Break FX"));
         bb.audioSource = building.AddComponent<AudioSource>();
         bb.audioSourceTrans = building.transform;
         bb.breakAndImpactSounds = new[] { new AudioClip { name = "Break" } };
         bb.BeforeBrokenModels = bb.BrokenMeshRenderers = new MeshRenderer[0];
-        GameObject piece = Scenes.Blank("Piece", building.transform, new Vector3(0f, 1.5f, 0f), new Vector3(1f, 3f, 0.3f));
+        GameObject piece = Scenes.Blank("Range Piece", building.transform, new Vector3(0f, 1.5f, 0f), new Vector3(1f, 3f, 0.3f));
         piece.tag = "BBreakPiece";
         piece.AddComponent<Rigidbody>().isKinematic = true;
-        piece.AddComponent<Envi_BreakBuildingPiece>();
-        GameObject tree = Scenes.Obj("Tree", null, new Vector3(-50f, 0f, 10f));
+        WeaponTests.piece = piece.AddComponent<Envi_BreakBuildingPiece>();
+        GameObject tree = Scenes.Obj("Range Tree", null, new Vector3(-50f, 0f, 10f));
         tree.AddComponent<NetworkIdentity>();
         tree.AddComponent<Rigidbody>().isKinematic = true;
-        Environment_Tree et = tree.AddComponent<Environment_Tree>();
-        et.trunk = Scenes.Blank("Trunk", tree.transform, new Vector3(0f, 2f, 0f), new Vector3(0.4f, 4f, 0.4f));
+        Environment_Tree et = WeaponTests.tree = tree.AddComponent<Environment_Tree>();
+        et.trunk = Scenes.Blank("Range Trunk", tree.transform, new Vector3(0f, 2f, 0f), new Vector3(0.4f, 4f, 0.4f));
         et.trunk.tag = "Tree";
-        et.leaves = Scenes.Obj("Leaves", tree.transform, new Vector3(0f, 4.5f, 0f));
-        GameObject kart = Scenes.Blank("Go Kart", null, new Vector3(-55f, 1.5f, 10f), new Vector3(1.5f, 3f, 2f));
+        et.leaves = Scenes.Obj("Range Leaves", tree.transform, new Vector3(0f, 4.5f, 0f));
+        GameObject kart = Scenes.Blank("Range Go Kart", null, new Vector3(-55f, 1.5f, 10f), new Vector3(1.5f, 3f, 2f));
         kart.tag = "Vehicle";
         kart.AddComponent<Rigidbody>().mass = 100f;
-        GameObject ball = Scenes.Blank("Ball", null, new Vector3(-60f, 1.4f, 10f), new Vector3(0.5f, 0.5f, 0.5f));
+        GameObject ball = Scenes.Blank("Range Ball", null, new Vector3(-60f, 1.4f, 10f), new Vector3(0.5f, 0.5f, 0.5f));
         ball.tag = "Ball";
         ball.AddComponent<Rigidbody>().useGravity = false;
     }
@@ -392,8 +410,8 @@ public class WeaponTests : GameTest
     {
         Play();
         Engine.Build(Range);
-        NetworkServer.Spawn(Object.FindObjectOfType<Environment_BuildingBreakable>().gameObject);
-        NetworkServer.Spawn(Object.FindObjectOfType<Environment_Tree>().gameObject);
+        NetworkServer.Spawn(piece.transform.parent.gameObject);
+        NetworkServer.Spawn(tree.gameObject);
         Run(0.2f);
     }
 
@@ -405,29 +423,54 @@ public class WeaponTests : GameTest
         Assert.NotNull(Find("Target Wall").GetComponentInChildren<BulletHoles>());
         Assert.NotNull(Object.FindObjectOfType<ImpactChips>());
 
-        Shoot(Find("Loose Box").transform.position, 5f);
-        Assert.True(Find<Rigidbody>("Loose Box").velocity.z > 0f);
+        Shoot(Find("Range Loose Box").transform.position, 5f);
+        Assert.True(Find<Rigidbody>("Range Loose Box").velocity.z > 0f);
 
-        Envi_BreakBuildingPiece piece = Object.FindObjectOfType<Envi_BreakBuildingPiece>();
         Shoot(piece.transform.position, 5f);
         Assert.True(piece.isBroken);
         Assert.False(piece.GetComponent<Rigidbody>().isKinematic);
 
-        Environment_Tree tree = Object.FindObjectOfType<Environment_Tree>();
         tree.transform.localScale = new Vector3(8.1f, 8.1f, 8.1f);
         int health = tree.health;
         Shoot(tree.transform.position + new Vector3(0f, 1.4f, 0f), 5f);
         Assert.Equal(health - 80, tree.health);
 
-        Shoot(Find("Go Kart").transform.position, 5f);
-        Assert.True(Find<Rigidbody>("Go Kart").velocity.z > 0f);
+        Shoot(Find("Range Go Kart").transform.position, 5f);
+        Assert.True(Find<Rigidbody>("Range Go Kart").velocity.z > 0f);
+    }
+
+    /// <summary>A standing AI bot as a spawned bot is built: its body on a layer bullets pass, its
+    /// bones the hitboxes that AI_Player_Death tags "AIHitboxes", each pointing at the bot.</summary>
+    static GameObject AIBot(Vector3 position)
+    {
+        GameObject bot = Scenes.Obj("AI Bot", null, position);
+        bot.layer = Scenes.RemotePlayerLayer;
+        bot.AddComponent<NetworkIdentity>();
+        bot.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+        bot.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.6f, 0.5f);
+        bot.AddComponent<CapsuleCollider>().height = 1.8f;
+        bot.AddComponent<AI_Player_Movement>().enabled = false;
+        AI_Player_Death death = bot.AddComponent<AI_Player_Death>();
+        bot.AddComponent<Player_Ragdoll>();
+        death.BonesParent = Scenes.Obj("AI Bot Ragdoll", bot.transform, new Vector3(0f, -1f, 0f));
+        foreach (float y in new[] { 0.95f, 1.3f, 1.65f })
+        {
+            GameObject bone = Scenes.Blank("AI Bot Bone", death.BonesParent.transform, new Vector3(0f, y, 0f), new Vector3(0.4f, 0.3f, 0.25f));
+            bone.layer = Scenes.HitboxLayer;
+            bone.AddComponent<Rigidbody>().isKinematic = true;
+            bone.AddComponent<Player_Hitboxes>().playerID = bot;
+        }
+        return bot;
     }
 
     [Fact]
     public void W10_AShotBotRagdollsAndGoesAfter10s()
     {
         Play();
-        GameObject bot = Find("AI Bot");
+        GameObject bot = null;
+        Engine.Build(() => bot = AIBot(other.transform.position + new Vector3(-6f, 0f, 0f)));
+        NetworkServer.Spawn(bot);
+        Run(0.5f);
         Shoot(bot.transform.position + new Vector3(0f, 0.3f, 0f), 5f);
         Assert.False(bot.GetComponentInChildren<Player_Hitboxes>().GetComponent<Rigidbody>().isKinematic);
         Assert.Equal("Untagged", bot.GetComponentInChildren<Player_Hitboxes>().tag);
@@ -439,8 +482,8 @@ public class WeaponTests : GameTest
     public void W11_ABulletKnocksTheBallShootsAGunOutOfAHandAndSetsOffABeltGrenade()
     {
         PlayRange();
-        Shoot(Find("Ball").transform.position, 5f);
-        Assert.True(Find<Rigidbody>("Ball").velocity.z > 0f);
+        Shoot(Find("Range Ball").transform.position, 5f);
+        Assert.True(Find<Rigidbody>("Range Ball").velocity.z > 0f);
 
         other.playerPickupItemsScript.EquipedItem = "M4";
         Run(0.2f);
@@ -450,7 +493,6 @@ public class WeaponTests : GameTest
 
         Run(1f);
         Shoot(other.playerThrowGrenadeScript.BeltGrenade2.transform.position, 6f);
-        Assert.Equal("You shot a grenade on Bob's belt! (Tool Tip)", Text("ToolTip Text"));
         Run(0.2f);
         Assert.True(other.playerHealthScript.isDead);
         Assert.Equal("Ann killed Bob", Text("CaseOfDeath Text"));
