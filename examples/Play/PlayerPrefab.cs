@@ -585,7 +585,10 @@ public static partial class Scenes
         b.bulletWizzAudio = MakeSound(name + " Whizz Audio", go.transform);
         b.bulletTracer = Obj(name + " Tracer", go.transform);
         SetField(b, "bulletTracerMesh", MakeShape(name + " Tracer Mesh", b.bulletTracer.transform, Vector3.zero));
-        SetField(b, "ExitHoleRayCastTrans", Obj(name + " Exit Hole Ray Point", go.transform).transform);
+        // The exit hole ray looks back from 2 m ahead, onto the far side of what was hit.
+        Transform exit = Obj(name + " Exit Hole Ray Point", go.transform, new Vector3(0f, 0f, 2f)).transform;
+        exit.localRotation = Quaternion.Euler(0f, 180f, 0f);
+        SetField(b, "ExitHoleRayCastTrans", exit);
         SetField(b, "BulletHolePrefab", fx.bulletHole);
         SetField(b, "BulletHoleNoSoundPrefab", fx.bulletHoleNoSound);
         SetField(b, "ImpactFragmentsPrefab", fx.impactChips);
@@ -610,12 +613,16 @@ public static partial class Scenes
         r.bulletTracer = Obj(name + " Tracer", go.transform);
         GameObject rocketBody = Blank(name + " Body", r.bulletTracer.transform, Vector3.zero, new Vector3(0.1f, 0.1f, 0.6f));
         rocketBody.tag = "LiveRocket";
+        // Bullets see it; the blast's line of sight (the world) does not.
+        rocketBody.layer = HitboxLayer;
         rocketBody.GetComponent<BoxCollider>().isTrigger = true;
         ShootLiveRocketOutOfAir live = rocketBody.AddComponent<ShootLiveRocketOutOfAir>();
         live.pScripts = ps;
         live.RocketGM = go;
         live.rocketScript = r;
         SetField(r, "bulletTracerMesh", rocketBody);
+        Add<SkinnedMeshRenderer>(name + " Trail", r.bulletTracer.transform, new Vector3(0f, 0f, -0.4f)).gameObject.AddComponent<RocketTrailTest>().smr =
+            r.bulletTracer.GetComponentInChildren<SkinnedMeshRenderer>();
         SetField(r, "bloodCharacterHitPrefab", fx.blood);
         go.SetActive(false);
         return go;
@@ -729,7 +736,18 @@ public static partial class Scenes
     {
         GameObject go = Obj("Impact Chips");
         ImpactChips chips = go.AddComponent<ImpactChips>();
-        chips.impactFragments = new GameObject[0];
+        // Two fragments that fly off and stick where they land (each shown half the time).
+        chips.impactFragments = new GameObject[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject frag = Blank("Impact Fragment " + (i + 1), go.transform, Vector3.zero, new Vector3(0.02f, 0.02f, 0.02f));
+            frag.AddComponent<Rigidbody>().mass = 0.01f;
+            ImpactFragment f = frag.AddComponent<ImpactFragment>();
+            SetField(f, "audioSource", frag.AddComponent<AudioSource>());
+            SetField(f, "audioClip", new[] { MakeClip("Fragment Impact") });
+            frag.SetActive(false);
+            chips.impactFragments[i] = frag;
+        }
         chips.particles = Obj("Impact Particles", go.transform);
         chips.impactLight = MakeLight("Impact Light", go.transform, LightType.Point, 1f, Vector3.zero);
         return Engine.MakePrefab(go);
@@ -801,6 +819,15 @@ public static partial class Scenes
     {
         GameObject go = Obj("Rocket Explosion");
         go.AddComponent<ExplosionFXMidSized>().SMR = Add<SkinnedMeshRenderer>("Rocket Explosion Mesh", go.transform);
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject piece = Blank("Explosion Debris " + (i + 1), go.transform, Vector3.zero, new Vector3(0.1f, 0.1f, 0.1f));
+            piece.layer = HitboxLayer; // out of the blast's line of sight
+            ExplosionDebris debris = piece.AddComponent<ExplosionDebris>();
+            debris.rb = piece.AddComponent<Rigidbody>();
+            SetField(debris, "audioSource", piece.AddComponent<AudioSource>());
+            SetField(debris, "audioClip", new[] { MakeClip("Debris Impact") });
+        }
         return Engine.MakePrefab(go);
     }
 
