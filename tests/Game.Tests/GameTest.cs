@@ -25,6 +25,8 @@ public abstract class GameTest : IDisposable
     {
         Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.Reset();
+        // The same draws every run, so that a test's result does not depend on chance.
+        UnityEngine.Random.InitState(1);
         Scenes.Register();
         Engine.LogMessage += (type, text) => { lock (Log) Log.Add(text); };
     }
@@ -33,6 +35,21 @@ public abstract class GameTest : IDisposable
     {
         Engine.LoadScene(scene);
         Engine.Step(Frame);
+    }
+
+    /// <summary>From the menu: the first host button, then Host; the lobby is loaded.</summary>
+    protected void HostLobby()
+    {
+        Load("MainMenu");
+        Click("Button Host First");
+        Click("Button Host");
+        Run(0.5f);
+        Assert.Equal("Level0_Lobby", Application.loadedLevelName);
+    }
+
+    protected static Player_ID LocalPlayer()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer);
     }
 
     /// <summary>Hosts from the menu with a scene the test builds as the online scene (for objects no level holds).</summary>
@@ -47,7 +64,7 @@ public abstract class GameTest : IDisposable
         Assert.Equal(name, Application.loadedLevelName);
     }
 
-    protected static void Run(float seconds) { Engine.Run(seconds, Frame); }
+    protected static void Run(float seconds) { Engine.Run(seconds, Frame); NoteSockets(); }
 
     protected static GameObject Find(string name)
     {
@@ -58,8 +75,8 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>(string name) where T : Component { return Find(name).GetComponent<T>(); }
 
-    protected static void Click(string name) { Find<Button>(name).onClick.Invoke(); Engine.Step(Frame); }
-    protected static void Type(string name, string text) { Find<InputField>(name).Type(text); Engine.Step(Frame); }
+    protected static void Click(string name) { NoteSockets(); Find<Button>(name).onClick.Invoke(); Engine.Step(Frame); }
+    protected static void Type(string name, string text) { Find<InputField>(name).Type(text); Engine.Step(Frame); NoteSockets(); }
 
     protected static void Press(KeyCode key, float seconds = Frame)
     {
@@ -83,15 +100,24 @@ public abstract class GameTest : IDisposable
         return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
 
+    static readonly HashSet<UdpClient> sockets = new HashSet<UdpClient>();
+
+    /// <summary>Notes the sockets the scripts hold now (a menu that is left keeps its socket open).</summary>
+    protected static void NoteSockets()
+    {
+        foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (f.FieldType == typeof(UdpClient) && f.GetValue(mb) is UdpClient udp) sockets.Add(udp);
+    }
+
     /// <summary>Closes the sockets the scene's scripts opened, as the end of the program would.</summary>
     static void CloseSockets()
     {
-        bool closed = false;
-        foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
-            foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
-                if (f.GetValue(mb) is UdpClient udp) { udp.Close(); closed = true; }
+        NoteSockets();
+        foreach (UdpClient udp in sockets) udp.Close();
         // A pending receive's callback then runs on the closed socket and logs; let it end here.
-        if (closed) Thread.Sleep(200);
+        if (sockets.Count > 0) Thread.Sleep(200);
+        sockets.Clear();
     }
 
     public void Dispose()

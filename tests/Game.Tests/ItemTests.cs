@@ -208,13 +208,16 @@ public class ItemTests : GameTest
         Vector3 chute = crate.rbCenter.velocity;
         Assert.True(new Vector2(chute.x, chute.z).magnitude > 0.5f);
 
-        int drops = Object.FindObjectsOfType<DropItem>().Length;
-        StepOnto(p, crate.CrateStatic.transform.position, 0.1f);
+        // The crate's items appear where it lies (the flags respawning at their bases don't count).
+        Vector3 at = crate.CrateStatic.transform.position;
+        System.Func<int> near = () => Object.FindObjectsOfType<DropItem>().Count(d => Vector3.Distance(d.transform.position, at) < 3f)
+            + Object.FindObjectsOfType<Item_PogoStick>().Count(i => Vector3.Distance(i.transform.position, at) < 3f);
+        int before = near();
+        StepOnto(p, at, 0.1f);
         Assert.False(crate.CrateStatic.activeSelf);
         Assert.True(crate.CrateBroken.activeSelf);
         Assert.True(crate.BreakAudio.isPlaying);
-        int spawned = Object.FindObjectsOfType<DropItem>().Length - drops + Object.FindObjectsOfType<Item_PogoStick>().Length;
-        Assert.InRange(spawned, 3, 4);
+        Assert.InRange(near() - before, 3, 4);
         p.transform.position = new Vector3(0f, 1.05f, 0f);
         Run(10f);
         Assert.True(crate == null);

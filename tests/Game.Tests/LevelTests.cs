@@ -7,21 +7,6 @@ using Xunit;
 
 public class LevelTests : GameTest
 {
-    /// <summary>From the menu: the first host button, then Host; the lobby is loaded.</summary>
-    protected void HostLobby()
-    {
-        Load("MainMenu");
-        Click("Button Host First");
-        Click("Button Host");
-        Run(0.5f);
-        Assert.Equal("Level0_Lobby", Application.loadedLevelName);
-    }
-
-    protected static Player_ID LocalPlayer()
-    {
-        return Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer);
-    }
-
     [Fact]
     public void N1_HostingSpawnsTheNamedPlayerInTheLobby()
     {

@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
-public class TownCtfTests : LevelTests
+public class TownCtfTests : GameTest
 {
     /// <summary>Hosts, then loads the Town CTF level from the server settings in the escape menu.</summary>
     void HostTownCtf()

@@ -9,7 +9,7 @@ using Xunit;
 public class VehicleTests : GameTest
 {
     /// <summary>From the menu: the first host button, then Host; returns the local player in the lobby.</summary>
-    Player_ScriptsRef HostLobby()
+    new Player_ScriptsRef HostLobby()
     {
         PlayerPrefs.SetString("Player Name", "Ann");
         Load("MainMenu");
@@ -19,7 +19,7 @@ public class VehicleTests : GameTest
         return LocalPlayer();
     }
 
-    static Player_ScriptsRef LocalPlayer()
+    new static Player_ScriptsRef LocalPlayer()
     {
         return Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer).GetComponent<Player_ScriptsRef>();
     }
