@@ -52,6 +52,21 @@ public abstract class GameTest : IDisposable
         return UnityEngine.Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer);
     }
 
+    /// <summary>Hosts as "Ann", loads the Town CTF level from the escape menu; with a team's button, joins it and returns the spawned player.</summary>
+    protected Player_ScriptsRef HostTownCtf(string team = null)
+    {
+        PlayerPrefs.SetString("Player Name", "Ann");
+        HostLobby();
+        Press(KeyCode.Escape);
+        Click("Button Load Town CTF");
+        Run(0.5f);
+        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
+        if (team == null) return null;
+        Click(team);
+        Run(1f);
+        return LocalPlayer().GetComponent<Player_ScriptsRef>();
+    }
+
     /// <summary>Hosts from the menu with a scene the test builds as the online scene (for objects no level holds).</summary>
     protected void HostScene(string name, Action build)
     {

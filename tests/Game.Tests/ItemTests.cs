@@ -9,23 +9,6 @@ using Xunit;
 
 public class ItemTests : GameTest
 {
-    /// <summary>Hosts from the menu, loads the Town CTF level from the escape menu and spawns on a team.</summary>
-    Player_ScriptsRef HostTownCtf(string team)
-    {
-        PlayerPrefs.SetString("Player Name", "Ann");
-        Load("MainMenu");
-        Click("Button Host First");
-        Click("Button Host");
-        Run(0.5f);
-        Press(KeyCode.Escape);
-        Click("Button Load Town CTF");
-        Run(0.5f);
-        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
-        Click(team);
-        Run(1f);
-        return Player();
-    }
-
     static Player_ScriptsRef Player()
     {
         return Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer).GetComponent<Player_ScriptsRef>();

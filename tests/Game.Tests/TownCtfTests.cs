@@ -8,17 +8,6 @@ using Xunit;
 
 public class TownCtfTests : GameTest
 {
-    /// <summary>Hosts, then loads the Town CTF level from the server settings in the escape menu.</summary>
-    void HostTownCtf()
-    {
-        PlayerPrefs.SetString("Player Name", "Ann");
-        HostLobby();
-        Press(KeyCode.Escape);
-        Click("Button Load Town CTF");
-        Run(0.5f);
-        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
-    }
-
     static Player_ScriptsRef Spawned()
     {
         return LocalPlayer().GetComponent<Player_ScriptsRef>();

@@ -9,32 +9,12 @@ using Xunit;
 public class VehicleTests : GameTest
 {
     /// <summary>From the menu: the first host button, then Host; returns the local player in the lobby.</summary>
-    new Player_ScriptsRef HostLobby()
+    Player_ScriptsRef HostLobbyAsAnn()
     {
         PlayerPrefs.SetString("Player Name", "Ann");
-        Load("MainMenu");
-        Click("Button Host First");
-        Click("Button Host");
-        Run(1f);
-        return LocalPlayer();
-    }
-
-    new static Player_ScriptsRef LocalPlayer()
-    {
-        return Object.FindObjectsOfType<Player_ID>().Single(p => p.isLocalPlayer).GetComponent<Player_ScriptsRef>();
-    }
-
-    /// <summary>Hosts, loads the Town CTF level from the escape menu and joins the green team.</summary>
-    Player_ScriptsRef HostTownCtf()
-    {
         HostLobby();
-        Press(KeyCode.Escape);
-        Click("Button Load Town CTF");
         Run(0.5f);
-        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
-        Click("Green Team");
-        Run(1f);
-        return LocalPlayer();
+        return LocalPlayer().GetComponent<Player_ScriptsRef>();
     }
 
     /// <summary>The biplane standing at a spawn point of the level.</summary>
@@ -54,7 +34,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V1_EBoardsAndLeavesThePilotAndCoPilotSeats()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Biplane plane = PlaneAt("Biplane Spawn Point 1");
         StandAt(me, plane.pilotEnterRaycastPos);
         Press(KeyCode.E);
@@ -101,7 +81,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V2_ThrottleMouseAndRudderFlyThePlane()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Biplane plane = PlaneAt("Biplane Spawn Point 1");
         Rigidbody rb = plane.GetComponent<Rigidbody>();
         Board(me, plane);
@@ -132,7 +112,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V3_TheWingGunsHitDamageAndLeaveHoles()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Biplane plane = PlaneAt("Biplane Spawn Point 1"), target = PlaneAt("Biplane Spawn Point 2");
         // The other plane stands 30 m ahead, the right gun in line with its tail.
         target.transform.position = plane.bulletSpawnPosR.position + new Vector3(0f, -0.3f, 30f);
@@ -164,7 +144,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V4_CrashesAndHitsBreakPartsAndAWreckEjectsAndIsRemoved()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         // The empty plane, turned round and rolling at 14 m/s into the hangar behind its runway.
         Biplane crash = PlaneAt("Biplane Spawn Point 2");
         crash.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
@@ -195,7 +175,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V5_ThePilotSyncsThePlaneAndALateCopyDropsBrokenParts()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Biplane plane = PlaneAt("Biplane Spawn Point 1");
         Board(me, plane);
         Assert.True(me.playerVehiclesScript.isResponsibleForSyncingBiplane);
@@ -220,7 +200,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V6_AWingCarriesItsRiderAndTheNoseFellsATree()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Biplane plane = PlaneAt("Biplane Spawn Point 1");
         me.transform.position = plane.WingBottomR1.transform.position + new Vector3(0f, 1.2f, 0f);
         me.rb.velocity = Vector3.zero;
@@ -250,7 +230,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V7_TheSpawnersKeepTwoBiplanes()
     {
-        HostTownCtf();
+        HostTownCtf("Green Team");
         Assert.Equal(2, Object.FindObjectsOfType<Biplane>().Length);
         NetworkServer.Destroy(PlaneAt("Biplane Spawn Point 1").gameObject);
         Run(0.1f);
@@ -273,7 +253,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V8_EDrivesTheGoKartWithWasdAndSyncsIt()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Vehicle_GoCart kart = Object.FindObjectOfType<Vehicle_GoCart>();
         Player_Vehicle_GoCart driver = me.playerGocartScript;
         Assert.Equal(1000f, kart.wColBR.brakeTorque);
@@ -314,7 +294,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V9_TheOstrichIsMountedRiddenJumpedAndLeft()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Animal_Ostrich ostrich = Object.FindObjectOfType<Animal_Ostrich>();
         Rigidbody rb = ostrich.rb;
         _LevelSettingsToPlayer ls = Object.FindObjectOfType<_LevelSettingsToPlayer>();
@@ -361,7 +341,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V10_TheMouseAimsFreelyWhileDrivingOrRiding()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Transform holder = me.playerMovementScript.WeaponHolder.transform, pivot = me.playerMovementScript.CameraRotatePivot;
         me.transform.position = Object.FindObjectOfType<Vehicle_GoCart>().transform.position + new Vector3(1.5f, 0.8f, 0f);
         Press(KeyCode.E);
@@ -397,7 +377,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void V11_ThePogoStickBouncesOffTheGround()
     {
-        Player_ScriptsRef me = HostTownCtf();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
         Player_PogoStick pogo = me.playerPogoStickScript;
         Assert.False(pogo.enabled);
         // The script has no loop of its own: each physics step the scene calls its steps by name.
@@ -424,7 +404,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void N15_DevModeF2AndF3SpawnABiplaneAndAnOstrich()
     {
-        Player_ScriptsRef me = HostLobby();
+        Player_ScriptsRef me = HostLobbyAsAnn();
         Input.Press(KeyCode.Alpha7); Input.Press(KeyCode.Alpha8); Input.Press(KeyCode.Alpha9);
         Press(KeyCode.Alpha0);
         Input.Release(KeyCode.Alpha7); Input.Release(KeyCode.Alpha8); Input.Release(KeyCode.Alpha9);

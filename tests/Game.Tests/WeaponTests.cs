@@ -16,18 +16,7 @@ public class WeaponTests : GameTest
     {
         // The spawn point, recoil and spread are random: the same draws each run.
         Random.InitState(6);
-        PlayerPrefs.SetString("Player Name", "Ann");
-        Load("MainMenu");
-        Click("Button Host First");
-        Click("Button Host");
-        Run(0.5f);
-        Press(KeyCode.Escape);
-        Click("Button Load Town CTF");
-        Run(0.5f);
-        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
-        Click("Green Team");
-        Run(1f);
-        me = Object.FindObjectsOfType<Player_ScriptsRef>().Single(p => p.playerIDScript.isLocalPlayer);
+        me = HostTownCtf("Green Team");
         other = SecondPlayer(new Vector3(-22f, 1f, 8f));
         Run(0.2f);
     }

@@ -8,20 +8,6 @@ using Xunit;
 
 public class WorldTests : GameTest
 {
-    /// <summary>Hosts from the menu, then loads the Town CTF level from the server settings in the escape menu.</summary>
-    void HostTownCtf()
-    {
-        PlayerPrefs.SetString("Player Name", "Ann");
-        Load("MainMenu");
-        Click("Button Host First");
-        Click("Button Host");
-        Run(0.5f);
-        Press(KeyCode.Escape);
-        Click("Button Load Town CTF");
-        Run(0.5f);
-        Assert.Equal("Level1_Town_CTF", Application.loadedLevelName);
-    }
-
     /// <summary>Joins the green team; returns the spawned local player.</summary>
     static Player_ScriptsRef Spawn()
     {
