@@ -144,6 +144,8 @@ public class TownCtfTests : GameTest
         Press(KeyCode.F1);
         Run(0.2f);
         Assert.Equal(drops + 5, GameObject.FindGameObjectsWithTag("Drop").Length);
+        Press(KeyCode.F4);
+        Assert.NotNull(Object.FindObjectOfType<ParaCrate>());
     }
 
     [Fact]
