@@ -12,8 +12,6 @@ namespace UnityEngine
         public static string loadedLevelName { get { return Engine.CurrentScene; } }
         public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static void LoadLevel(string name) { Engine.RequestScene(name); }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { Engine.QuitRequested = true; }
@@ -23,8 +21,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static bool fullScreen { get; set; }
-        public static bool lockCursor { get; set; }
     }
 
     public enum CursorLockMode { None, Locked, Confined }
@@ -49,9 +45,6 @@ namespace UnityEngine
         public static float ambientIntensity { get; set; } = 1f;
         public static float reflectionIntensity { get; set; } = 1f;
         public static Material skybox { get; set; }
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; }
-        public static Color ambientLight { get; set; }
     }
 }
 
@@ -60,8 +53,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name;
-        public bool isLoaded { get { return name == Engine.CurrentScene; } }
-        public int buildIndex { get { return 0; } }
     }
 
     public enum LoadSceneMode { Single, Additive }

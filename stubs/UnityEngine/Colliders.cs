@@ -96,12 +96,9 @@ namespace UnityEngine
     {
         public Vector3 center;
         public float radius = 0.5f;
-        public float suspensionDistance = 0.3f;
         public float mass = 20f;
         public float motorTorque, brakeTorque, steerAngle;
         public float rpm { get { return 0f; } }
-        public bool isGrounded { get { return false; } }
-        public void GetWorldPose(out Vector3 pos, out Quaternion quat) { pos = transform.position; quat = transform.rotation; }
         internal override PhysicsShape GetShape()
         {
             Vector3 c = transform.TransformPoint(center);
@@ -113,9 +110,8 @@ namespace UnityEngine
     public class Joint : Component
     {
         public Rigidbody connectedBody;
-        public Vector3 anchor, connectedAnchor;
+        public Vector3 anchor;
         public Vector3 axis = Vector3.right;
-        public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
     }
     public class FixedJoint : Joint { }
     public class HingeJoint : Joint { }
@@ -140,8 +136,6 @@ namespace UnityEngine
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
         // Back to the centre of the body's colliders (the local origin without any).
         public void ResetCenterOfMass()
         {

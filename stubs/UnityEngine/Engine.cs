@@ -48,7 +48,6 @@ namespace UnityEngine
         }
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
-        public static bool HasScene(string name) { return scenes.ContainsKey(name); }
 
         /// <summary>Clears all objects, time, input and stand-in state (tests call it first).</summary>
         public static void Reset()

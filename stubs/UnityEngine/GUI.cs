@@ -10,7 +10,6 @@ namespace UnityEngine
         public TextAnchor alignment;
         public GUIStyleState normal = new GUIStyleState();
     }
-    public class GUIContent { public string text; public GUIContent(string text) { this.text = text; } }
 
     public static class GUI
     {
@@ -21,6 +20,5 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Box(Rect position, string text) { }
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
-        public static string TextField(Rect position, string text) { return text; }
     }
 }

@@ -43,7 +43,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get { return tagField; } set { tagField = value; } }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return activeSelfField; } }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public bool activeInHierarchy
@@ -115,7 +114,6 @@ namespace UnityEngine
                 if (go.name == name && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
@@ -216,7 +214,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; }
 
         public static void print(object message) { Debug.Log(message); }
 

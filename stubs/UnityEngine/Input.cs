@@ -17,8 +17,6 @@ namespace UnityEngine
         static Dictionary<string, (KeyCode[] pos, KeyCode[] neg, string mouse, float scale)> axes;
 
         public static Vector3 mousePosition { get; set; } = new Vector3(640, 360, 0);
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
 
         // ---- host side ----
         public static void Press(KeyCode key) { if (held.Add(key)) down.Add(key); }
@@ -39,8 +37,6 @@ namespace UnityEngine
         public static bool GetKeyDown(string name) { return down.Contains(KeyFromName(name)); }
         public static bool GetKeyUp(string name) { return up.Contains(KeyFromName(name)); }
         public static bool GetMouseButton(int b) { return held.Contains(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButtonUp(int b) { return up.Contains(KeyCode.Mouse0 + b); }
 
         /// <summary>Unity's key names ("a", "space", "left shift", "mouse 0", "f1") as KeyCodes.</summary>
         public static KeyCode KeyFromName(string name)

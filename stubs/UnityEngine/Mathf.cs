@@ -16,11 +16,8 @@ namespace UnityEngine
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Tan(float f) { return (float)Math.Tan(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Round(float f) { return (float)Math.Round(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }

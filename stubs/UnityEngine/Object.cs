@@ -11,17 +11,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute { public HeaderAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-    [AttributeUsage(AttributeTargets.Class)]
-    public class ExecuteInEditMode : Attribute { }
 
     public class Object
     {
@@ -31,8 +21,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override int GetHashCode() { return id; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && !Alive(this); }
@@ -54,8 +42,6 @@ namespace UnityEngine
             if (!Alive(obj)) return;
             Engine.ScheduleDestroy(obj, Time.time + t);
         }
-        public static void DestroyImmediate(Object obj) { if (Alive(obj)) Engine.DestroyNow(obj); }
-        public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -186,5 +172,4 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -115,8 +115,6 @@ namespace UnityEngine
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         { return Cast(new[] { center }, 0f, PhysicsShape.Box(Vector3.zero, orientation, halfExtents), direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray(); }
 
-        public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        { return First(Cast(CapsuleStarts(point1, point2, radius), radius, null, direction, maxDistance, layerMask, queryTriggerInteraction, false), out hitInfo); }
         public static RaycastHit[] CapsuleCastAll(Vector3 point1, Vector3 point2, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         { return Cast(CapsuleStarts(point1, point2, radius), radius, null, direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray(); }
 

@@ -34,8 +34,6 @@ namespace UnityEngine
         internal static void Reset() { file = null; values.Clear(); }
 
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
-        public static void DeleteAll() { values.Clear(); Save(); }
 
         public static void SetInt(string key, int value) { values[key] = value; Save(); }
         public static void SetFloat(string key, float value) { values[key] = value; Save(); }

@@ -10,7 +10,6 @@ namespace UnityEngine
         public Color color = Color.white;
         public Material() { }
         public Material(Material source) { if (source != null) { color = source.color; name = source.name; } }
-        public void SetColor(string property, Color c) { color = c; }
         public void SetFloat(string property, float v) { }
     }
     public class Mesh : Object { public Bounds bounds; }
@@ -27,7 +26,6 @@ namespace UnityEngine
         public Material[] materials = new Material[0];
         /// <summary>The world bounds; a blank placeholder is a unit box at the object.</summary>
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
     }
     public class MeshRenderer : Renderer { }
     public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
@@ -50,7 +48,6 @@ namespace UnityEngine
     {
         public float intensity = 1f;
         public float range = 10f;
-        public float spotAngle = 30f;
         public Color color = Color.white;
         public LightType type = LightType.Point;
     }
@@ -58,8 +55,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public int cullingMask = -1;
         public float depth;
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
         public static Camera main
@@ -101,7 +96,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float v) { }
     }
@@ -112,7 +106,6 @@ namespace UnityEngine
         [System.NonSerialized] Dictionary<string, object> parameters = new Dictionary<string, object>();
         [System.NonSerialized] internal Dictionary<AvatarIKGoal, (Vector3 pos, Quaternion rot, float posW, float rotW)> ik = new Dictionary<AvatarIKGoal, (Vector3, Quaternion, float, float)>();
         public float speed = 1f;
-        public bool applyRootMotion;
         public Vector3 lookAtPosition { get; private set; }
         public float lookAtWeight { get; private set; }
 
@@ -121,10 +114,6 @@ namespace UnityEngine
         public void SetFloat(string name, float v) { parameters[name] = v; }
         public void SetFloat(string name, float v, float dampTime, float deltaTime) { parameters[name] = v; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public void SetInteger(string name, int v) { parameters[name] = v; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
-        public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
         public void Play(string state) { }
         public void Play(string state, int layer) { }
         public void SetLayerWeight(int layer, float w) { }
@@ -149,6 +138,5 @@ namespace UnityEngine
         public bool isStopped { get { return !playing; } }
         public void Play() { playing = true; }
         public void Stop() { playing = false; }
-        public void Emit(int count) { }
     }
 }

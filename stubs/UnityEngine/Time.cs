@@ -7,15 +7,11 @@ namespace UnityEngine
         internal static bool inFixedStep;
         public static float time { get; private set; }
         public static float deltaTime { get { return inFixedStep ? fixedDt : dt; } }
-        public static float unscaledDeltaTime { get { return dt; } }
-        public static float smoothDeltaTime { get { return dt; } }
         public static float fixedDeltaTime { get { return fixedDt; } set { fixedDt = value; } }
         public static float fixedTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static int frameCount { get; private set; }
-        internal static float levelLoadTime;
 
         internal static void BeginFrame(float frameDt)
         {
@@ -26,7 +22,7 @@ namespace UnityEngine
         }
         internal static void Reset()
         {
-            dt = 0; fixedDt = 0.02f; time = 0; fixedTime = 0; timeScale = 1f; realtimeSinceStartup = 0; frameCount = 0; levelLoadTime = 0; inFixedStep = false;
+            dt = 0; fixedDt = 0.02f; time = 0; fixedTime = 0; timeScale = 1f; realtimeSinceStartup = 0; frameCount = 0; inFixedStep = false;
         }
     }
 }

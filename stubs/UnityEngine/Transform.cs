@@ -20,7 +20,6 @@ namespace UnityEngine
         public Transform parent { get { return parentField; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentField != null) t = t.parentField; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
         public bool hasChanged { get; set; }
 
@@ -44,12 +43,7 @@ namespace UnityEngine
             Engine.ActiveChanged(gameObject, wasActive);
         }
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentField) if (t == p) return true; return false; }
-        public void SetAsFirstSibling() { if (parentField != null) { parentField.children.Remove(this); parentField.children.Insert(0, this); } }
-        public void SetAsLastSibling() { if (parentField != null) { parentField.children.Remove(this); parentField.children.Add(this); } }
-        public void SetSiblingIndex(int i) { if (parentField != null) { parentField.children.Remove(this); parentField.children.Insert(Math.Min(i, parentField.children.Count), this); } }
-        public int GetSiblingIndex() { return parentField == null ? 0 : parentField.children.IndexOf(this); }
 
         public Transform Find(string n)
         {
@@ -62,7 +56,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; hasChanged = true; } }
         public Quaternion localRotation { get { return localRot; } set { localRot = Normalize(value); hasChanged = true; } }
@@ -107,8 +100,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 TransformDirection(float x, float y, float z) { return rotation * new Vector3(x, y, z); }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
 
         public void Translate(Vector3 t) { Translate(t, Space.Self); }
         public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
@@ -131,13 +122,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = localRot * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
@@ -151,9 +135,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; }
-        public Vector2 anchoredPosition { get; set; }
-        public Vector2 anchorMin { get; set; }
-        public Vector2 anchorMax { get; set; }
         public Vector2 pivot { get; set; }
         public Rect rect { get { return new Rect(0, 0, sizeDelta.x, sizeDelta.y); } }
     }

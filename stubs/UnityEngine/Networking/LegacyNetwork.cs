@@ -77,7 +77,6 @@ namespace UnityEngine
         public string gameType, gameName, comment, guid;
         public int connectedPlayers, playerLimit, port;
         public string[] ip;
-        public bool passwordProtected;
     }
 
     public static class MasterServer
@@ -94,9 +93,7 @@ namespace UnityEngine
             hosts.Add(new HostData { gameType = gameTypeName, gameName = gameName, comment = comment, ip = new[] { Network.player.ipAddress },
                 port = Network.serverPort, playerLimit = 16, connectedPlayers = 1, guid = System.Guid.NewGuid().ToString("N") });
         }
-        public static void UnregisterHost() { hosts.RemoveAll(h => h.port == Network.serverPort); }
         public static void RequestHostList(string gameTypeName) { requested = gameTypeName; }
         public static HostData[] PollHostList() { return hosts.Where(h => h.gameType == requested).ToArray(); }
-        public static void ClearHostList() { requested = null; }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.Networking.Match
     using UnityEngine.Networking.Types;
 
     public delegate void DataResponseDelegate<T>(bool success, string extendedInfo, T responseData);
-    public delegate void BasicResponseDelegate(bool success, string extendedInfo);
 
     public class MatchInfo
     {
@@ -23,7 +22,6 @@ namespace UnityEngine.Networking.Match
         public int port;
         public NetworkID networkId;
         public NodeID nodeId;
-        public bool usingRelay;
     }
 
     public class MatchInfoSnapshot
@@ -58,12 +56,6 @@ namespace UnityEngine.Networking.Match
             List<MatchInfoSnapshot> list = matches.Where(m => m.name.Contains(matchNameFilter ?? "") && !(filterOutPrivateMatchesFromResults && m.isPrivate))
                 .Skip(startPageNumber * resultPageSize).Take(resultPageSize).ToList();
             return StartCoroutine(Answer(() => callback(true, "", list)));
-        }
-
-        public Coroutine DestroyMatch(NetworkID netId, int requestDomain, BasicResponseDelegate callback)
-        {
-            matches.RemoveAll(m => m.networkId == netId);
-            return StartCoroutine(Answer(() => callback?.Invoke(true, "")));
         }
 
         System.Collections.IEnumerator Answer(Action a)

@@ -25,7 +25,6 @@ namespace UnityEngine.Networking
         readonly uint id;
         public NetworkInstanceId(uint value) { id = value; }
         public uint Value { get { return id; } }
-        public bool IsEmpty() { return id == 0; }
         public static NetworkInstanceId Invalid { get { return new NetworkInstanceId(uint.MaxValue); } }
         public bool Equals(NetworkInstanceId other) { return id == other.id; }
         public override bool Equals(object obj) { return obj is NetworkInstanceId o && o.id == id; }
@@ -37,7 +36,6 @@ namespace UnityEngine.Networking
 
     public sealed class NetworkIdentity : MonoBehaviour
     {
-        public bool serverOnly;
         public bool localPlayerAuthority;
         [NonSerialized] internal NetworkInstanceId id;
         [NonSerialized] internal bool isLocal, authority, spawned;
@@ -62,7 +60,6 @@ namespace UnityEngine.Networking
         public NetworkInstanceId netId { get { NetworkIdentity i = Identity; return i != null ? i.netId : new NetworkInstanceId(0); } }
         public short playerControllerId { get { return 0; } }
         public NetworkConnection connectionToClient { get { NetworkIdentity i = Identity; return i != null ? i.owner : null; } }
-        public NetworkConnection connectionToServer { get { return NetworkManager.singleton != null ? NetworkManager.singleton.localConnection : null; } }
 
         // ---- the generated form: commands and rpcs by hash, SyncVars with dirty bits ----
         public delegate void CmdDelegate(NetworkBehaviour obj, NetworkReader reader);
@@ -80,8 +77,6 @@ namespace UnityEngine.Networking
         {
             if (!EqualityComparer<T>.Default.Equals(value, fieldValue)) { fieldValue = value; dirtyBits |= dirtyBit; }
         }
-        public void SetDirtyBit(uint dirtyBit) { dirtyBits |= dirtyBit; }
-        public void ClearAllDirtyBits() { dirtyBits = 0; }
 
         public virtual bool OnSerialize(NetworkWriter writer, bool initialState) { return false; }
         public virtual void OnDeserialize(NetworkReader reader, bool initialState) { }
@@ -109,7 +104,6 @@ namespace UnityEngine.Networking
         public virtual void OnStartClient() { }
         public virtual void OnStartLocalPlayer() { }
         public virtual void OnStartAuthority() { }
-        public virtual void OnStopAuthority() { }
         public virtual void OnNetworkDestroy() { }
     }
 }

@@ -285,15 +285,5 @@ namespace UnityEngine.Networking
         }
 
         public static bool AddPlayer(short playerControllerId) { return AddPlayer(readyConnection, playerControllerId); }
-
-        public static bool RemovePlayer(short playerControllerId)
-        {
-            if (readyConnection == null) return false;
-            PlayerController pc = readyConnection.playerControllers.FirstOrDefault(p => p.playerControllerId == playerControllerId);
-            if (pc == null) return false;
-            readyConnection.playerControllers.Remove(pc);
-            if (pc.gameObject != null) NetworkServer.Destroy(pc.gameObject);
-            return true;
-        }
     }
 }

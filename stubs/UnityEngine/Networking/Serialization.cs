@@ -10,7 +10,6 @@ namespace UnityEngine.Networking
     {
         public const short Rpc = 2;
         public const short Command = 5;
-        public const short UpdateVars = 8;
     }
 
     public static class NetworkCRC

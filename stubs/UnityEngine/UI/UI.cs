@@ -47,17 +47,14 @@ namespace UnityEngine.UI
     public class Graphic : EventSystems.UIBehaviour
     {
         public Color color = Color.white;
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
     public class MaskableGraphic : Graphic { }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] string content = "";
         public int fontSize = 14;
-        public FontStyle fontStyle;
         public string text
         {
             get { return content; }
@@ -74,14 +71,11 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
     public class RawImage : MaskableGraphic { }
 
     public class Selectable : EventSystems.UIBehaviour
     {
-        public bool interactable = true;
-        public Graphic targetGraphic;
         public void Select() { }
     }
 
