@@ -67,11 +67,7 @@ public static partial class Scenes
 
         GameObject lsGo = Obj("_LevelSettingsToPlayer");
         lsGo.AddComponent<NetworkIdentity>();
-        EmailTextComments email = lsGo.AddComponent<EmailTextComments>();
-        email.smtpServer = SmtpServer;
-        email.smtpPort = SmtpPort;
-        email.fromAddress = "server@localhost";
-        email.toAddress = "feedback@localhost";
+        Email(lsGo, "server@localhost");
         _LevelSettingsToPlayer ls = lsGo.AddComponent<_LevelSettingsToPlayer>();
         ls.SceneCamera = sceneCam;
         ls.spawnBoundsTeam0MeshRend = SpawnArea("Spawn Area Team 0", new Vector3(0f, 2f, 0f));

@@ -10,6 +10,16 @@ public static partial class Scenes
     public static string SmtpServer = "127.0.0.1";
     public static int SmtpPort = 2525;
 
+    /// <summary>The feedback e-mail, sent to that server.</summary>
+    static void Email(GameObject go, string from)
+    {
+        EmailTextComments email = go.AddComponent<EmailTextComments>();
+        email.smtpServer = SmtpServer;
+        email.smtpPort = SmtpPort;
+        email.fromAddress = from;
+        email.toAddress = "feedback@localhost";
+    }
+
     static void MainMenuScene()
     {
         NetworkManager net = Add<NetworkManager>("_NetworkManager");
@@ -39,11 +49,7 @@ public static partial class Scenes
         Obj("LAN Search Attempt").AddComponent<SearchForLanGamesAttempt>();
 
         GameObject menuGo = Obj("Main Menu");
-        EmailTextComments email = menuGo.AddComponent<EmailTextComments>();
-        email.smtpServer = SmtpServer;
-        email.smtpPort = SmtpPort;
-        email.fromAddress = "menu@localhost";
-        email.toAddress = "feedback@localhost";
+        Email(menuGo, "menu@localhost");
         MainMenu menu = menuGo.AddComponent<MainMenu>();
         menu.sun = sun;
         menu.spotLight = spot;
