@@ -119,7 +119,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
             if (_hit.collider.tag == "AIHitboxes")
             {
                 _hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(300 * transform.forward / 15, 0);
-                ShootersPlayerScript.CmdShootAIPlayer(Player.name, 300 * transform.forward / 15, 0);
+                ShootersPlayerScript.CmdShootAIPlayer(_hit.collider.GetComponent<Player_Hitboxes>().playerID.name, 300 * transform.forward / 15, 0);
                 transform.position = _hit.point;
                 bulletHasHit = true;
             }

@@ -27,6 +27,8 @@ public class Flag_Base_Team1 : NetworkBehaviour
     public void SpawnFlagAtBase()
     {
         GameObject dropFlag = Instantiate(DropFlagPrefab, flagAttachTrans.position, flagAttachTrans.rotation);
+        // A flag at its base stays there; only a dropped one is removed after its seconds.
+        dropFlag.GetComponent<DropItem>().isDetroyedAfterSeconds = false;
         NetworkServer.Spawn(dropFlag);
     }
 
@@ -54,7 +56,6 @@ public class Flag_Base_Team1 : NetworkBehaviour
             return;
 
         // Reached only when no DropItem is marked as team 1's flag and no player holds it.
-        GameObject dropFlag = Instantiate(DropFlagPrefab, flagAttachTrans.position, flagAttachTrans.rotation);
-        NetworkServer.Spawn(dropFlag);
+        SpawnFlagAtBase();
     }
 }

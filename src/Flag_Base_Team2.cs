@@ -25,6 +25,8 @@ public class Flag_Base_Team2 : NetworkBehaviour
     public void SpawnFlagAtBase()
     {
         GameObject dropFlag = Instantiate(DropFlagPrefab, flagAttachTrans.position, flagAttachTrans.rotation);
+        // A flag at its base stays there; only a dropped one is removed after its seconds.
+        dropFlag.GetComponent<DropItem>().isDetroyedAfterSeconds = false;
         NetworkServer.Spawn(dropFlag);
     }
 
@@ -52,7 +54,6 @@ public class Flag_Base_Team2 : NetworkBehaviour
             return;
 
         // Same spawn as at start: placed at the attach point and spawned on every client.
-        GameObject dropFlag = Instantiate(DropFlagPrefab, flagAttachTrans.position, flagAttachTrans.rotation);
-        NetworkServer.Spawn(dropFlag);
+        SpawnFlagAtBase();
     }
 }

@@ -26,7 +26,7 @@ public static partial class Scenes
         FlagBase<Flag_Base_Team2>("FlagBaseTeam2_Prefab", new Vector3(30f, 0f, 0f), false).DropFlagPrefab = DropFlag(false);
 
         // One drop of each kind in a row at z = 10, 3 m apart, the guns loaded, kept in the level
-        // (the level's own copies are not removed after their seconds).
+        // (the level's own copies, the sniper too, are not removed after their seconds).
         Player_PickupItems items = PlayerPrefab().GetComponent<Player_PickupItems>();
         GameObject[] drops = { items.dropM4GM, items.dropAKGM, items.dropSniperGM, items.dropBazookaGM, items.dropGrenadeGM,
             items.MoneyCoinPrefab, items.dropUsHelmetGM, items.dropAviatorMaskGM };
@@ -36,6 +36,7 @@ public static partial class Scenes
             GameObject drop = Object.Instantiate(drops[i], new Vector3(-12f + 3f * i, 0.2f, 10f), Quaternion.identity);
             DropItem item = drop.GetComponent<DropItem>();
             item.isDetroyedAfterSeconds = false;
+            if (item.isSniper) drop.GetComponent<Weapon_Drop_Sniper>().timeUntilDestroyed = Mathf.Infinity;
             if (i < ammo.Length) { item.ammo = ammo[i]; item.ammoInClip = inClip[i]; }
         }
         Parachute(new Vector3(12f, 0.3f, 10f));

@@ -30,7 +30,8 @@ public static partial class Scenes
     /// <summary>What every level holds; returns its level settings object.</summary>
     public static _LevelSettingsToPlayer Level(bool lobby)
     {
-        Blank("Ground", null, new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f));
+        // Bullets stop in what is tagged "Terrain".
+        Blank("Ground", null, new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f)).tag = "Terrain";
 
         Camera sceneCam = Add<Camera>("Scene Camera", null, new Vector3(0f, 20f, -40f));
         sceneCam.tag = "MainCamera";

@@ -1,5 +1,5 @@
 // The scene "MainMenu": the network manager, the menu with its UI, the menu character, the lights,
-// the spinning centre piece, the turning camera, a tree seed and the two LAN test objects.
+// the spinning centre piece, the turning camera and a tree seed.
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -44,9 +44,6 @@ public static partial class Scenes
         seed.AddComponent<Menu_TreeSeed>().PossibleTrees = new[] {
             Engine.MakePrefab(Blank("Menu Tree Oak", null, Vector3.zero, new Vector3(1f, 4f, 1f))),
             Engine.MakePrefab(Blank("Menu Tree Pine", null, Vector3.zero, new Vector3(1f, 6f, 1f))) };
-
-        Obj("LAN Search Attempt 3").AddComponent<LanServerSearchAttept3>();
-        Obj("LAN Search Attempt").AddComponent<SearchForLanGamesAttempt>();
 
         GameObject menuGo = Obj("Main Menu");
         Email(menuGo, "menu@localhost");

@@ -35,7 +35,7 @@ public static partial class Scenes
         }
         ls.isSpawningClounds = true;
         ls.cloudPrefab = cloudSystemPrefab;
-        Obj("Relative Motion Particles").AddComponent<Envi_RelMotionParticles>().particlePrefab = dustMotePrefab;
+        Obj("Envi_RelMotionParticlesPrefab").AddComponent<Envi_RelMotionParticles>().particlePrefab = dustMotePrefab;
 
         // It moves along its forward (+z) through the shed; the hay bale in its way is flung.
         GameObject tornado = Obj("Tornado", null, new Vector3(60f, 10f, 22f));

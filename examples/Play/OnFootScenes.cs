@@ -24,8 +24,11 @@ public static partial class Scenes
         boxRb.mass = 20f;
         boxRb.drag = 2f;
 
-        // The lift: the server moves it through its checkpoints at 7 m/s once a rider presses E.
-        GameObject lift = Blank("Lift", null, new Vector3(-36f, 0.1f, -28f), new Vector3(3f, 0.2f, 3f));
+        // The lift: the server moves it through its checkpoints at 7 m/s once a rider presses E. Its
+        // trigger is out of the wall and step queries (Ignore Raycast); its floor is a child.
+        GameObject lift = Obj("Lift", null, new Vector3(-36f, 0.1f, -28f));
+        lift.layer = IgnoreRaycastLayer;
+        Blank("Lift Floor", lift.transform, Vector3.zero, new Vector3(3f, 0.2f, 3f));
         lift.AddComponent<NetworkIdentity>();
         BoxCollider liftTrigger = lift.AddComponent<BoxCollider>();
         liftTrigger.isTrigger = true;
@@ -46,6 +49,7 @@ public static partial class Scenes
             Obj("Carrier Checkpoint 2", null, new Vector3(-22f, 0.1f, -30f)) };
         Blank("Carrier Platform Floor", platform.transform, Vector3.zero, new Vector3(3f, 0.2f, 3f));
         GameObject rider = Obj("Carrier Platform Rider Zone", platform.transform, new Vector3(0f, 1f, 0f));
+        rider.layer = IgnoreRaycastLayer;
         BoxCollider zone = rider.AddComponent<BoxCollider>();
         zone.isTrigger = true;
         zone.size = new Vector3(3f, 1.8f, 3f);

@@ -22,9 +22,12 @@ public static partial class Scenes
     public const int ItemLayer = 11;
     /// <summary>A head shot off (Player_Death.HeadOff).</summary>
     public const int HeadOffLayer = 26;
+    /// <summary>What shots and walls don't see: fragments, debris, the triggers of lifts and platforms.</summary>
+    public const int IgnoreRaycastLayer = 2;
 
     const int World = 1 << 0;
-    const int ShotMask = World | 1 << HitboxLayer | 1 << ItemLayer | 1 << HeadOffLayer;
+    // Shots, blasts and punches hit the world, players, items, shot-off heads and the biplanes (on their two layers).
+    const int ShotMask = World | 1 << HitboxLayer | 1 << ItemLayer | 1 << HeadOffLayer | 1 << BiplaneLayer1 | 1 << BiplaneLayer2;
 
     static GameObject playerPrefab;
 
@@ -41,6 +44,11 @@ public static partial class Scenes
     static void SetField(object script, string field, object value)
     {
         script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(script, value);
+    }
+
+    static object GetField(object script, string field)
+    {
+        return script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(script);
     }
 
     /// <summary>A blank piece of art without a collider.</summary>
@@ -632,8 +640,7 @@ public static partial class Scenes
     {
         GameObject go = Obj("Biplane Bullet", parent);
         Biplane_PlayerBullet b = go.AddComponent<Biplane_PlayerBullet>();
-        // The wing guns also hit the biplanes (on their two pairing layers).
-        b.mask = ShotMask | 1 << BiplaneLayer1 | 1 << BiplaneLayer2;
+        b.mask = ShotMask;
         SetField(b, "Player", player);
         SetField(b, "ShootersPlayerScript", shoot);
         SetField(b, "bulletTracer", MakeShape("Biplane Bullet Tracer", go.transform, Vector3.zero));
@@ -648,7 +655,7 @@ public static partial class Scenes
     {
         GameObject go = Obj("Biplane Bullet FX", parent);
         Biplane_BulletFX b = go.AddComponent<Biplane_BulletFX>();
-        b.mask = ShotMask | 1 << BiplaneLayer1 | 1 << BiplaneLayer2;
+        b.mask = ShotMask;
         GameObject tracer = Obj("Biplane Bullet FX Tracer", go.transform);
         SetField(b, "bulletTracer", tracer);
         SetField(b, "bulletTracerMesh", MakeShape("Biplane Bullet FX Tracer Mesh", tracer.transform, Vector3.zero));
@@ -741,6 +748,7 @@ public static partial class Scenes
         for (int i = 0; i < 2; i++)
         {
             GameObject frag = Blank("Impact Fragment " + (i + 1), go.transform, Vector3.zero, new Vector3(0.02f, 0.02f, 0.02f));
+            frag.layer = IgnoreRaycastLayer; // out of the shots that make it
             frag.AddComponent<Rigidbody>().mass = 0.01f;
             ImpactFragment f = frag.AddComponent<ImpactFragment>();
             SetField(f, "audioSource", frag.AddComponent<AudioSource>());
@@ -756,12 +764,14 @@ public static partial class Scenes
     static GameObject BloodHitPrefab()
     {
         GameObject splat = MakeShape("Blood Splat", null, Vector3.zero);
+        splat.tag = "Blood";
         GameObject splatHole = MakeShape("Blood Splat Variant", splat.transform, Vector3.zero);
         splatHole.SetActive(false);
         splat.AddComponent<Player_bloodSplat>().bulletHoles = new[] { splatHole };
         Engine.MakePrefab(splat);
 
         GameObject squirt = MakeShape("Blood Squirt", null, Vector3.zero);
+        squirt.tag = "Blood";
         squirt.AddComponent<Rigidbody>().mass = 0.01f;
         squirt.AddComponent<SphereCollider>().radius = 0.02f;
         squirt.GetComponent<SphereCollider>().enabled = false;
@@ -771,6 +781,7 @@ public static partial class Scenes
         Engine.MakePrefab(squirt);
 
         GameObject hit = MakeShape("Blood Hit", null, Vector3.zero);
+        hit.tag = "Blood";
         hit.AddComponent<AudioSource>();
         GameObject hole = MakeShape("Blood Hit Variant", hit.transform, Vector3.zero);
         hole.SetActive(false);
@@ -822,7 +833,7 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
         {
             GameObject piece = Blank("Explosion Debris " + (i + 1), go.transform, Vector3.zero, new Vector3(0.1f, 0.1f, 0.1f));
-            piece.layer = HitboxLayer; // out of the blast's line of sight
+            piece.layer = IgnoreRaycastLayer; // out of the blast's line of sight and of its push
             ExplosionDebris debris = piece.AddComponent<ExplosionDebris>();
             debris.rb = piece.AddComponent<Rigidbody>();
             SetField(debris, "audioSource", piece.AddComponent<AudioSource>());

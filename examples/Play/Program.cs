@@ -85,6 +85,18 @@ public static class Program
                     Frames(FrameTime);
                     break;
                 }
+            case "join":
+                {
+                    // NAME green|red X Y Z: a second client joins the hosted level.
+                    string[] q = rest.Split(' ');
+                    int team = Array.IndexOf(new[] { "green", "red" }, q[1].ToLowerInvariant()) + 1;
+                    if (team == 0) throw new ArgumentException("the team is green or red");
+                    JoiningClient.Join(q[0], team, new Vector3(float.Parse(q[2], CultureInfo.InvariantCulture),
+                        float.Parse(q[3], CultureInfo.InvariantCulture), float.Parse(q[4], CultureInfo.InvariantCulture)));
+                    Frames(FrameTime);
+                    break;
+                }
+            case "scene": Scenes.Open(rest); Frames(FrameTime); break;
             case "wait": Frames(float.Parse(rest, CultureInfo.InvariantCulture)); break;
             case "show": Show(rest); break;
             case "quit": Engine.QuitRequested = true; break;
@@ -126,7 +138,9 @@ public static class Program
         GameObject go = Engine.FindAny(name);
         if (go == null) { Console.WriteLine("[" + name + "] no such object"); return; }
         Text text = go.GetComponent<Text>();
+        Player_Health health = go.GetComponent<Player_Health>();
+        Renderer look = go.GetComponent<Renderer>();
         Console.WriteLine("[" + name + "] " + (go.activeInHierarchy ? "active" : "inactive") + " position " + go.transform.position + " rotation " + go.transform.eulerAngles
-            + (text != null ? " text \"" + text.text + "\"" : ""));
+            + (text != null ? " text \"" + text.text + "\"" : "") + (health != null ? " health " + health.health : "") + (look != null && !look.enabled ? " hidden" : ""));
     }
 }

@@ -13,6 +13,7 @@ public static partial class Scenes
         Engine.RegisterScene("MainMenu", MainMenuScene);
         Engine.RegisterScene("Level0_Lobby", LobbyScene);
         Engine.RegisterScene("Level1_Town_CTF", TownCtfScene);
+        RegisterTestScenes();
     }
 
     // ---- building helpers ----

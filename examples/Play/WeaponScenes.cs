@@ -37,6 +37,10 @@ public static partial class Scenes
         Transform exit = Obj(name + " Exit Hole Ray Point", go.transform, new Vector3(0f, 0f, 2f)).transform;
         exit.localRotation = Quaternion.Euler(0f, 180f, 0f);
         SetField(b, "ExitHoleRayCastTrans", exit);
+        // The exit hole's effects, as the player's bullets have them.
+        Weapon_Bullet playerBullet = PlayerPrefab().GetComponent<Player_Weapon_M4>().bulletPrefab.GetComponent<Weapon_Bullet>();
+        foreach (string prefab in new[] { "BulletHolePrefab", "ImpactFragmentsPrefab", "bloodCharacterHitPrefab" })
+            SetField(b, prefab, GetField(playerBullet, prefab));
         go.SetActive(false);
         return go;
     }

@@ -67,15 +67,13 @@ public abstract class GameTest : IDisposable
         return LocalPlayer().GetComponent<Player_ScriptsRef>();
     }
 
-    /// <summary>Hosts from the menu with a scene the test builds as the online scene (for objects no level holds).</summary>
-    protected void HostScene(string name, Action build)
+    /// <summary>Opens one of the start's scenes for objects no level holds, as the start's scene command
+    /// does: from the menu, hosted where its scripts need the network.</summary>
+    protected void OpenScene(string name)
     {
-        Engine.RegisterScene(name, build);
         Load("MainMenu");
-        Find<UnityEngine.Networking.NetworkManager>("_NetworkManager").onlineScene = name;
-        Click("Button Host First");
-        Click("Button Host");
-        Run(0.1f);
+        Scenes.Open(name);
+        Engine.Step(Frame);
         Assert.Equal(name, Application.loadedLevelName);
     }
 

@@ -149,6 +149,13 @@ public class ItemTests : GameTest
         StepOnto(p, Flag(true).transform.position);
         Assert.True(Vector3.Distance(Flag(true).transform.position, base1) < 0.5f);
 
+        // The dropped flag goes after its 20 s and a new one stands at its base; the one at the base stays.
+        DropItem dropped = Flag(false), home = Flag(true);
+        Run(25f);
+        Assert.True(dropped == null);
+        Assert.True(Vector3.Distance(Flag(false).transform.position, base2) < 1f);
+        Assert.True(home != null);
+
         // A lost flag comes back at its base within 5 s; Flag_Team2's return puts one there too.
         NetworkServer.Destroy(Flag(false).gameObject);
         Run(5.1f);
@@ -341,18 +348,7 @@ public class ItemTests : GameTest
     [Fact]
     public void I6_AKillCountsInTheKillsTextAndACoopEnemyInTheCounter()
     {
-        // A co-op level (none of the two levels is one) with a co-op enemy in it.
-        HostScene("Coop Test", () =>
-        {
-            Scenes.Level(false).isCoOp = true;
-            GameObject enemy = Scenes.Obj("Coop Enemy", null, new Vector3(20f, 1f, 20f));
-            enemy.AddComponent<NetworkIdentity>();
-            enemy.AddComponent<Rigidbody>().isKinematic = true;
-            enemy.AddComponent<AI_CoopEnemy>();
-            GameObject body = Scenes.Blank("Coop Enemy Body", enemy.transform, Vector3.zero, new Vector3(0.6f, 1.8f, 0.6f));
-            body.tag = "CoopEnemy";
-            body.layer = Scenes.HitboxLayer;
-        });
+        OpenScene("Coop Test");
         Run(1f);
         Player_ScriptsRef p = Player();
         Text counter = LS.COOP_EnemiesKilledText;
@@ -365,14 +361,12 @@ public class ItemTests : GameTest
         Assert.True(Find<AI_CoopEnemy>("Coop Enemy").isDead);
 
         // Another player killed by this one: "1 Kills".
-        var other = new NetworkConnection { connectionId = 1, address = "second client" };
-        GameObject victim = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab);
-        NetworkServer.AddPlayerForConnection(other, victim, 0);
+        Player_ScriptsRef victim = JoiningClient.Join("Bob", 2, new Vector3(10f, 1.05f, 4f));
         Run(1f);
         FaceTarget(p, victim.transform, 10f);
         Run(0.1f);
-        for (int i = 0; i < 20 && !victim.GetComponent<Player_Health>().isDead; i++) { FaceTarget(p, victim.transform, 10f); Press(KeyCode.Mouse0, 0.15f); Run(0.2f); }
-        Assert.True(victim.GetComponent<Player_Health>().isDead);
+        for (int i = 0; i < 20 && !victim.playerHealthScript.isDead; i++) { FaceTarget(p, victim.transform, 10f); Press(KeyCode.Mouse0, 0.15f); Run(0.2f); }
+        Assert.True(victim.playerHealthScript.isDead);
         Run(0.5f);
         Assert.Equal("1 Kills", LS.killsText.text);
     }

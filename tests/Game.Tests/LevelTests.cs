@@ -64,7 +64,14 @@ public class LevelTests : GameTest
     [Fact]
     public void N5_InGameOptionsAreSavedAndTakeEffect()
     {
-        HostLobby();
+        Player_ScriptsRef me = HostTownCtf("Green Team");
+        // A shot at Bob, who joined in front, leaves blood.
+        JoiningClient.Join("Bob", 2, me.transform.position + new Vector3(0f, 0f, 6f));
+        Run(0.3f);
+        Press(KeyCode.Mouse0);
+        Run(0.3f);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Blood"));
+        Press(KeyCode.Escape);
         Find<Slider>("Slider player sens").value = 0.3f;
         Assert.Equal(0.3f, PlayerPrefs.GetFloat("playerMouseSensitivity"));
         Assert.Equal(30f, LocalPlayer().GetComponent<PlayerMovement>().rotateSpeed, 3);
@@ -72,10 +79,9 @@ public class LevelTests : GameTest
         Find<Slider>("Slider Audio Volume").value = 0.5f;
         Assert.Equal(0.5f, AudioListener.volume);
 
-        new GameObject("Blood Splat").tag = "Blood";
         Find<Toggle>("Toggle Blood Effects").isOn = false;
         Run(0.1f);
-        Assert.Null(GameObject.Find("Blood Splat"));
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Blood"));
         Assert.Equal(0, PlayerPrefs.GetInt("BloodEffects_0off_1on"));
         Find<Toggle>("Toggle ToolTips").isOn = false;
         Assert.Null(GameObject.Find("CanvasToolTip"));

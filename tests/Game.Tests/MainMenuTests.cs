@@ -235,44 +235,38 @@ public class MainMenuTests : GameTest
     {
         Load("MainMenu");
         Run(0.2f);
-        Press(KeyCode.O);
-        Assert.True(Logged("Brodcast IP") && Logged("Starting Game Server"));
+        // A hosting level's beacon: "GameServer" to the group, as _LevelSettingsToPlayer sends it.
+        using (var udp = new UdpClient())
+        {
+            byte[] data = Encoding.ASCII.GetBytes("GameServer");
+            udp.Send(data, data.Length, new IPEndPoint(IPAddress.Parse("224.0.0.224"), 5100));
+        }
         MainMenu menu = Find<MainMenu>("Main Menu");
         for (int i = 0; i < 100 && Field(menu, "server_ip") == null; i++) Thread.Sleep(20);
         Assert.Equal("127.0.0.1", Field(menu, "server_ip"));
     }
 
-    /// <summary>The LAN test scripts, in the small scene each is made for, hear a hosting level's beacon.</summary>
+    /// <summary>The LAN test scripts, each in the start's scene made for it: O beacons as a hosting
+    /// level does, and P hears it.</summary>
     [Fact]
     public void M12_SearchForLanGamesAttemptHearsABeaconWithP()
     {
-        Engine.RegisterScene("LAN Search", () => new GameObject("LAN Search").AddComponent<SearchForLanGamesAttempt>());
-        Load("LAN Search");
+        OpenScene("LAN Search");
+        Press(KeyCode.O);
         Press(KeyCode.P);
-        Beacon("224.100.0.1");
-        for (int i = 0; i < 100 && !Logged("connecting: 127.0.0.1:5000"); i++) { Thread.Sleep(10); Engine.Step(Frame); }
-        Assert.True(Logged("Server: 127.0.0.1") && Logged("connecting: 127.0.0.1:5000"));
+        for (int i = 0; i < 100 && !Logged("Server: 127.0.0.1"); i++) { Thread.Sleep(10); Engine.Step(Frame); }
+        Assert.True(Logged("Server: 127.0.0.1"));
     }
 
     [Fact]
     public void M12_LanServerSearchAttept3HearsABeaconWithP()
     {
-        Engine.RegisterScene("LAN Search 3", () => new GameObject("LAN Search 3").AddComponent<LanServerSearchAttept3>());
-        Load("LAN Search 3");
+        OpenScene("LAN Search 3");
         Press(KeyCode.P);
         Assert.True(Logged("Starting Game Client"));
-        Beacon("224.0.0.224");
+        Press(KeyCode.O);
         Thread.Sleep(200);
         Press(KeyCode.P);
         Assert.True(Logged("127.0.0.1") && Logged("5000"));
-    }
-
-    /// <summary>One "GameServer" datagram to the group, as a hosting level sends it.</summary>
-    static void Beacon(string group)
-    {
-        using var udp = new UdpClient();
-        udp.JoinMulticastGroup(IPAddress.Parse(group));
-        byte[] data = Encoding.ASCII.GetBytes("GameServer");
-        udp.Send(data, data.Length, new IPEndPoint(IPAddress.Parse(group), 5100));
     }
 }

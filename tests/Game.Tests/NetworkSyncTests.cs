@@ -6,14 +6,6 @@ using Xunit;
 
 public class NetworkSyncTests : GameTest
 {
-    static GameObject Body(string name)
-    {
-        var go = new GameObject(name);
-        go.AddComponent<NetworkIdentity>();
-        go.AddComponent<Rigidbody>().useGravity = false;
-        return go;
-    }
-
     static void Transport(NetworkBehaviour server, NetworkBehaviour client)
     {
         var writer = new NetworkWriter();
@@ -24,11 +16,7 @@ public class NetworkSyncTests : GameTest
     [Fact]
     public void N12_TransformSyncSetsItsSyncVarsAndTheClientCopyFollows()
     {
-        HostScene("Sync Test", () =>
-        {
-            Body("Cart").AddComponent<NetworkTranform_Custom>();
-            Body("Crate").AddComponent<SyncTransCust2>().isRawSync = true;
-        });
+        OpenScene("Sync Test");
         var cart = Find<NetworkTranform_Custom>("Cart");
         var crate = Find<SyncTransCust2>("Crate");
         var cartCopy = Object.Instantiate(cart.gameObject).GetComponent<NetworkTranform_Custom>();

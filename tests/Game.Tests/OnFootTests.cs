@@ -370,7 +370,12 @@ public class OnFootTests : GameTest
     {
         Host();
         GameObject lift = Find("Lift");
-        Place(new Vector3(-36f, 0.2f, -28f), 0f);
+        // West of the lift, facing east: W walks up onto it.
+        Place(new Vector3(-40f, 0f, -28f), 90f);
+        Input.Press(KeyCode.W);
+        for (int i = 0; i < 120 && p.transform.parent != lift.transform; i++) Engine.Step(Frame);
+        Let(KeyCode.W);
+        Run(0.3f);
         Assert.Same(lift.transform, p.transform.parent);
         Assert.Equal("Press E to start lift (Tool Tip)", ToolTip);
         Press(KeyCode.E);

@@ -112,17 +112,20 @@ public class TownCtfTests : GameTest
     public void N10_APlayerThatAnswersStaysAndOneThatDoesNotIsRemoved()
     {
         HostLobby();
-        var other = new NetworkConnection { connectionId = 1, address = "second client" };
-        GameObject ghost = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab);
-        NetworkServer.AddPlayerForConnection(other, ghost, 0);
+        Player_ScriptsRef bob = JoiningClient.Join("Bob", 1, new Vector3(3f, 1f, 3f));
         Run(1f);
+        Press(KeyCode.Alpha6);
+        Run(6.4f);
+        Assert.NotNull(LocalPlayer());
+        Assert.True(bob != null);
+        // Bob's machine is gone: his player no longer answers.
+        Object.Destroy(GameObject.Find("Client Bob"));
         Press(KeyCode.Alpha6);
         Run(3.2f);
         Assert.NotNull(LocalPlayer());
-        Assert.True(ghost != null);
+        Assert.True(bob != null);
         Run(3.2f);
-        Assert.True(ghost == null);
-        Assert.NotNull(LocalPlayer());
+        Assert.True(bob == null);
     }
 
     [Fact]

@@ -130,10 +130,9 @@ public class VehicleTests : GameTest
         Assert.Contains(Object.FindObjectsOfType<BulletHoles>(), h => h.transform.parent != null && h.transform.parent.GetComponentInParent<Biplane>() == target);
 
         // Another player's shot reaches this copy of that player as a tracer that flies on its own.
-        GameObject other = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab);
-        NetworkServer.AddPlayerForConnection(new NetworkConnection { connectionId = 1, address = "second client" }, other, 0);
+        Player_ScriptsRef other = JoiningClient.Join("Bob", 2, new Vector3(20f, 1f, -20f));
         Run(0.5f);
-        other.GetComponent<Player_Shoot_secondAttempt>().CmdBulletTracer(new Vector3(0f, 30f, 0f), Quaternion.identity, other.name, 1, "L");
+        other.playerShootScript.CmdBulletTracer(new Vector3(0f, 30f, 0f), Quaternion.identity, other.name, 1, "L");
         Biplane_BulletFX tracer = Object.FindObjectOfType<Biplane_BulletFX>();
         Run(0.5f);
         Assert.True(tracer.transform.position.z > 50f);
@@ -241,7 +240,7 @@ public class VehicleTests : GameTest
 
         Engine.Reset();
         Scenes.Register();
-        HostScene("Biplane Spawner", Scenes.BiplaneSpawnerScene);
+        OpenScene("Biplane Spawner");
         Run(0.5f);
         Assert.Equal(2, Object.FindObjectsOfType<Biplane>().Length);
         NetworkServer.Destroy(PlaneAt("Spawner Point 2").gameObject);

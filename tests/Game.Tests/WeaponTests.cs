@@ -10,30 +10,15 @@ public class WeaponTests : GameTest
 {
     Player_ScriptsRef me, other;
 
-    /// <summary>Hosts, loads Town CTF from the escape menu and joins the green team; the second
-    /// client's player stands in front.</summary>
+    /// <summary>Hosts, loads Town CTF from the escape menu and joins the green team; a second
+    /// client (Bob, red) joins and stands in front.</summary>
     void Play()
     {
         // The spawn point, recoil and spread are random: the same draws each run.
         Random.InitState(6);
         me = HostTownCtf("Green Team");
-        other = SecondPlayer(new Vector3(-22f, 1f, 8f));
+        other = JoiningClient.Join("Bob", 2, new Vector3(-22f, 1f, 8f));
         Run(0.2f);
-    }
-
-    /// <summary>A second client joins: the host adds its player for connection 1, and the client
-    /// sends its name (Bob) and where its player stands, facing the spawn.</summary>
-    static Player_ScriptsRef SecondPlayer(Vector3 at)
-    {
-        GameObject player = (GameObject)Object.Instantiate(NetworkManager.singleton.playerPrefab, at, Quaternion.Euler(0f, 180f, 0f));
-        NetworkServer.AddPlayerForConnection(new NetworkConnection { connectionId = 1, address = "second client" }, player, 0);
-        player.GetComponent<Player_ID>().playerCustomName = "Bob";
-        Player_Network sync = player.GetComponent<Player_Network>();
-        Set(sync, "syncPlayerLocalPosX", at.x);
-        Set(sync, "syncPlayerLocalPosY", at.y);
-        Set(sync, "syncPlayerLocalPosZ", at.z);
-        Set(sync, "syncPlayerRotationY", 180f);
-        return player.GetComponent<Player_ScriptsRef>();
     }
 
     /// <summary>Puts the local player the given distance straight in front of the second one, facing it.</summary>
@@ -220,6 +205,8 @@ public class WeaponTests : GameTest
         Assert.Equal("0", Text("Ammo Text"));
         Assert.Equal("Weapon M4 Dry Fire", ((AudioSource)Field(me.playerWeaponM4Script, "reloadAudioSource")).clip.name);
         Assert.Equal("Out of ammo! Press X to drop weapon. (Tool Tip)", Text("ToolTip Text"));
+        // Ninety shots at the wall: nothing they threw off came back at the shooter.
+        Assert.Equal("100", Text("Health Text"));
     }
 
     [Fact]
@@ -330,9 +317,11 @@ public class WeaponTests : GameTest
         Run(0.2f);
         Press(KeyCode.X);
         Run(1f);
-        GameObject drop = Object.FindObjectOfType<Weapon_Drop_Sniper>().gameObject;
+        GameObject drop = Object.FindObjectsOfType<Weapon_Drop_Sniper>().OrderBy(d => Vector3.Distance(d.transform.position, me.transform.position)).First().gameObject;
         Run(19f);
         Assert.True(drop == null);
+        // The level's own sniper, there since the level opened, stays.
+        Assert.Single(Object.FindObjectsOfType<Weapon_Drop_Sniper>());
     }
 
     /// <summary>Moves the mouse until the M4's muzzle points at the (moving) point.</summary>
@@ -349,11 +338,13 @@ public class WeaponTests : GameTest
         }
     }
 
-    /// <summary>Stands the local player the distance in front of the point (at its height) with the M4 on it.</summary>
+    /// <summary>Stands the local player the distance before the point along z (past it, facing back,
+    /// if negative) with the M4 on it.</summary>
     void Shoot(Vector3 point, float distance)
     {
         me.rb.velocity = Vector3.zero;
         me.transform.position = new Vector3(point.x, 1f, point.z - distance);
+        me.transform.rotation = Quaternion.Euler(0f, distance < 0f ? 180f : 0f, 0f);
         Run(0.3f);
         AimAt(() => point);
         Press(KeyCode.Mouse0);
@@ -426,6 +417,12 @@ public class WeaponTests : GameTest
 
         Shoot(Find("Range Go Kart").transform.position, 5f);
         Assert.True(Find<Rigidbody>("Range Go Kart").velocity.z > 0f);
+
+        // A parked biplane: the hole is on its tail, whose health goes down.
+        Biplane plane = Object.FindObjectsOfType<Biplane>().OrderBy(b => b.transform.position.x).First();
+        Shoot(plane.FuselageBack.transform.position, 5f);
+        Assert.True(plane.health_FuselageBack < 20);
+        Assert.Contains(Object.FindObjectsOfType<BulletHoles>(), h => h.transform.IsChildOf(plane.FuselageBack.transform));
     }
 
     /// <summary>A standing AI bot as a spawned bot is built: its body on a layer bullets pass, its
@@ -474,62 +471,29 @@ public class WeaponTests : GameTest
         Shoot(Find("Range Ball").transform.position, 5f);
         Assert.True(Find<Rigidbody>("Range Ball").velocity.z > 0f);
 
-        other.playerPickupItemsScript.EquipedItem = "M4";
-        Run(0.2f);
-        Shoot(other.playerWeaponM4Script.weaponGM.GetComponentInChildren<ShootPlayerItem>().transform.position, 4f);
+        // Bob's AK and belt grenade are shot from in front of him.
+        Shoot(other.playerWeaponAKScript.weaponGM.GetComponentInChildren<ShootPlayerItem>().transform.position, -4f);
         Assert.Equal("None", other.playerPickupItemsScript.EquipedItem);
         Assert.NotNull(Object.FindObjectOfType<MetalHitEffect>());
 
         Run(1f);
-        Shoot(other.playerThrowGrenadeScript.BeltGrenade2.transform.position, 6f);
+        Shoot(other.playerThrowGrenadeScript.BeltGrenade1.transform.position, -6f);
         Run(0.2f);
         Assert.True(other.playerHealthScript.isDead);
         Assert.Equal("Ann killed Bob", Text("CaseOfDeath Text"));
     }
 
-    static void Set(object target, string name, object value)
-    {
-        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-    }
-
-    /// <summary>A bullet of the given script as a scene would hold it: tracer, mesh and the player's effects.</summary>
-    GameObject BulletOf<T>(string name) where T : MonoBehaviour
-    {
-        Weapon_Bullet player = me.playerWeaponM4Script.bulletPrefab.GetComponent<Weapon_Bullet>();
-        GameObject go = Scenes.Obj(name);
-        T b = go.AddComponent<T>();
-        Set(b, "mask", player.mask);
-        Set(b, "Player", me.gameObject);
-        Set(b, "ShootersPlayerScript", me.playerShootScript);
-        GameObject tracer = Scenes.Obj(name + " Tracer", go.transform);
-        Set(b, "bulletTracer", tracer);
-        Set(b, "bulletTracerMesh", Scenes.Obj(name + " Tracer Mesh", tracer.transform));
-        Set(b, "BulletHolePrefab", Field(player, "BulletHolePrefab"));
-        Set(b, "ImpactFragmentsPrefab", Field(player, "ImpactFragmentsPrefab"));
-        if (typeof(T) == typeof(Weapon_M4_Bullet)) Set(b, "bloodCharacterHitPrefab", Field(player, "bloodCharacterHitPrefab"));
-        go.SetActive(false);
-        return go;
-    }
-
     [Fact]
     public void W18_TheLiveGrenadeTheWorldM4AndThePlayerBulletDamageWhatTheyHit()
     {
-        Play();
-        Face(6f);
-        // A live grenade the server spawns at the second player's feet.
-        GameObject grenade = null;
-        Engine.Build(() =>
-        {
-            grenade = Scenes.Blank("Live Grenade", null, other.transform.position + new Vector3(3.5f, -0.9f, 0f), new Vector3(0.1f, 0.1f, 0.1f));
-            grenade.AddComponent<NetworkIdentity>();
-            Weapon_LiveGrenade live = grenade.AddComponent<Weapon_LiveGrenade>();
-            live.explotionMask = me.playerThrowGrenadeScript.explotionMask;
-            live.lineCastMask = me.playerThrowGrenadeScript.lineCastMask;
-            live.grenadeFxPrefab = me.playerThrowGrenadeScript.grenadeFxPrefab;
-            live.grenadeMeshToHideAfterExploding = new[] { grenade.GetComponent<MeshRenderer>() };
-            live.nameOfPlayerThatThrewMe = me.name;
-        });
-        NetworkServer.Spawn(grenade);
+        OpenScene("Weapon Test Scene");
+        // The rigs are the joined client Tester's.
+        Player_ScriptsRef tester = Object.FindObjectsOfType<Player_ID>().Single(p => p.playerCustomName == "Tester").GetComponent<Player_ScriptsRef>();
+        // Bob joins where the grenade lies 3.5 m away and the world M4 points.
+        other = JoiningClient.Join("Bob", 2, new Vector3(-22f, 1f, 8f));
+        // The legacy player bullet fired at the wall when the scene opened.
+        Assert.NotNull(Find("Target Wall").GetComponentInChildren<BulletHoles>());
+        GameObject grenade = Find("Live Grenade");
         Run(3.1f);
         Assert.False(grenade.GetComponent<MeshRenderer>().enabled);
         Assert.InRange(other.playerHealthScript.health, 1, 99);
@@ -537,43 +501,16 @@ public class WeaponTests : GameTest
         Run(2f);
         Assert.True(grenade == null);
 
-        // A world M4 in front of the local player, aimed at the second one.
+        // The world M4's button fires it at Bob.
         int health = other.playerHealthScript.health;
-        Weapon_M4 m4 = null;
-        Engine.Build(() =>
-        {
-            GameObject gun = Scenes.Obj("World M4", null, me.transform.position + new Vector3(0f, 0.4f, 1f));
-            gun.AddComponent<NetworkIdentity>();
-            gun.AddComponent<Rigidbody>().isKinematic = true;
-            m4 = gun.AddComponent<Weapon_M4>();
-            m4.bulletSpawnTrans = m4.shellEjectSpawnTrans = m4.muzzleFlashTrans = gun.transform;
-            m4.laserSpawnTrans = Scenes.Obj("World M4 Laser", gun.transform).transform;
-            m4.m4BulletPrefab = BulletOf<Weapon_M4_Bullet>("World M4 Bullet");
-            GameObject flash = Scenes.Obj("World M4 Flash");
-            flash.AddComponent<weapon_muzzleFlashMedium>().muzzleFlashes = new[] { Scenes.Obj("World M4 Flash Variant", flash.transform) };
-            flash.GetComponent<weapon_muzzleFlashMedium>().spriteFlash = Scenes.Obj("World M4 Flash Sprite", flash.transform);
-            m4.muzzleFlashPrefab = Engine.MakePrefab(flash);
-            m4.ShellPrefab = me.playerWeaponM4Script.shellPrefab;
-            Set(m4, "shootAudioSource", gun.AddComponent<AudioSource>());
-            Set(m4, "reloadAudioSource", gun.AddComponent<AudioSource>());
-            Set(m4, "dryFireClip", new AudioClip { name = "World M4 Dry Fire" });
-        });
-        NetworkServer.Spawn(m4.gameObject);
-        m4.ShootM4(0);
+        Weapon_M4 m4 = Find<Weapon_M4>("World M4");
+        Click("Button Shoot World M4");
         Run(0.3f);
         Assert.Equal(29, m4.ammoInClip);
-        Assert.Equal(health - me.playerShootScript.damage, other.playerHealthScript.health);
+        Assert.Equal(health - tester.playerShootScript.damage, other.playerHealthScript.health);
         m4.ammoInClip = 0;
-        m4.ShootM4(0);
+        Click("Button Shoot World M4");
         Assert.Equal("World M4 Dry Fire", ((AudioSource)Field(m4, "reloadAudioSource")).clip.name);
-
-        // The legacy player bullet into the wall.
-        GameObject template = null;
-        Engine.Build(() => template = BulletOf<Player_Bullet>("Player Bullet"));
-        GameObject bullet = (GameObject)Object.Instantiate(template, Find("Target Wall").transform.position + new Vector3(-6f, 0f, -5f), Quaternion.identity);
-        bullet.SetActive(true);
-        Run(0.5f);
-        Assert.NotNull(Find("Target Wall").GetComponentInChildren<BulletHoles>());
     }
 
     [Fact]

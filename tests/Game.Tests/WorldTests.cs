@@ -1,7 +1,6 @@
 // The world and its AI in the Town CTF level (E1-E7): breakable buildings, trees and seeds, clouds
 // and dust, the tornado, the tower, the impact sound, the cat, the co-op enemy and the gunner. The
-// test scripts (E8), each in the small scene it is made for.
-using Action = System.Action;
+// test scripts (E8), each in the start's small scene made for it.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -128,12 +127,9 @@ public class WorldTests : GameTest
         Assert.InRange(first.childCount, 1, 2);
         Assert.InRange(field.position.z, 7f * 1.4f, 7f * 1.6f);
 
-        Transform dust = Find("Relative Motion Particles").transform;
+        Transform dust = Find("Envi_RelMotionParticlesPrefab").transform;
         Assert.Equal(500, dust.childCount);
-        Camera.main.transform.position += new Vector3(100f, 0f, 0f);
         Run(1.3f);
-        Assert.All(dust.GetComponentsInChildren<Envi_RelMotionParticle>(), p =>
-            Assert.True(Vector3.Distance(p.transform.position, Camera.main.transform.position) < 41f));
 
         // At 8 s a new cloud comes in at z -500; at 10 s the old cloud past x -500 and the field's past z 500 are gone.
         Run(7.5f);
@@ -148,6 +144,16 @@ public class WorldTests : GameTest
         Assert.True(Time.time > 59f);
         Assert.True(Vector3.Distance(before, last.position) < 1f);
         Assert.Same(field, last.parent);
+
+        // The dust goes with the player's camera on a 40 m walk.
+        Player_ScriptsRef player = Spawn();
+        Vector3 start = player.transform.position;
+        Input.Press(KeyCode.A);
+        while (Vector3.Distance(start, player.transform.position) < 40f && Time.time < 90f) Engine.Step(Frame);
+        Input.Release(KeyCode.A);
+        Run(0.5f);
+        Assert.All(dust.GetComponentsInChildren<Envi_RelMotionParticle>(), p =>
+            Assert.True(Vector3.Distance(p.transform.position, player.playerCamScript.PlayerCam.transform.position) < 41f));
     }
 
     [Fact]
@@ -241,11 +247,12 @@ public class WorldTests : GameTest
         Player_ScriptsRef player = Spawn();
         AI_Gunner gunner = Find<AI_Gunner>("Gunner");
         player.rb.position = player.transform.position = gunner.transform.position + new Vector3(0f, 0f, 16f);
-        Run(9f);
+        bool fired = false;
+        for (int i = 0; i < 540; i++) { Engine.Step(Frame); fired |= Object.FindObjectsOfType<Weapon_Bullet>().Any(b => b.name == "Gunner Tracer(Clone)"); }
         Assert.Same(player.transform, gunner.TargetTrans);
         Assert.InRange(Vector3.Distance(gunner.transform.position, player.transform.position), 6.5f, 8.5f);
         Assert.True(Vector3.Angle(gunner.gun.transform.forward, player.transform.position - gunner.gun.transform.position) < 5f);
-        Assert.True(Object.FindObjectsOfType<Weapon_Bullet>().Any(b => b.name == "Gunner Tracer(Clone)"));
+        Assert.True(fired);
 
         // The cat loses its player (more than 5 away at its 5 s check) and walks into the house.
         Animal_Cat cat = Find<Animal_Cat>("Cat");
@@ -261,41 +268,13 @@ public class WorldTests : GameTest
         Assert.True(wall.isBroken);
     }
 
-    // ---- E8: the test scripts, each in its own small scene ----
-
-    void TestScene(Action build)
-    {
-        Engine.RegisterScene("Test Scene", build);
-        Load("Test Scene");
-    }
-
-    static GameObject Floor() { return Scenes.Blank("Floor", null, new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f)); }
-
-    static Camera MainCamera(Vector3 position)
-    {
-        Camera cam = Scenes.Add<Camera>("Camera", null, position);
-        cam.tag = "MainCamera";
-        return cam;
-    }
+    // ---- E8: the test scripts, each in the start's small scene made for it ----
 
     [Fact]
     public void E8_PhysicsTesterPutsItsObjectsBackEvery14Seconds()
     {
-        PhysicsTester tester = null;
-        TestScene(() =>
-        {
-            Floor();
-            tester = Scenes.Add<PhysicsTester>("Physics Tester");
-            tester.testOBJs = new GameObject[2];
-            tester.testOBJsSpawnTrans = new Transform[2];
-            for (int i = 0; i < 2; i++)
-            {
-                tester.testOBJsSpawnTrans[i] = Scenes.Obj("Spawn " + i, null, new Vector3(3f * i, 4f, 0f)).transform;
-                tester.testOBJs[i] = Scenes.Blank("Test Body " + i, null, new Vector3(3f * i, 4f, 0f), Vector3.one);
-                tester.testOBJs[i].AddComponent<Rigidbody>();
-            }
-        });
-        Rigidbody body = tester.testOBJs[1].GetComponent<Rigidbody>();
+        OpenScene("Physics Tester");
+        Rigidbody body = Find<Rigidbody>("Test Body 1");
         body.velocity = new Vector3(5f, 0f, 0f);
         Run(13.9f);
         Assert.True(body.position.x > 20f);
@@ -314,12 +293,7 @@ public class WorldTests : GameTest
     [Fact]
     public void E8_ProcedualMovementClonesItselfOncePerFrame()
     {
-        TestScene(() =>
-        {
-            ProcedualMovement_1 p = Scenes.Blank("Mover", null, Vector3.zero, Vector3.one).AddComponent<ProcedualMovement_1>();
-            p.SelfToClone = p.gameObject;
-            p.maxIterations = 5;
-        });
+        OpenScene("Procedual Movement");
         for (int frame = 1; frame <= 4; frame++)
         {
             ProcedualMovement_1[] chain = Chain();
@@ -338,12 +312,8 @@ public class WorldTests : GameTest
     [Fact]
     public void E8_RotateByMouseTurnsAndTheWheelZooms()
     {
-        RotateByMouseInputTest rotate = null;
-        TestScene(() =>
-        {
-            rotate = Scenes.Add<RotateByMouseInputTest>("Rotator");
-            rotate.cam = MainCamera(new Vector3(0f, 0f, -5f));
-        });
+        OpenScene("Rotate By Mouse");
+        RotateByMouseInputTest rotate = Find<RotateByMouseInputTest>("Rotator");
         Input.MoveMouse(30f, 0f, 2f);
         Engine.Step(Frame);
         Assert.Equal(30f * 0.1f * 100f * Frame, rotate.transform.eulerAngles.y, 2);
@@ -357,45 +327,20 @@ public class WorldTests : GameTest
     [Fact]
     public void E8_TheObjectLooksAtTheMousePoint()
     {
-        Test_LookAtMousePointer look = null;
-        TestScene(() =>
-        {
-            MainCamera(Vector3.zero);
-            look = Scenes.Add<Test_LookAtMousePointer>("Looker", null, new Vector3(0f, 0f, 1f));
-        });
+        OpenScene("Look At Mouse Pointer");
+        Test_LookAtMousePointer look = Find<Test_LookAtMousePointer>("Looker");
         Input.MoveMouse(400f, 100f);
         Engine.Step(Frame);
         Vector3 point = Camera.main.ScreenPointToRay(Input.mousePosition).GetPoint(4f);
         Assert.True(Vector3.Angle(look.transform.forward, point - look.transform.position) < 0.5f);
     }
 
-    /// <summary>The ray prefab: a line, a start cube and a finish cube (tagged "Snow") under it.</summary>
-    static GameObject RayPrefab()
-    {
-        GameObject go = Scenes.Obj("Ray To Floor");
-        Test_RayCastToFloor ray = go.AddComponent<Test_RayCastToFloor>();
-        ray.lr = go.AddComponent<LineRenderer>();
-        ray.cubeStart = Scenes.Blank("Cube Start", go.transform, Vector3.zero, Vector3.one);
-        ray.cubeFinish = Scenes.Blank("Cube Finish", go.transform, Vector3.zero, Vector3.one);
-        ray.cubeFinish.tag = "Snow";
-        return go;
-    }
-
     [Fact]
     public void E8_TheRayPlacesACubeOnTheFloorAndTheSpawnerMakesAGrid()
     {
-        Test_RayCastToFloor ray = null;
-        Test_RayCastToFloorSpawer grid = null;
-        TestScene(() =>
-        {
-            Floor();
-            GameObject one = RayPrefab();
-            one.transform.position = new Vector3(-10f, 5f, 0f);
-            ray = one.GetComponent<Test_RayCastToFloor>();
-            grid = Scenes.Add<Test_RayCastToFloorSpawer>("Ray Spawner", null, new Vector3(0f, 5f, 0f));
-            grid.rayCastToFloorPrefab = Engine.MakePrefab(RayPrefab());
-            grid.matrixSize = 3;
-        });
+        OpenScene("Ray Cast To Floor");
+        Test_RayCastToFloor ray = Find<Test_RayCastToFloor>("Ray To Floor");
+        Test_RayCastToFloorSpawer grid = Find<Test_RayCastToFloorSpawer>("Ray Spawner");
         Transform cube = ray.cubeFinish.transform;
         Assert.Equal(new Vector3(-10f, 0f, 0f), cube.position);
         Assert.Same(Find("Floor").transform, cube.parent);
@@ -417,33 +362,12 @@ public class WorldTests : GameTest
     [Fact]
     public void E8_StressTestIKAndCharacterSpinLerpJumpAndWalk()
     {
-        aStressTestCharacter c = null;
-        aStressTestAnimIK ik = null;
-        TestScene(() =>
-        {
-            Floor();
-            GameObject body = Scenes.Blank("Stress Character", null, new Vector3(0f, 1f, 0f), new Vector3(0.6f, 2f, 0.6f));
-            c = body.AddComponent<aStressTestCharacter>();
-            c.rb = body.AddComponent<Rigidbody>();
-            c.rb.mass = 50f;
-            c.rb.constraints = RigidbodyConstraints.FreezeRotation;
-            c.anim = body.AddComponent<Animator>();
-            c.mask = 1;
-            c.lerpTrans_1 = Scenes.Obj("Pivot 1", null, new Vector3(5f, 3f, 5f)).transform;
-            c.lerpTrans_1_Target = Scenes.Obj("Target 1", c.lerpTrans_1, new Vector3(2f, 0f, 0f)).transform;
-            c.lerpTrans_2 = Scenes.Obj("Pivot 2", null, new Vector3(-5f, 3f, 5f)).transform;
-            c.lerpTrans_2_Target = Scenes.Obj("Target 2", c.lerpTrans_2, new Vector3(0f, 0f, 2f)).transform;
-            c.lerpOBJ_1 = Scenes.Obj("Lerp Object 1").transform;
-            c.lerpOBJ_2 = Scenes.Obj("Lerp Object 2").transform;
-            c.rayHitObj = Scenes.Obj("Marker 1").transform;
-            c.rayHitObj2 = Scenes.Obj("Marker 2").transform;
-            GameObject figure = Scenes.Obj("IK Figure", null, new Vector3(0f, 0f, 3f));
-            ik = figure.AddComponent<aStressTestAnimIK>();
-            ik.anim = figure.AddComponent<Animator>();
-            ik.lerpOBJ_1 = c.lerpOBJ_1;
-        });
+        OpenScene("Stress Test");
+        aStressTestCharacter c = Find<aStressTestCharacter>("Stress Character");
+        aStressTestAnimIK ik = Find<aStressTestAnimIK>("IK Figure");
         Run(1f);
-        Assert.Equal(70f * Time.time, c.lerpTrans_1.eulerAngles.y, 1);
+        // The menu's first frame came before the scene.
+        Assert.Equal(70f * (Time.time - Frame), c.lerpTrans_1.eulerAngles.y, 1);
         Assert.True(Vector3.Distance(c.lerpOBJ_1.position, c.lerpTrans_1_Target.position) < 0.5f);
         Assert.Equal(0f, c.rayHitObj.position.y, 3);
         Assert.Equal(c.lerpTrans_2_Target.position.x, c.rayHitObj2.position.x, 3);

@@ -14,7 +14,9 @@ namespace UnityEngine.Networking
         internal static int listenPort;
         static uint nextNetId = 1;
         internal static Dictionary<NetworkInstanceId, NetworkIdentity> objects = new Dictionary<NetworkInstanceId, NetworkIdentity>();
-        static NetworkServer() { Engine.Resetting += () => { active = false; listenPort = 0; nextNetId = 1; objects.Clear(); }; }
+        // The connections that have added a player: the host's own and the clients that joined.
+        internal static List<NetworkConnection> connections = new List<NetworkConnection>();
+        static NetworkServer() { Engine.Resetting += () => { active = false; listenPort = 0; nextNetId = 1; objects.Clear(); connections.Clear(); }; }
 
         /// <summary>The scene's objects with a NetworkIdentity get their netId and start on server and client (before Start).</summary>
         internal static void SpawnSceneObjects()
@@ -27,6 +29,7 @@ namespace UnityEngine.Networking
         {
             NetworkIdentity identity = player.GetComponent<NetworkIdentity>();
             if (identity == null) { Debug.LogError("AddPlayer: playerGameObject has no NetworkIdentity. Please add a NetworkIdentity to " + player); return false; }
+            if (!connections.Contains(conn)) connections.Add(conn);
             conn.playerControllers.Add(new PlayerController { gameObject = player, playerControllerId = playerControllerId });
             identity.owner = conn;
             identity.isLocal = conn.isLocal;
@@ -49,7 +52,7 @@ namespace UnityEngine.Networking
         internal static void Clear()
         {
             objects.Clear();
-            if (NetworkManager.singleton != null) NetworkManager.singleton.localConnection.playerControllers.Clear();
+            foreach (NetworkConnection conn in connections) conn.playerControllers.Clear();
         }
 
         public static void Spawn(GameObject obj)
@@ -115,7 +118,7 @@ namespace UnityEngine.Networking
 
         public int numPlayers
         {
-            get { return NetworkServer.active ? localConnection.playerControllers.Count(p => p.gameObject != null) : 0; }
+            get { return NetworkServer.active ? NetworkServer.connections.Sum(c => c.playerControllers.Count(p => p.gameObject != null)) : 0; }
         }
 
         static NetworkManager() { Engine.Resetting += () => { singleton = null; networkSceneName = ""; }; }
