@@ -28,7 +28,6 @@ public class JoiningClient : MonoBehaviour
         client.team = team;
         client.conn = new NetworkConnection { connectionId = ++lastConnectionId, address = "client " + name };
         client.StartCoroutine(client.AddPlayer(at));
-        Debug.Log(name + " joined as " + client.player.name);
         return client.player;
     }
 
@@ -38,6 +37,7 @@ public class JoiningClient : MonoBehaviour
         NetworkManager.singleton.OnServerAddPlayer(conn, 0);
         player = conn.playerControllers[0].gameObject.GetComponent<Player_ScriptsRef>();
         GameObject go = player.gameObject;
+        Debug.Log(playerName + " plays " + go.name);
         // The client sends once its player has started there.
         yield return null;
         _LevelSettingsToPlayer ls = player.levelSettingsToPlayerScript;

@@ -22,7 +22,7 @@ public static partial class Scenes
     public const int ItemLayer = 11;
     /// <summary>A head shot off (Player_Death.HeadOff).</summary>
     public const int HeadOffLayer = 26;
-    /// <summary>What shots and walls don't see: fragments, debris, the triggers of lifts and platforms.</summary>
+    /// <summary>What shots and walls don't see: shells, fragments, debris, the triggers of lifts and platforms.</summary>
     public const int IgnoreRaycastLayer = 2;
 
     const int World = 1 << 0;
@@ -801,6 +801,7 @@ public static partial class Scenes
     static GameObject ShellPrefab()
     {
         GameObject go = Blank("Shell", null, Vector3.zero, new Vector3(0.01f, 0.01f, 0.03f));
+        go.layer = IgnoreRaycastLayer; // out of the shots that follow it
         go.AddComponent<Rigidbody>().mass = 0.01f;
         BulletShells shell = go.AddComponent<BulletShells>();
         SetField(shell, "audioSource", go.AddComponent<AudioSource>());

@@ -135,12 +135,15 @@ public static class Program
 
     static void Show(string name)
     {
-        GameObject go = Engine.FindAny(name);
-        if (go == null) { Console.WriteLine("[" + name + "] no such object"); return; }
-        Text text = go.GetComponent<Text>();
-        Player_Health health = go.GetComponent<Player_Health>();
-        Renderer look = go.GetComponent<Renderer>();
-        Console.WriteLine("[" + name + "] " + (go.activeInHierarchy ? "active" : "inactive") + " position " + go.transform.position + " rotation " + go.transform.eulerAngles
-            + (text != null ? " text \"" + text.text + "\"" : "") + (health != null ? " health " + health.health : "") + (look != null && !look.enabled ? " hidden" : ""));
+        GameObject[] all = Engine.FindAll(name);
+        if (all.Length == 0) Console.WriteLine("[" + name + "] no such object");
+        foreach (GameObject go in all)
+        {
+            Text text = go.GetComponent<Text>();
+            Player_Health health = go.GetComponent<Player_Health>();
+            Renderer look = go.GetComponent<Renderer>();
+            Console.WriteLine("[" + name + "] " + (go.activeInHierarchy ? "active" : "inactive") + " position " + go.transform.position + " rotation " + go.transform.eulerAngles
+                + (text != null ? " text \"" + text.text + "\"" : "") + (health != null ? " health " + health.health : "") + (look != null && !look.enabled ? " hidden" : ""));
+        }
     }
 }

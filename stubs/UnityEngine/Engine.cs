@@ -104,8 +104,8 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>For the host: the first object of that name, active or not (GameObject.Find sees active ones only).</summary>
-        public static GameObject FindAny(string name) { return AllObjects().FirstOrDefault(g => g.name == name && !g.transform.root.gameObject.isPrefab); }
+        /// <summary>For the host: the objects of that name, active or not (GameObject.Find sees the first active one only).</summary>
+        public static GameObject[] FindAll(string name) { return AllObjects().Where(g => g.name == name && !g.transform.root.gameObject.isPrefab).ToArray(); }
 
         // ---- registry ----
         internal static bool IsLive(GameObject go) { return !go.destroyed; }
