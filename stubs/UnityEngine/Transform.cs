@@ -27,6 +27,8 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == parentField) return;
+            // As the engine does, a parent that is this transform or one of its children is refused.
+            if (p != null && p.IsChildOf(this)) return;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
             bool wasRoot = parentField == null;
