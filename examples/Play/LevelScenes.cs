@@ -74,7 +74,9 @@ public static partial class Scenes
         ls.spawnBoundsTeam1MeshRend = SpawnArea("Spawn Area Team 1", new Vector3(lobby ? -8f : -25f, 2f, 0f));
         ls.spawnBoundsTeam2MeshRend = SpawnArea("Spawn Area Team 2", new Vector3(lobby ? 8f : 25f, 2f, 0f));
         ls.musicPosAudioS = lsGo.AddComponent<AudioSource>();
+        ls.musicPosAudioS.clip = MakeClip("Music Positive");
         ls.musicNegAudioS = lsGo.AddComponent<AudioSource>();
+        ls.musicNegAudioS.clip = MakeClip("Music Negative");
         ls.particleSysGenImpact = Add<ParticleSystem>("General Impact Particles", lsGo.transform);
         Hud(ls);
         OnFootWorld(ls, lobby);

@@ -52,10 +52,12 @@ public static partial class Scenes
         return go;
     }
 
+    /// <summary>A source with its inspector clip (a 1 s blank); scripts that pick a clip set their own.</summary>
     static AudioSource MakeSound(string name, Transform parent)
     {
         AudioSource a = Add<AudioSource>(name, parent);
         a.playOnAwake = false;
+        a.clip = MakeClip(name);
         return a;
     }
 
@@ -771,7 +773,7 @@ public static partial class Scenes
         Engine.MakePrefab(squirt);
 
         GameObject hit = MakeShape("Blood Hit", null, Vector3.zero);
-        hit.AddComponent<AudioSource>();
+        hit.AddComponent<AudioSource>().clip = MakeClip("Blood Hit");
         GameObject hole = MakeShape("Blood Hit Variant", hit.transform, Vector3.zero);
         hole.SetActive(false);
         Player_bloodHitEffect effect = hit.AddComponent<Player_bloodHitEffect>();

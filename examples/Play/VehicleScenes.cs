@@ -221,6 +221,7 @@ public static partial class Scenes
         b.audioClipEngine = MakeClip("Biplane Engine");
         b.biplaneAudioTrans = Obj("Biplane Break Audio", t).transform;
         b.biplaneBreakAudioSource = b.biplaneAudioTrans.gameObject.AddComponent<AudioSource>();
+        b.biplaneBreakAudioSource.clip = MakeClip("Biplane Break");
 
         // The wings carry whoever stands on them; the nose trigger is led ahead by the plane's speed.
         foreach (GameObject wing in new[] { b.WingBottomL1, b.WingBottomR1 })

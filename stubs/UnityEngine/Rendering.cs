@@ -1,6 +1,7 @@
 // Stand-in for Unity's rendering, animation, audio and effects components: they hold their values
 // and do nothing else (no image, no sound). The Animator keeps its parameters and IK targets; a
-// SkinnedMeshRenderer keeps its blend shape weights; Camera.main and ScreenPointToRay work.
+// SkinnedMeshRenderer keeps its blend shape weights; Camera.main and ScreenPointToRay work; an
+// AudioSource plays for as long as its clip lasts.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -90,9 +91,15 @@ namespace UnityEngine
         public bool loop, playOnAwake = true, mute;
         public AudioRolloffMode rolloffMode;
         [System.NonSerialized] bool playing;
-        public bool isPlaying { get { return playing; } }
-        public void Play() { playing = true; }
-        public void Play(ulong delay) { playing = true; }
+        [System.NonSerialized] float endTime;
+        // A play that does not loop ends after the clip's length over the pitch's size.
+        public bool isPlaying { get { return playing && (loop || Time.time < endTime); } }
+        public void Play()
+        {
+            playing = true;
+            endTime = Time.time + (clip != null ? clip.length : 0f) / Mathf.Max(Mathf.Abs(pitch), 1e-6f);
+        }
+        public void Play(ulong delay) { Play(); }
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { playing = false; }

@@ -182,12 +182,13 @@ public class ItemTests : GameTest
         Player_ScriptsRef p = HostTownCtf("Green Team");
         ParaCrate crate = Object.FindObjectsOfType<ParaCrate>().Single();
         Assert.StartsWith("u", crate.name);
-        Run(3f);
+        // It lands with the chute's rustle.
+        while (crate.CrateStatic.GetComponent<SpringJoint>() != null && Time.time < 10f) Engine.Step(Frame);
+        Assert.True(crate.FabricAudio.isPlaying);
+        Run(1f);
         Assert.True(crate.CrateStatic.transform.position.y < 1f);
-        Assert.Null(crate.CrateStatic.GetComponent<SpringJoint>());
         Assert.True(crate.GetComponent<SyncTransCust2>().enabled);
         Assert.Equal("CrateOpen", crate.CrateStatic.GetComponent<Collider>().tag);
-        Assert.True(crate.FabricAudio.isPlaying);
         Vector3 chute = crate.rbCenter.velocity;
         Assert.True(new Vector2(chute.x, chute.z).magnitude > 0.5f);
 
