@@ -321,8 +321,9 @@ public static partial class Scenes
         // ledges, the dust, the sounds and the masks (never the player's own layers).
         PlayerMovement move = ps.playerMovementScript;
         move.groundedRayPointTrans = Obj("Ground Ray Point", t, new Vector3(0f, -0.9f, 0f)).transform;
-        // The ledge ray at the chest: the hands take a ledge about 1.3 m above the feet.
-        move.wallGrabRayPointTrans = Obj("Ledge Grab Ray Point", t, new Vector3(0f, 0.3f, 0f)).transform;
+        // The ledge ray at the waist: the hands take a ledge about 1.2 m above the feet, low enough that
+        // the climb's push lifts the feet over it.
+        move.wallGrabRayPointTrans = Obj("Ledge Grab Ray Point", t, new Vector3(0f, 0.05f, 0f)).transform;
         move.wallGrabTempBoxVis = MakeShape("Ledge Grab Marker", t, new Vector3(0f, 0.3f, 0.3f));
         move.grabLedgeLHandTrans = Obj("Ledge Hand Target L", t, new Vector3(-0.25f, 0.8f, 0.35f)).transform;
         move.grabLedgeRHandTrans = Obj("Ledge Hand Target R", t, new Vector3(0.25f, 0.8f, 0.35f)).transform;

@@ -106,7 +106,7 @@ namespace UnityEngine
         }
     }
 
-    // Joints hold their values; nothing is simulated.
+    // Joints hold their values; a hinge or fixed joint without a connected body holds its body in place.
     public class Joint : Component
     {
         public Rigidbody connectedBody;
@@ -204,6 +204,13 @@ namespace UnityEngine
         // One fixed step: gravity, gathered forces, drag, constraints, then the move.
         internal void Integrate(float dt)
         {
+            Joint joint = GetComponent<Joint>();
+            if (joint != null && !(joint is SpringJoint) && joint.connectedBody == null)
+            {
+                velocity = angularVelocity = preVelocity = lastMove = Vector3.zero;
+                force = acceleration = torque = angularAcceleration = Vector3.zero;
+                return;
+            }
             if (useGravity) velocity += Physics.gravity * dt;
             velocity += (force / Mass + acceleration) * dt;
             if (torque.sqrMagnitude > 0f) angularVelocity += torque / Inertia() * dt;

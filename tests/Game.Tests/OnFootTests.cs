@@ -187,26 +187,39 @@ public class OnFootTests : GameTest
         Place(new Vector3(-30f, 0f, -29.15f), 180f);
         Input.Press(KeyCode.W);
         Press(KeyCode.Space);
-        Run(0.3f);
+        Run(0.4f);
         Assert.True(m.isGrabbingLedge);
         Assert.NotNull(p.GetComponent<HingeJoint>());
         Assert.Same(m.grabLedgeLHandTrans, p.playerAnimScript.ikTargetLeftHand);
         Assert.InRange(m.grabLedgeLHandTrans.position.y, 2.35f, 2.45f);
+        // The hinge without a connected body holds the player at the ledge.
+        float hang = p.transform.position.y;
+        Run(1f);
+        Assert.Equal(hang, p.transform.position.y, 3);
         Let(KeyCode.W);
         Press(KeyCode.W);
         Assert.False(m.isGrabbingLedge);
         Assert.InRange(rb.velocity.y, 4.5f, 5f);
-        Run(2f);
+        // Up over the ledge, W walks onto its top (1 m deep).
+        Run(0.2f);
+        Hold(0.35f, KeyCode.W);
+        Let(KeyCode.W);
+        Assert.True(m.is_grounded);
+        Assert.InRange(p.transform.position.y, 3.3f, 3.4f);
+        Assert.InRange(p.transform.position.z, -30.5f, -29.5f);
 
         Place(new Vector3(-30f, 0f, -29.15f), 180f);
         Input.Press(KeyCode.W);
         Press(KeyCode.Space);
-        Run(0.3f);
+        Run(0.4f);
         Assert.True(m.isGrabbingLedge);
         Let(KeyCode.W);
+        hang = p.transform.position.y;
         Press(KeyCode.S);
         Assert.False(m.isGrabbingLedge);
         Assert.Null(p.playerAnimScript.ikTargetLeftHand);
+        Run(0.3f);
+        Assert.True(p.transform.position.y < hang - 0.2f);
     }
 
     [Fact]
