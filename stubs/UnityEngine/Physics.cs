@@ -549,9 +549,29 @@ namespace UnityEngine
                     for (int j = 0; j < 3; j++) g[i] += Math.Abs(Vector3.Dot(target.Axis(i), cast.Axis(j))) * Get(cast.ext, j);
                 return target.RayBox(new Vector3(g[0], g[1], g[2]), o, d, out t, out n, out inside);
             }
-            if (isBox) return RayBox(Vector3.one * radius, o, d, out t, out n, out inside);
+            if (isBox && radius > 0f) return RoundedBox(radius, o, d, out t, out n, out inside);
+            if (isBox) return RayBox(Vector3.zero, o, d, out t, out n, out inside);
             return RayRound(r + radius, o, d, out t, out n, out inside);
         }
+
+        // A ray against the box grown by a radius with rounded edges and corners: the first of the three
+        // boxes grown along one axis each and the twelve edges grown round.
+        bool RoundedBox(float radius, Vector3 o, Vector3 d, out float t, out Vector3 n, out bool inside)
+        {
+            t = float.MaxValue; n = Vector3.zero;
+            inside = Distance(o) < radius;
+            if (inside) { t = 0f; return true; }
+            for (int i = 0; i < 3; i++)
+                if (RayBox(Unit(i) * radius, o, d, out float ti, out Vector3 ni, out bool _) && ti < t) { t = ti; n = ni; }
+            for (int i = 0; i < 3; i++)
+            {
+                Vector3 e = Axis(i) * Get(ext, i), u = Axis((i + 1) % 3) * Get(ext, (i + 1) % 3), w = Axis((i + 2) % 3) * Get(ext, (i + 2) % 3);
+                foreach (Vector3 c in new[] { u + w, u - w, -u + w, -u - w })
+                    if (Round(center + c - e, center + c + e, 0f).RayRound(radius, o, d, out float ti, out Vector3 ni, out bool _) && ti < t) { t = ti; n = ni; }
+            }
+            return t < float.MaxValue;
+        }
+        internal static Vector3 Unit(int i) { return i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward; }
 
         bool RayBox(Vector3 grow, Vector3 o, Vector3 d, out float t, out Vector3 n, out bool inside)
         {

@@ -24,10 +24,10 @@ public class VehicleTests : GameTest
         return Object.FindObjectsOfType<Biplane>().Single(b => Vector3.Distance(b.transform.position, at) < 1f);
     }
 
-    /// <summary>Puts the player on its feet 0.4 above a seat's boarding point, at rest.</summary>
-    static void StandAt(Player_ScriptsRef player, Transform enterPoint)
+    /// <summary>Puts the player on its feet 0.4 above a seat's boarding point (or off it by an offset), at rest.</summary>
+    static void StandAt(Player_ScriptsRef player, Transform enterPoint, Vector3 offset = default(Vector3))
     {
-        player.transform.position = enterPoint.position + Vector3.up * 1.4f;
+        player.transform.position = enterPoint.position + Vector3.up * 1.4f + offset;
         player.rb.velocity = Vector3.zero;
     }
 
@@ -36,7 +36,8 @@ public class VehicleTests : GameTest
     {
         Player_ScriptsRef me = HostTownCtf("Green Team");
         Biplane plane = PlaneAt("Biplane Spawn Point 1");
-        StandAt(me, plane.pilotEnterRaycastPos);
+        // 0.4 m beside the seat: its sphere cast meets the body's round foot before the explosion finder's box.
+        StandAt(me, plane.pilotEnterRaycastPos, plane.transform.right * 0.4f);
         Press(KeyCode.E);
         Run(0.2f);
         Assert.Same(plane.transform, me.transform.parent);
@@ -65,6 +66,13 @@ public class VehicleTests : GameTest
         Run(0.2f);
         Assert.Null(me.transform.parent);
         Assert.False(plane.isCoPiloted || me.playerVehiclesScript.isBiplaneCoPilot);
+
+        // And 0.3 m behind the pilot's seat.
+        Run(2f);
+        StandAt(me, plane.pilotEnterRaycastPos, -plane.transform.forward * 0.3f);
+        Press(KeyCode.E);
+        Run(0.2f);
+        Assert.True(plane.isPiloted && me.playerVehiclesScript.isBiplanePilot);
     }
 
     /// <summary>Boards a biplane's pilot seat with E.</summary>
