@@ -74,8 +74,6 @@ public static partial class Scenes
         Rigidbody rb = root.AddComponent<Rigidbody>();
         rb.mass = 50f;
         rb.angularDrag = 4f;
-        // The plain physics has no friction: the drag is what stops a player who lets go of the keys.
-        rb.drag = 1f;
         rb.constraints = RigidbodyConstraints.FreezeRotation;
 
         // Movement colliders: the pivot is the body's middle, 1 m above the feet. The first one
@@ -88,7 +86,7 @@ public static partial class Scenes
         BoxCollider chest = root.AddComponent<BoxCollider>();
         chest.center = new Vector3(0f, 0.1f, 0f); chest.size = new Vector3(0.5f, 0.8f, 0.35f);
         PhysicMaterial matDefault = new PhysicMaterial { name = "Player Default", dynamicFriction = 0.6f, staticFriction = 0.6f };
-        PhysicMaterial matUpperBody = new PhysicMaterial { name = "Player Upper Body" };
+        PhysicMaterial matUpperBody = new PhysicMaterial { name = "Player Upper Body", dynamicFriction = 0f, staticFriction = 0f };
         PhysicMaterial matDive = new PhysicMaterial { name = "Player Dive", bounciness = 0.1f, dynamicFriction = 0.2f, staticFriction = 0.2f };
         body.material = matDefault; upperBody.material = matUpperBody; chest.material = matDefault;
 

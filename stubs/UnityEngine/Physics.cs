@@ -239,71 +239,90 @@ namespace UnityEngine
 
         static float Get(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }
         static Vector3 Add(Vector3 v, int i, float f) { if (i == 0) v.x += f; else if (i == 1) v.y += f; else v.z += f; return v; }
-        static Bounds Shifted(Bounds b, Vector3 d) { b.center += d; return b; }
-        static bool Penetrating(Bounds a, Bounds b)
+        // Contact friction: the two colliders' materials averaged (the engine's default combine); a
+        // collider without one has the default material's 0.6. A wheel has its own grip instead, and a
+        // sphere rolls.
+        static float Friction(Collider a, Collider b, bool still)
         {
-            for (int i = 0; i < 3; i++)
-                if (Get(a.max, i) - Get(b.min, i) <= Slop || Get(b.max, i) - Get(a.min, i) <= Slop) return false;
-            return true;
+            if (a is WheelCollider || b is WheelCollider || a is SphereCollider || b is SphereCollider) return 0f;
+            PhysicMaterial ma = a.material ?? a.sharedMaterial, mb = b.material ?? b.sharedMaterial;
+            return ((ma == null ? 0.6f : still ? ma.staticFriction : ma.dynamicFriction) + (mb == null ? 0.6f : still ? mb.staticFriction : mb.dynamicFriction)) * 0.5f;
         }
 
         // Moves a body out of the static colliders (no rigidbody, or kinematic) its colliders sank into this
-        // step, by their bounds: the step's move is replayed axis by axis (up/down first) so that a body
-        // sliding on a floor is not stopped by the floor's edges; what was already inside goes out along the
-        // axis of least penetration. The velocity into the surface is zeroed.
+        // step, by their boxes in their own orientation (a capsule or sphere by the box around it): the
+        // step's move is replayed axis by axis (up/down first) so that a body sliding on a floor is not
+        // stopped by the floor's edges; what was already inside goes out along the axis of least
+        // penetration. The velocity into the surface is zeroed; where the step's move met it, friction
+        // then takes from the velocity along it up to the materials' share of what was taken.
         static void PushOut(Rigidbody rb, List<Entry> mine, List<Entry> allStatics)
         {
             Vector3 move = rb.lastMove, off = -move, fix = Vector3.zero, v = rb.velocity;
             Bounds region = mine[0].bounds;
-            foreach (Entry m in mine) { region.Encapsulate(m.bounds); region.Encapsulate(Shifted(m.bounds, -move)); }
+            foreach (Entry m in mine) { Bounds b = m.bounds; region.Encapsulate(b); b.center -= move; region.Encapsulate(b); }
             Vector3 lo = region.min, hi = region.max;
             List<Entry> statics = allStatics.Where(s => Touching(lo, hi, s.lo, s.hi, Slop) && !OneBody(rb, s.rb)).ToList();
             if (statics.Count == 0) return;
+            var stops = new List<(Vector3 n, float speed, List<(Collider, Collider)> pairs)>();
             foreach (int axis in new[] { 1, 0, 2 })
             {
                 float step = Get(move, axis);
                 off = Add(off, axis, step);
                 if (Math.Abs(step) < 1e-7f) continue;
-                foreach (Entry m in mine)
-                    foreach (Entry s in statics)
-                    {
-                        Bounds mb = Shifted(m.bounds, off);
-                        if (!Penetrating(mb, s.bounds) || ignored.Contains(Key(m.c, s.c))) continue;
-                        float pen = step > 0 ? Get(mb.max, axis) - Get(s.bounds.min, axis) : Get(s.bounds.max, axis) - Get(mb.min, axis);
-                        if (pen > Math.Abs(step) + Slop) continue;
-                        float push = step > 0 ? -pen : pen;
-                        off = Add(off, axis, push); fix = Add(fix, axis, push);
-                        if (Get(v, axis) * step > 0) v = Add(v, axis, -Get(v, axis));
-                    }
+                Vector3 back = PhysicsShape.Unit(axis) * (step > 0 ? -1f : 1f);
+                var met = new List<(Collider, Collider)>();
+                if (Get(v, axis) * step > 0) stops.Add((back, Math.Abs(Get(v, axis)), met));
+                for (int pass = 0; pass < 2; pass++)
+                    foreach (Entry m in mine)
+                        foreach (Entry s in statics)
+                        {
+                            float pen = StepDepth(m.shape.Moved(off), s.shape, back);
+                            if (pen <= 0f || pen > Math.Abs(step) + Slop || ignored.Contains(Key(m.c, s.c))) continue;
+                            if (pass == 0) { met.Add((m.c, s.c)); continue; }
+                            off += back * (pen + 1e-5f); fix += back * (pen + 1e-5f);   // a hair clear of the surface
+                            if (Get(v, axis) * step > 0) v = Add(v, axis, -Get(v, axis));
+                        }
             }
             foreach (Entry m in mine)
                 foreach (Entry s in statics)
                 {
-                    Bounds mb = Shifted(m.bounds, off);
-                    if (!Penetrating(mb, s.bounds) || ignored.Contains(Key(m.c, s.c))) continue;
+                    float depth = PhysicsShape.Separation(m.shape.Moved(off), s.shape, Vector3.zero, out Vector3 n, out float pen);
+                    if (depth <= Slop || ignored.Contains(Key(m.c, s.c))) continue;
                     // A capsule or sphere goes out along the line from the box to its core, as PhysX
                     // does: against a step's edge below its round end, that is up and back.
-                    if (!m.shape.isBox && s.shape.isBox && m.shape.Moved(off).OutOfBox(s.shape, out Vector3 push))
-                    {
-                        off += push; fix += push;
-                        float into = Vector3.Dot(v, push);
-                        if (into < 0f) v -= push * (into / push.sqrMagnitude);
-                        continue;
-                    }
-                    int axis = 0; float least = float.MaxValue;
-                    for (int i = 0; i < 3; i++)
-                    {
-                        float ov = Math.Min(Get(mb.max, i) - Get(s.bounds.min, i), Get(s.bounds.max, i) - Get(mb.min, i));
-                        if (ov < least) { least = ov; axis = i; }
-                    }
-                    float dir = Get(mb.center, axis) < Get(s.bounds.center, axis) ? -1f : 1f;
-                    off = Add(off, axis, dir * least); fix = Add(fix, axis, dir * least);
-                    if (Get(v, axis) * dir < 0) v = Add(v, axis, -Get(v, axis));
+                    Vector3 push = n * depth;
+                    if (!m.shape.isBox && s.shape.isBox && m.shape.Moved(off).OutOfBox(s.shape, out Vector3 round)) push = round;
+                    off += push; fix += push;
+                    float into = Vector3.Dot(v, push);
+                    if (into < 0f) v -= push * (into / push.sqrMagnitude);
                 }
+            // The colliders that met a surface together share its push, so their friction is averaged.
+            foreach (var (n, speed, pairs) in stops)
+            {
+                if (pairs.Count == 0) continue;
+                Vector3 along = v - n * Vector3.Dot(v, n);
+                float slide = along.magnitude;
+                if (slide <= pairs.Average(p => Friction(p.Item1, p.Item2, true)) * speed) v -= along;
+                else v -= along * (pairs.Average(p => Friction(p.Item1, p.Item2, false)) * speed / slide);
+            }
             rb.velocity = v;
             if (fix == Vector3.zero) return;
             rb.transform.position += fix;
             foreach (Entry m in mine) m.Set(m.shape.Moved(fix));
+        }
+
+        // How far a shape must go back along the unit axis to leave a static one it sank into on that
+        // axis (0 if it did not). A capsule or sphere on a box's edge, pressed more across the axis than
+        // along it, is left to the push along its own line (it rides up a step's edge).
+        static float StepDepth(PhysicsShape m, PhysicsShape s, Vector3 back)
+        {
+            if (!m.isBox && s.isBox && m.OutOfBox(s, out Vector3 round))
+            {
+                float along = Vector3.Dot(round, back);
+                bool onAxis = along > 0f && along * along >= round.sqrMagnitude * 0.5f;
+                return onAxis ? round.sqrMagnitude / along : 0f;
+            }
+            return PhysicsShape.Separation(m, s, back, out Vector3 least, out float pen) > Slop ? pen : 0f;
         }
 
         // Bodies nested in one another (a kinematic hitbox under a player, ragdoll parts) don't collide here:
@@ -471,7 +490,8 @@ namespace UnityEngine
         {
             if (isBox) return this;
             Vector3 ab = b - a;
-            Quaternion rot = ab.sqrMagnitude < 1e-12f ? Quaternion.identity : Quaternion.FromToRotation(Vector3.up, ab);
+            bool upright = Math.Abs(ab.x) < 1e-6f && Math.Abs(ab.z) < 1e-6f;
+            Quaternion rot = upright ? Quaternion.identity : Quaternion.FromToRotation(Vector3.up, ab);
             return Box(center, rot, new Vector3(r, ab.magnitude * 0.5f + r, r));
         }
 
@@ -515,12 +535,39 @@ namespace UnityEngine
             return t.MinDistance(s.a, s.b) <= s.r + tol;
         }
 
-        // Separating axis test of two oriented boxes.
-        static bool BoxesOverlap(PhysicsShape s, PhysicsShape t, float tol)
+        static List<Vector3> Axes(PhysicsShape s, PhysicsShape t)
         {
             var axes = new List<Vector3>();
             for (int i = 0; i < 3; i++) { axes.Add(s.Axis(i)); axes.Add(t.Axis(i)); }
             for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) axes.Add(Vector3.Cross(s.Axis(i), t.Axis(j)));
+            return axes;
+        }
+
+        // Two shapes by their boxes (a capsule by the box around it) and their separating axes: the least
+        // overlap (at most 0 when apart) with its axis, pointing from t to s, and how far s must go along
+        // the unit vector u to come out of t.
+        public static float Separation(PhysicsShape s, PhysicsShape t, Vector3 u, out Vector3 axis, out float along)
+        {
+            s = s.BoundingBox(); t = t.BoundingBox();
+            Vector3 d = t.center - s.center;
+            float least = float.MaxValue;
+            axis = Vector3.zero; along = float.MaxValue;
+            foreach (Vector3 l in Axes(s, t))
+            {
+                if (l.sqrMagnitude < 1e-6f) continue;
+                Vector3 k = l.normalized;
+                float reach = 0f, p = Vector3.Dot(d, k), q = Vector3.Dot(u, k);
+                for (int i = 0; i < 3; i++) reach += Math.Abs(Vector3.Dot(s.Axis(i), k)) * Get(s.ext, i) + Math.Abs(Vector3.Dot(t.Axis(i), k)) * Get(t.ext, i);
+                if (reach - Math.Abs(p) < least) { least = reach - Math.Abs(p); axis = p > 0f ? -k : k; }
+                if (Math.Abs(q) > 1e-6f) along = Math.Min(along, (reach + Math.Sign(q) * p) / Math.Abs(q));
+            }
+            return least;
+        }
+
+        // Separating axis test of two oriented boxes.
+        static bool BoxesOverlap(PhysicsShape s, PhysicsShape t, float tol)
+        {
+            List<Vector3> axes = Axes(s, t);
             Vector3 d = t.center - s.center;
             foreach (Vector3 l in axes)
             {

@@ -17,7 +17,7 @@ namespace UnityEngine
     public class Sprite : Object { }
     public class Texture : Object { }
     public class AudioClip : Object { public float length = 1f; }
-    public class PhysicMaterial : Object { public float bounciness, dynamicFriction, staticFriction; }
+    public class PhysicMaterial : Object { public float bounciness, dynamicFriction = 0.6f, staticFriction = 0.6f; }
 
     public class Renderer : Component
     {

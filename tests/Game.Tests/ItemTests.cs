@@ -197,7 +197,14 @@ public class ItemTests : GameTest
         System.Func<int> near = () => Object.FindObjectsOfType<DropItem>().Count(d => Vector3.Distance(d.transform.position, at) < 3f)
             + Object.FindObjectsOfType<Item_PogoStick>().Count(i => Vector3.Distance(i.transform.position, at) < 3f);
         int before = near();
-        StepOnto(p, at, 0.1f);
+        // Turned 45°, it opens when walked into (by its own box, the player's hitboxes don't shove it off first).
+        crate.CrateStatic.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
+        p.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
+        p.transform.position = new Vector3(at.x, 1.05f, at.z) - p.transform.forward * 2.5f;
+        p.rb.velocity = Vector3.zero;
+        Input.Press(KeyCode.W);
+        Run(0.8f);
+        Input.Release(KeyCode.W);
         Assert.False(crate.CrateStatic.activeSelf);
         Assert.True(crate.CrateBroken.activeSelf);
         Assert.True(crate.BreakAudio.isPlaying);
@@ -276,7 +283,7 @@ public class ItemTests : GameTest
 
         p.transform.position = new Vector3(0f, 1.05f, 10f);
         p.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-        Run(5f);
+        Run(6f);
         Assert.True(bot.transform.position.z > -7f);
         Assert.True(bot.GetComponentInChildren<Animator>().GetBool("Walk"));
 

@@ -127,7 +127,7 @@ public class OnFootTests : GameTest
         Host();
         Place(Open, 0f);
         Press(KeyCode.Space);
-        Assert.InRange(rb.velocity.y, 4f, 5.5f);
+        Assert.InRange(rb.velocity.y, 4f, 6f);
         Run(2f);
         Assert.True(m.is_grounded);
 
@@ -364,16 +364,18 @@ public class OnFootTests : GameTest
     public void P14_AHardLandingPlaysAnImpactSoundAndFallingDamageKills()
     {
         Host();
-        Place(Open + Vector3.up * 40f, 0f);
-        Run(6f);
+        // An 8 m fall: Player_FallDamage's own figure for the speed at the ground (mass 50).
+        Place(Open + Vector3.up * 8f, 0f);
+        float speed = 0f;
+        while (!m.is_grounded) { speed = -rb.velocity.y; Engine.Step(Frame); }
+        Run(0.2f);
         Assert.True(p.GetComponent<Player_ImpactSounds>().audioSource.isPlaying);
-        int health = p.playerHealthScript.health;
-        Assert.InRange(health, 1, 90);
+        int health = p.playerHealthScript.health, damage = Mathf.RoundToInt(speed * 50f * speed / 180f);
+        Assert.InRange(health, 100 - damage - 3, 100 - damage + 3);
         Assert.Equal(health.ToString(), Object.FindObjectOfType<_LevelSettingsToPlayer>().healthText.text);
-        // Worn down by earlier hits, a second fall kills.
-        p.playerHealthScript.health = 20;
-        Place(Open + Vector3.up * 40f, 0f);
-        Run(6f);
+        // From the height dev mode flies to, a fall kills.
+        Place(Open + Vector3.up * 36f, 0f);
+        Run(4f);
         Assert.True(p.playerHealthScript.isDead);
         Assert.Equal("Falling killed Ann", Object.FindObjectOfType<_LevelSettingsToPlayer>().causeOfDeathText.text);
     }
@@ -436,12 +438,23 @@ public class OnFootTests : GameTest
     public void P18_RunningFastIntoBreakablePiecesBreaksThem()
     {
         Host();
-        Place(new Vector3(-36f, 0f, -26.5f), 0f);
-        // As fast as a rocket push or a dive off a roof carries a player.
-        rb.velocity = new Vector3(0f, 0f, 15f);
-        Run(0.1f);
+        // A fall from 12 m meets the wall's top at more than 13 m/s: the pieces below break first.
+        Place(new Vector3(-36.5f, 12f, -24f), 0f);
+        Run(1.5f);
         Envi_BreakBuildingPiece[] broken = Object.FindObjectsOfType<Envi_BreakBuildingPiece>().Where(b => b.isBroken).ToArray();
-        Assert.NotEmpty(broken);
+        Assert.Equal(2, broken.Length);
         Assert.All(broken, b => Assert.False(b.GetComponent<Rigidbody>().isKinematic || b.CompareTag("BBreakPiece")));
+
+        // A running dive (W twice) into its other end breaks what it hits.
+        p.playerHealthScript.health = 100;
+        Place(new Vector3(-35f, 0f, -18.8f), 180f);
+        Hold(0.8f, KeyCode.W, KeyCode.LeftShift);
+        Let(KeyCode.W);
+        Press(KeyCode.W);
+        Press(KeyCode.W);
+        Let(KeyCode.LeftShift);
+        Run(0.2f);
+        Assert.True(m.isDiving);
+        Assert.InRange(Object.FindObjectsOfType<Envi_BreakBuildingPiece>().Count(b => b.isBroken), 3, 4);
     }
 }

@@ -243,8 +243,8 @@ public class WeaponTests : GameTest
     {
         Play();
         me.playerPickupItemsScript.numOfGrenades = 2;
-        // The left hand throws: in line with the second player.
-        Face(6f, 0.3f);
+        // The left hand throws: in line with the second player's right foot.
+        Face(6f, 0.4f);
         Assert.Equal("2", Text("Grenade Text"));
         Press(KeyCode.G);
         Run(0.5f);
@@ -424,8 +424,9 @@ public class WeaponTests : GameTest
         Shoot(tree.transform.position + new Vector3(0f, 1.4f, 0f), 5f);
         Assert.Equal(health - 80, tree.health);
 
+        float kartZ = Find("Range Go Kart").transform.position.z;
         Shoot(Find("Range Go Kart").transform.position, 5f);
-        Assert.True(Find<Rigidbody>("Range Go Kart").velocity.z > 0f);
+        Assert.True(Find("Range Go Kart").transform.position.z > kartZ);
     }
 
     /// <summary>A standing AI bot as a spawned bot is built: its body on a layer bullets pass, its

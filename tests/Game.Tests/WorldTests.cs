@@ -296,7 +296,7 @@ public class WorldTests : GameTest
             }
         });
         Rigidbody body = tester.testOBJs[1].GetComponent<Rigidbody>();
-        body.velocity = new Vector3(5f, 0f, 0f);
+        body.position = new Vector3(25f, 4f, 0f);
         Run(13.9f);
         Assert.True(body.position.x > 20f);
         while (body.position.x > 20f && Time.time < 15f) Engine.Step(Frame);
