@@ -27,7 +27,7 @@ public static partial class Scenes
         Blank("Biplane Hangar 1", null, new Vector3(-60f, 2f, -86f), new Vector3(12f, 4f, 2f));
         Blank("Biplane Hangar 2", null, new Vector3(60f, 2f, -86f), new Vector3(12f, 4f, 2f));
 
-        GoKart("Go Kart", new Vector3(-10f, 0.2f, -20f));
+        GoKart("Go Kart", new Vector3(-10f, 0.45f, -20f));
         GameObject ostrich = (GameObject)Object.Instantiate(OstrichPrefab(), new Vector3(10f, 1f, -20f), Quaternion.identity);
         ostrich.name = "Ostrich";
 
@@ -158,8 +158,8 @@ public static partial class Scenes
         b.Propeller = Part("Propeller", t, new Vector3(0f, 0f, 2.2f), new Vector3(1.2f, 0.15f, 0.1f), d => d.isPart_Propeller = true, out c);
         b.Propeller_CheckColTrans = c;
 
-        // The wheels (wheel colliders hold the torques; the meshes spin and drop off with their
-        // bars) and the bars that carry them.
+        // The wheels (wheel colliders carry the plane; the meshes spin and drop off with their bars)
+        // and the bars that carry them.
         WheelCollider Wheel(string name, Vector3 pos)
         {
             WheelCollider w = Add<WheelCollider>("Biplane Wheel Collider " + name, t, pos);
@@ -169,8 +169,6 @@ public static partial class Scenes
         GameObject WheelMesh(string name, Vector3 pos)
         {
             GameObject w = MakeShape("Biplane Wheel " + name, t, pos);
-            // The tyre stands in for the wheel collider's ground contact (wheel colliders only hold values).
-            w.AddComponent<SphereCollider>().radius = 0.5f;
             GameObject col = Obj("Biplane Wheel " + name + " Collider", w.transform);
             col.AddComponent<MeshCollider>().sharedMesh = new Mesh { name = "Wheel", bounds = new Bounds(Vector3.zero, new Vector3(0.2f, 1f, 1f)) };
             col.GetComponent<MeshCollider>().enabled = false;
@@ -283,8 +281,8 @@ public static partial class Scenes
         return Engine.MakePrefab(root);
     }
 
-    /// <summary>The go-kart: its body (resting on the ground: its wheel colliders only hold values),
-    /// four wheel colliders with their meshes, the driver's seat, and its network transform.</summary>
+    /// <summary>The go-kart: its body (held off the ground by its four wheel colliders), the wheels
+    /// with their meshes, the driver's seat, and its network transform.</summary>
     static void GoKart(string name, Vector3 position)
     {
         GameObject root = Obj(name, null, position);

@@ -91,18 +91,42 @@ namespace UnityEngine
         }
     }
 
-    // Holds its values; no wheel simulation, and it takes no part in queries or contacts.
+    // A wheel: a sphere that holds its body up off the ground (no friction of its own, and no part in
+    // queries or contacts). On the ground its motor drives the body along the wheel's forward turned
+    // by steerAngle, its brake holds against the speed along it and its tyre grips sideways.
     public class WheelCollider : Collider
     {
         public Vector3 center;
         public float radius = 0.5f;
         public float mass = 20f;
         public float motorTorque, brakeTorque, steerAngle;
-        public float rpm { get { return 0f; } }
+        [NonSerialized] float turns;
+        public float rpm { get { return turns; } }
         internal override PhysicsShape GetShape()
         {
             Vector3 c = transform.TransformPoint(center);
             return PhysicsShape.Round(c, c, radius);
+        }
+        internal bool Rolling { get { return !destroyed && go != null && enabled && go.activeInHierarchy && attachedRigidbody != null && attachedRigidbody.Simulated; } }
+
+        // One fixed step on ground of the given normal, the body's weight shared by its grounded wheels:
+        // the impulse the tyre gives at r from the centre of mass (all wheels of a body are worked out
+        // before any is given). The ground takes its roll and pitch, so it turns the body about the
+        // normal only.
+        internal Vector3 Grip(Rigidbody rb, Vector3 normal, int grounded, float dt, out Vector3 r)
+        {
+            Vector3 fwd = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Vector3.forward;
+            fwd = (fwd - normal * Vector3.Dot(fwd, normal)).normalized;
+            Vector3 side = Vector3.Cross(normal, fwd);
+            r = transform.TransformPoint(center) - rb.worldCenterOfMass;
+            Vector3 v = rb.PointVelocity(r);
+            float along = Vector3.Dot(v, fwd);
+            turns = along / (2f * (float)Math.PI * radius) * 60f;
+            // The tyre holds up to its share of the body's weight (a grip of 1), along and across together.
+            float brake = brakeTorque / radius * dt, grip = rb.mass / grounded * Physics.gravity.magnitude * dt;
+            float drive = motorTorque / radius * dt - Mathf.Clamp(along / rb.Yielding(r, fwd, normal) / grounded, -brake, brake);
+            Vector3 push = fwd * drive - side * (Vector3.Dot(v, side) / rb.Yielding(r, side, normal) / grounded);
+            return Vector3.ClampMagnitude(push, grip);
         }
     }
 
@@ -144,6 +168,19 @@ namespace UnityEngine
         }
 
         float Mass { get { return Mathf.Max(mass, 1e-7f); } }
+        // The velocity of the body's point at r from its centre of mass.
+        internal Vector3 PointVelocity(Vector3 r) { return velocity + Vector3.Cross(angularVelocity, r); }
+        // How much the point at r gives to an impulse along d that turns the body about the axis only.
+        internal float Yielding(Vector3 r, Vector3 d, Vector3 axis)
+        {
+            float arm = Vector3.Dot(Vector3.Cross(r, d), axis);
+            return 1f / Mass + arm * arm / Inertia();
+        }
+        internal void PushAt(Vector3 impulse, Vector3 r, Vector3 axis)
+        {
+            velocity += impulse / Mass;
+            angularVelocity += axis * (Vector3.Dot(Vector3.Cross(r, impulse), axis) / Inertia());
+        }
         // A scalar moment of inertia from the body's bounds (a unit cube without colliders).
         float Inertia()
         {

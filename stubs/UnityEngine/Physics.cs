@@ -232,9 +232,39 @@ namespace UnityEngine
                     entries.Add(e);
                 }
             var statics = entries.Where(e => !e.c.isTrigger && !e.Dynamic).ToList();
-            foreach (var body in entries.Where(e => e.Dynamic && !e.c.isTrigger && e.rb.Simulated).GroupBy(e => e.rb))
+            var wheels = new List<Entry>();
+            foreach (WheelCollider w in colliders.OfType<WheelCollider>())
+                if (w.Rolling) { var e = new Entry { c = w, rb = w.attachedRigidbody }; e.Set(w.GetShape()); wheels.Add(e); }
+            foreach (var body in entries.Where(e => e.Dynamic && !e.c.isTrigger && e.rb.Simulated).Concat(wheels).GroupBy(e => e.rb))
                 PushOut(body.Key, body.ToList(), statics);
+            Roll(wheels, dt);
             UpdateContacts(entries);
+        }
+
+        // The wheels on the ground (a ray from the centre down by the radius meets a solid collider of
+        // another body) drive, brake and grip.
+        static void Roll(List<Entry> wheels, float dt)
+        {
+            var ground = new List<(WheelCollider w, Vector3 n)>();
+            foreach (Entry e in wheels)
+            {
+                WheelCollider w = (WheelCollider)e.c;
+                Vector3 down = -w.transform.up, o = e.shape.a;
+                float best = e.shape.r + ContactOffset; Vector3 n = Vector3.zero;
+                foreach (Collider c in Candidates(AllLayers, QueryTriggerInteraction.Ignore))
+                    if (!OneBody(e.rb, c.attachedRigidbody)
+                        && c.GetShape().Sweep(o, down, 0f, null, out float t, out Vector3 normal, out bool inside) && !inside && t <= best)
+                    { best = t; n = normal; }
+                if (n != Vector3.zero) ground.Add((w, n));
+            }
+            var pushes = new List<(Rigidbody, Vector3, Vector3, Vector3)>();
+            foreach (var (w, n) in ground)
+            {
+                Rigidbody rb = w.attachedRigidbody;
+                Vector3 push = w.Grip(rb, n, ground.Count(g => g.w.attachedRigidbody == rb), dt, out Vector3 r);
+                pushes.Add((rb, push, r, n));
+            }
+            foreach (var (rb, push, r, n) in pushes) rb.PushAt(push, r, n);
         }
 
         static float Get(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }

@@ -264,7 +264,6 @@ public class VehicleTests : GameTest
         Player_ScriptsRef me = HostTownCtf("Green Team");
         Vehicle_GoCart kart = Object.FindObjectOfType<Vehicle_GoCart>();
         Player_Vehicle_GoCart driver = me.playerGocartScript;
-        Assert.Equal(1000f, kart.wColBR.brakeTorque);
         me.transform.position = kart.transform.position + new Vector3(1.5f, 0.8f, 0f);
         Press(KeyCode.E);
         Assert.True(driver.isDrivingGoCart);
@@ -272,24 +271,30 @@ public class VehicleTests : GameTest
         Assert.True(me.rb.isKinematic);
         Assert.False(me.playerMovementScript.enabled || kart.enabled || kart.GetComponent<NetworkTranform_Custom>().isOn);
 
-        Input.Press(KeyCode.W); Input.Press(KeyCode.A);
-        Run(0.2f);
-        Assert.Equal(200f, kart.wColBL.motorTorque);
-        Assert.Equal(0f, kart.wColBL.brakeTorque);
-        Assert.Equal(-40f, kart.wColFR.steerAngle);
+        System.Func<float> ahead = () => kart.transform.InverseTransformDirection(kart.rb.velocity).z;
+        Input.Press(KeyCode.W);
+        Run(1f);
+        Assert.True(ahead() > 5f);
+        Input.Press(KeyCode.A);
+        Run(0.5f);
         Assert.Equal(320f, kart.wRenFL.transform.localEulerAngles.y, 1);
-        Input.Release(KeyCode.W); Input.Release(KeyCode.A);
-        Input.Press(KeyCode.S); Input.Press(KeyCode.D);
-        Run(0.2f);
-        Assert.Equal(-200f, kart.wColFL.motorTorque);
-        Assert.Equal(40f, kart.wColFL.steerAngle);
-        Input.Release(KeyCode.S); Input.Release(KeyCode.D);
-        Run(0.2f);
-        Assert.Equal(15f, kart.wColFR.brakeTorque);
-        Assert.Equal(0f, kart.wColFR.motorTorque);
-        Assert.Equal(0f, kart.wColFL.steerAngle);
-        Assert.Equal(kart.transform.position.x, driver.posX);
-        Assert.Equal(kart.transform.position.z, driver.posZ);
+        float left = kart.transform.forward.x;
+        Assert.True(left < -0.1f);
+        Input.Release(KeyCode.A); Input.Press(KeyCode.D);
+        Run(0.5f);
+        Assert.True(kart.transform.forward.x > left + 0.1f);
+        Input.Release(KeyCode.W); Input.Release(KeyCode.D);
+        float speed = ahead();
+        Run(0.5f);
+        Assert.InRange(ahead(), 0.5f, speed - 0.5f);
+        // S brakes, then backs up.
+        Input.Press(KeyCode.S);
+        Run(2f);
+        Input.Release(KeyCode.S);
+        Assert.True(ahead() < -2f);
+        // The driver sends the position once it has moved 0.1 from the last one sent.
+        Assert.InRange(driver.posX - kart.transform.position.x, -0.1f, 0.1f);
+        Assert.InRange(driver.posZ - kart.transform.position.z, -0.1f, 0.1f);
 
         Run(1f);
         Press(KeyCode.E);
