@@ -196,6 +196,15 @@ public class WorldTests : GameTest
         ParticleSystem dust = Object.FindObjectOfType<_LevelSettingsToPlayer>().particleSysGenImpact;
         Assert.True(dust.isPlaying);
         Assert.True(Vector3.Distance(dust.transform.position, new Vector3(-10f, 0f, 40f)) < 0.6f, "dust at " + dust.transform.position);
+
+        // Its sound over, a player walking into its side raises the dust there.
+        Player_ScriptsRef p = Spawn();
+        p.transform.position = barrel.transform.position + new Vector3(0f, 0.5f, -2f);
+        p.transform.rotation = Quaternion.identity;
+        Input.Press(KeyCode.W);
+        Run(1f);
+        Input.Release(KeyCode.W);
+        Assert.InRange(dust.transform.position.z, 39.3f, 39.8f);
     }
 
     [Fact]
