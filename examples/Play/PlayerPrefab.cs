@@ -60,10 +60,12 @@ public static partial class Scenes
         return go;
     }
 
+    /// <summary>A source with its inspector clip (a 1 s blank); scripts that pick a clip set their own.</summary>
     static AudioSource MakeSound(string name, Transform parent)
     {
         AudioSource a = Add<AudioSource>(name, parent);
         a.playOnAwake = false;
+        a.clip = MakeClip(name);
         return a;
     }
 
@@ -80,8 +82,6 @@ public static partial class Scenes
         Rigidbody rb = root.AddComponent<Rigidbody>();
         rb.mass = 50f;
         rb.angularDrag = 4f;
-        // The plain physics has no friction: the drag is what stops a player who lets go of the keys.
-        rb.drag = 1f;
         rb.constraints = RigidbodyConstraints.FreezeRotation;
 
         // Movement colliders: the pivot is the body's middle, 1 m above the feet. The first one
@@ -94,7 +94,7 @@ public static partial class Scenes
         BoxCollider chest = root.AddComponent<BoxCollider>();
         chest.center = new Vector3(0f, 0.1f, 0f); chest.size = new Vector3(0.5f, 0.8f, 0.35f);
         PhysicMaterial matDefault = new PhysicMaterial { name = "Player Default", dynamicFriction = 0.6f, staticFriction = 0.6f };
-        PhysicMaterial matUpperBody = new PhysicMaterial { name = "Player Upper Body" };
+        PhysicMaterial matUpperBody = new PhysicMaterial { name = "Player Upper Body", dynamicFriction = 0f, staticFriction = 0f };
         PhysicMaterial matDive = new PhysicMaterial { name = "Player Dive", bounciness = 0.1f, dynamicFriction = 0.2f, staticFriction = 0.2f };
         body.material = matDefault; upperBody.material = matUpperBody; chest.material = matDefault;
 
@@ -327,8 +327,9 @@ public static partial class Scenes
         // ledges, the dust, the sounds and the masks (never the player's own layers).
         PlayerMovement move = ps.playerMovementScript;
         move.groundedRayPointTrans = Obj("Ground Ray Point", t, new Vector3(0f, -0.9f, 0f)).transform;
-        // The ledge ray at the chest: the hands take a ledge about 1.3 m above the feet.
-        move.wallGrabRayPointTrans = Obj("Ledge Grab Ray Point", t, new Vector3(0f, 0.3f, 0f)).transform;
+        // The ledge ray at the waist: the hands take a ledge about 1.2 m above the feet, low enough that
+        // the climb's push lifts the feet over it.
+        move.wallGrabRayPointTrans = Obj("Ledge Grab Ray Point", t, new Vector3(0f, 0.05f, 0f)).transform;
         move.wallGrabTempBoxVis = MakeShape("Ledge Grab Marker", t, new Vector3(0f, 0.3f, 0.3f));
         move.grabLedgeLHandTrans = Obj("Ledge Hand Target L", t, new Vector3(-0.25f, 0.8f, 0.35f)).transform;
         move.grabLedgeRHandTrans = Obj("Ledge Hand Target R", t, new Vector3(0.25f, 0.8f, 0.35f)).transform;
@@ -782,7 +783,7 @@ public static partial class Scenes
 
         GameObject hit = MakeShape("Blood Hit", null, Vector3.zero);
         hit.tag = "Blood";
-        hit.AddComponent<AudioSource>();
+        hit.AddComponent<AudioSource>().clip = MakeClip("Blood Hit");
         GameObject hole = MakeShape("Blood Hit Variant", hit.transform, Vector3.zero);
         hole.SetActive(false);
         Player_bloodHitEffect effect = hit.AddComponent<Player_bloodHitEffect>();

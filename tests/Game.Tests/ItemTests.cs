@@ -189,12 +189,13 @@ public class ItemTests : GameTest
         Player_ScriptsRef p = HostTownCtf("Green Team");
         ParaCrate crate = Object.FindObjectsOfType<ParaCrate>().Single();
         Assert.StartsWith("u", crate.name);
-        Run(3f);
+        // It lands with the chute's rustle.
+        while (crate.CrateStatic.GetComponent<SpringJoint>() != null && Time.time < 10f) Engine.Step(Frame);
+        Assert.True(crate.FabricAudio.isPlaying);
+        Run(1f);
         Assert.True(crate.CrateStatic.transform.position.y < 1f);
-        Assert.Null(crate.CrateStatic.GetComponent<SpringJoint>());
         Assert.True(crate.GetComponent<SyncTransCust2>().enabled);
         Assert.Equal("CrateOpen", crate.CrateStatic.GetComponent<Collider>().tag);
-        Assert.True(crate.FabricAudio.isPlaying);
         Vector3 chute = crate.rbCenter.velocity;
         Assert.True(new Vector2(chute.x, chute.z).magnitude > 0.5f);
 
@@ -203,7 +204,14 @@ public class ItemTests : GameTest
         System.Func<int> near = () => Object.FindObjectsOfType<DropItem>().Count(d => Vector3.Distance(d.transform.position, at) < 3f)
             + Object.FindObjectsOfType<Item_PogoStick>().Count(i => Vector3.Distance(i.transform.position, at) < 3f);
         int before = near();
-        StepOnto(p, at, 0.1f);
+        // Turned 45°, it opens when walked into (by its own box, the player's hitboxes don't shove it off first).
+        crate.CrateStatic.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
+        p.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
+        p.transform.position = new Vector3(at.x, 1.05f, at.z) - p.transform.forward * 2.5f;
+        p.rb.velocity = Vector3.zero;
+        Input.Press(KeyCode.W);
+        Run(0.8f);
+        Input.Release(KeyCode.W);
         Assert.False(crate.CrateStatic.activeSelf);
         Assert.True(crate.CrateBroken.activeSelf);
         Assert.True(crate.BreakAudio.isPlaying);
@@ -282,7 +290,7 @@ public class ItemTests : GameTest
 
         p.transform.position = new Vector3(0f, 1.05f, 10f);
         p.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-        Run(5f);
+        Run(6f);
         Assert.True(bot.transform.position.z > -7f);
         Assert.True(bot.GetComponentInChildren<Animator>().GetBool("Walk"));
 

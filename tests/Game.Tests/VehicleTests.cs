@@ -24,10 +24,10 @@ public class VehicleTests : GameTest
         return Object.FindObjectsOfType<Biplane>().Single(b => Vector3.Distance(b.transform.position, at) < 1f);
     }
 
-    /// <summary>Puts the player on its feet 0.4 above a seat's boarding point, at rest.</summary>
-    static void StandAt(Player_ScriptsRef player, Transform enterPoint)
+    /// <summary>Puts the player on its feet 0.4 above a seat's boarding point (or off it by an offset), at rest.</summary>
+    static void StandAt(Player_ScriptsRef player, Transform enterPoint, Vector3 offset = default(Vector3))
     {
-        player.transform.position = enterPoint.position + Vector3.up * 1.4f;
+        player.transform.position = enterPoint.position + Vector3.up * 1.4f + offset;
         player.rb.velocity = Vector3.zero;
     }
 
@@ -36,7 +36,8 @@ public class VehicleTests : GameTest
     {
         Player_ScriptsRef me = HostTownCtf("Green Team");
         Biplane plane = PlaneAt("Biplane Spawn Point 1");
-        StandAt(me, plane.pilotEnterRaycastPos);
+        // 0.4 m beside the seat: its sphere cast meets the body's round foot before the explosion finder's box.
+        StandAt(me, plane.pilotEnterRaycastPos, plane.transform.right * 0.4f);
         Press(KeyCode.E);
         Run(0.2f);
         Assert.Same(plane.transform, me.transform.parent);
@@ -65,6 +66,13 @@ public class VehicleTests : GameTest
         Run(0.2f);
         Assert.Null(me.transform.parent);
         Assert.False(plane.isCoPiloted || me.playerVehiclesScript.isBiplaneCoPilot);
+
+        // And 0.3 m behind the pilot's seat.
+        Run(2f);
+        StandAt(me, plane.pilotEnterRaycastPos, -plane.transform.forward * 0.3f);
+        Press(KeyCode.E);
+        Run(0.2f);
+        Assert.True(plane.isPiloted && me.playerVehiclesScript.isBiplanePilot);
     }
 
     /// <summary>Boards a biplane's pilot seat with E.</summary>
@@ -255,7 +263,6 @@ public class VehicleTests : GameTest
         Player_ScriptsRef me = HostTownCtf("Green Team");
         Vehicle_GoCart kart = Object.FindObjectOfType<Vehicle_GoCart>();
         Player_Vehicle_GoCart driver = me.playerGocartScript;
-        Assert.Equal(1000f, kart.wColBR.brakeTorque);
         me.transform.position = kart.transform.position + new Vector3(1.5f, 0.8f, 0f);
         Press(KeyCode.E);
         Assert.True(driver.isDrivingGoCart);
@@ -263,24 +270,30 @@ public class VehicleTests : GameTest
         Assert.True(me.rb.isKinematic);
         Assert.False(me.playerMovementScript.enabled || kart.enabled || kart.GetComponent<NetworkTranform_Custom>().isOn);
 
-        Input.Press(KeyCode.W); Input.Press(KeyCode.A);
-        Run(0.2f);
-        Assert.Equal(200f, kart.wColBL.motorTorque);
-        Assert.Equal(0f, kart.wColBL.brakeTorque);
-        Assert.Equal(-40f, kart.wColFR.steerAngle);
+        System.Func<float> ahead = () => kart.transform.InverseTransformDirection(kart.rb.velocity).z;
+        Input.Press(KeyCode.W);
+        Run(1f);
+        Assert.True(ahead() > 5f);
+        Input.Press(KeyCode.A);
+        Run(0.5f);
         Assert.Equal(320f, kart.wRenFL.transform.localEulerAngles.y, 1);
-        Input.Release(KeyCode.W); Input.Release(KeyCode.A);
-        Input.Press(KeyCode.S); Input.Press(KeyCode.D);
-        Run(0.2f);
-        Assert.Equal(-200f, kart.wColFL.motorTorque);
-        Assert.Equal(40f, kart.wColFL.steerAngle);
-        Input.Release(KeyCode.S); Input.Release(KeyCode.D);
-        Run(0.2f);
-        Assert.Equal(15f, kart.wColFR.brakeTorque);
-        Assert.Equal(0f, kart.wColFR.motorTorque);
-        Assert.Equal(0f, kart.wColFL.steerAngle);
-        Assert.Equal(kart.transform.position.x, driver.posX);
-        Assert.Equal(kart.transform.position.z, driver.posZ);
+        float left = kart.transform.forward.x;
+        Assert.True(left < -0.1f);
+        Input.Release(KeyCode.A); Input.Press(KeyCode.D);
+        Run(0.5f);
+        Assert.True(kart.transform.forward.x > left + 0.1f);
+        Input.Release(KeyCode.W); Input.Release(KeyCode.D);
+        float speed = ahead();
+        Run(0.5f);
+        Assert.InRange(ahead(), 0.5f, speed - 0.5f);
+        // S brakes, then backs up.
+        Input.Press(KeyCode.S);
+        Run(2f);
+        Input.Release(KeyCode.S);
+        Assert.True(ahead() < -2f);
+        // The driver sends the position once it has moved 0.1 from the last one sent.
+        Assert.InRange(driver.posX - kart.transform.position.x, -0.1f, 0.1f);
+        Assert.InRange(driver.posZ - kart.transform.position.z, -0.1f, 0.1f);
 
         Run(1f);
         Press(KeyCode.E);

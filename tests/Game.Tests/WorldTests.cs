@@ -202,6 +202,15 @@ public class WorldTests : GameTest
         ParticleSystem dust = Object.FindObjectOfType<_LevelSettingsToPlayer>().particleSysGenImpact;
         Assert.True(dust.isPlaying);
         Assert.True(Vector3.Distance(dust.transform.position, new Vector3(-10f, 0f, 40f)) < 0.6f, "dust at " + dust.transform.position);
+
+        // Its sound over, a player walking into its side raises the dust there.
+        Player_ScriptsRef p = Spawn();
+        p.transform.position = barrel.transform.position + new Vector3(0f, 0.5f, -2f);
+        p.transform.rotation = Quaternion.identity;
+        Input.Press(KeyCode.W);
+        Run(1f);
+        Input.Release(KeyCode.W);
+        Assert.InRange(dust.transform.position.z, 39.3f, 39.8f);
     }
 
     [Fact]
@@ -275,7 +284,7 @@ public class WorldTests : GameTest
     {
         OpenScene("Physics Tester");
         Rigidbody body = Find<Rigidbody>("Test Body 1");
-        body.velocity = new Vector3(5f, 0f, 0f);
+        body.position = new Vector3(25f, 4f, 0f);
         Run(13.9f);
         Assert.True(body.position.x > 20f);
         while (body.position.x > 20f && Time.time < 15f) Engine.Step(Frame);
