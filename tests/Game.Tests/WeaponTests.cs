@@ -424,6 +424,12 @@ public class WeaponTests : GameTest
         Shoot(plane.FuselageBack.transform.position, 5f);
         Assert.True(plane.health_FuselageBack < 20);
         Assert.Contains(Object.FindObjectsOfType<BulletHoles>(), h => h.transform.IsChildOf(plane.FuselageBack.transform));
+
+        // The ground is "Terrain": one hole, and the bullet stops in it.
+        int holes = Find("Ground").GetComponentsInChildren<BulletHoles>().Length;
+        Shoot(new Vector3(-30f, 0f, 10f), 3f);
+        Assert.Equal(holes + 1, Find("Ground").GetComponentsInChildren<BulletHoles>().Length);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Weapon_Bullet>(), b => b.name.StartsWith("M4 Bullet") && b.transform.position.y < -0.1f);
     }
 
     /// <summary>A standing AI bot as a spawned bot is built: its body on a layer bullets pass, its
