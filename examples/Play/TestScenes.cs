@@ -67,6 +67,8 @@ public static partial class Scenes
 
     static void GamemodeScene()
     {
+        // The level a spawned player reads comes first: its Start takes its own texts and hides them.
+        Level(false).team1or2 = 1;
         GameObject go = Obj("GAMEMODE");
         go.AddComponent<NetworkIdentity>();
         go.AddComponent<GAMEMODE>();

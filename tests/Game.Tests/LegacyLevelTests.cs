@@ -37,6 +37,17 @@ public class LegacyLevelTests : GameTest
     [Fact]
     public void N14_SceneManagerHudAndTheOlderSpawnerAddThePlayer()
     {
+        // Beside the GAMEMODE, the older spawner's button adds a player, and the GAMEMODE's clock keeps its text.
+        OpenScene("GAMEMODE Test");
+        Run(1.1f);
+        Click("Legacy Green Team");
+        Run(2.5f);
+        Assert.Single(Object.FindObjectsOfType<Player_ID>());
+        Assert.Equal("6:58", Find<Text>("Text RoundTime").text);
+        Press(KeyCode.Escape);
+        Click("Button Exit To Menu");
+        Run(0.5f);
+
         OpenScene("Legacy Level");
         SceneManager sceneManager = Find<SceneManager>("SceneManager");
         Assert.Equal("Ultra", Find("Graphics 5").GetComponentInChildren<Text>().text);
