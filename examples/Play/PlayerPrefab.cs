@@ -773,9 +773,9 @@ public static partial class Scenes
 
         GameObject squirt = MakeShape("Blood Squirt", null, Vector3.zero);
         squirt.tag = "Blood";
-        squirt.AddComponent<Rigidbody>().mass = 0.01f;
+        squirt.layer = IgnoreRaycastLayer; // out of the shot that makes it
+        squirt.AddComponent<Rigidbody>();
         squirt.AddComponent<SphereCollider>().radius = 0.02f;
-        squirt.GetComponent<SphereCollider>().enabled = false;
         Player_bloodSquirt drop = squirt.AddComponent<Player_bloodSquirt>();
         drop.mask = World;
         SetField(drop, "bloodSplatPrefab", splat);

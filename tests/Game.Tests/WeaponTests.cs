@@ -524,25 +524,33 @@ public class WeaponTests : GameTest
     public void W19_EachEffectShowsMorphsSpinsAndRemovesItselfOnTime()
     {
         Play();
+        // A shot through Bob's side: his blood hit throws droplets, and the bullet going on leaves them be.
+        Face(6f, 0.1f);
+        Press(KeyCode.Mouse0);
+        Run(0.1f);
+        Vector3 bloodHit = Object.FindObjectOfType<Player_bloodHitEffect>().transform.position;
+        Player_bloodSquirt[] drops = Object.FindObjectsOfType<Player_bloodSquirt>();
+        Assert.NotEmpty(drops);
+        Assert.All(drops, d => Assert.InRange(Vector3.Distance(d.transform.position, bloodHit), 0f, 2f));
         Weapon_Bullet b = me.playerWeaponM4Script.bulletPrefab.GetComponent<Weapon_Bullet>();
         GameObject hole = (GameObject)Object.Instantiate((GameObject)Field(b, "BulletHolePrefab"));
         GameObject chips = (GameObject)Object.Instantiate((GameObject)Field(b, "ImpactFragmentsPrefab"));
         GameObject metal = (GameObject)Object.Instantiate((GameObject)Field(b, "metalHitEffectPrefab"), Vector3.up, Quaternion.identity);
-        GameObject blood = (GameObject)Object.Instantiate((GameObject)Field(b, "bloodCharacterHitPrefab"), Vector3.up, Quaternion.identity);
-        blood.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(3, 1f);
         GameObject shell = (GameObject)Object.Instantiate(me.playerWeaponM4Script.shellPrefab, Vector3.up, Quaternion.identity);
         GameObject grenadeFx = (GameObject)Object.Instantiate(me.playerThrowGrenadeScript.grenadeFxPrefab, new Vector3(0f, 1f, 5f), Quaternion.identity);
         GameObject boom = (GameObject)Object.Instantiate(me.playerBazookaScript.ExplosionPrefab, new Vector3(0f, 1f, -5f), Quaternion.identity);
         Engine.Step(Frame);
         Assert.Single(hole.GetComponentsInChildren<Transform>().Where(t => t != hole.transform && t.gameObject.activeSelf));
         Assert.True(metal.GetComponent<MetalHitEffect>().light.enabled);
-        Assert.Equal(3, Object.FindObjectsOfType<Player_bloodSquirt>().Length);
         Run(0.1f);
         Assert.False(metal.GetComponent<MetalHitEffect>().light.enabled);
         Assert.True(boom.GetComponent<ExplosionFXMidSized>().SMR.GetBlendShapeWeight(0) > 0f);
         Assert.True(grenadeFx.GetComponent<Weapon_GrenadeFX>().explotionSphere.transform.localScale.x > 1f);
         Run(2f);
         Assert.True(metal == null);
+        // The droplets have come down near the hit and splatted where they landed.
+        Assert.Empty(Object.FindObjectsOfType<Player_bloodSquirt>());
+        Assert.Contains(Object.FindObjectsOfType<Player_bloodSplat>(), s => Vector3.Distance(s.transform.position, bloodHit) < 4f);
         Assert.True(shell.GetComponent<Rigidbody>().isKinematic || !shell.activeSelf || shell.GetComponent<BulletShells>().enabled);
         Run(6.5f);
         Assert.True(chips == null);
