@@ -750,7 +750,7 @@ public static partial class Scenes
         {
             GameObject frag = Blank("Impact Fragment " + (i + 1), go.transform, Vector3.zero, new Vector3(0.02f, 0.02f, 0.02f));
             frag.layer = IgnoreRaycastLayer; // out of the shots that make it
-            frag.AddComponent<Rigidbody>().mass = 0.01f;
+            frag.AddComponent<Rigidbody>();
             ImpactFragment f = frag.AddComponent<ImpactFragment>();
             SetField(f, "audioSource", frag.AddComponent<AudioSource>());
             SetField(f, "audioClip", new[] { MakeClip("Fragment Impact") });

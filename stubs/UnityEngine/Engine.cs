@@ -333,6 +333,8 @@ namespace UnityEngine
         /// <summary>Runs one frame of dt seconds.</summary>
         public static void Step(float dt)
         {
+            // What was destroyed between frames (input, a UI event) is gone before this frame, as at the end of the frame that asked.
+            DestroyDue();
             Time.BeginFrame(dt);
             // Objects made by a Start (a spawned player) start in the same pass, before the physics.
             for (bool started = true; started;)
@@ -375,11 +377,16 @@ namespace UnityEngine
             ForEach("OnGUI");
             RunCoroutines("end");
 
-            foreach (var d in destroys.ToArray())
-                if (d.Value <= Time.time) { destroys.Remove(d); DestroyNow(d.Key); }
+            DestroyDue();
             RunAfterCallbacks();
             Input.EndFrame();
             if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadScene(s); }
+        }
+
+        static void DestroyDue()
+        {
+            foreach (var d in destroys.ToArray())
+                if (d.Value <= Time.time) { destroys.Remove(d); DestroyNow(d.Key); }
         }
 
         /// <summary>Runs frames of dt seconds for the given time.</summary>

@@ -295,7 +295,12 @@ public class ItemTests : GameTest
         Assert.True(bot.GetComponentInChildren<Animator>().GetBool("Walk"));
 
         Press(KeyCode.Mouse0, 0.3f);
+        // The shots that meet the fallen body knock chips off it, at a few metres a second: nothing is thrown back into the shooter.
+        ImpactFragment[] chips = Object.FindObjectsOfType<ImpactFragment>();
+        Assert.NotEmpty(chips);
+        Assert.All(chips, c => Assert.InRange(c.GetComponent<Rigidbody>().velocity.magnitude, 0f, 10f));
         Run(0.5f);
+        Assert.Equal(100, p.playerHealthScript.health);
         Assert.False(bot.enabled);
         Assert.True(bot.GetComponent<Rigidbody>().isKinematic);
         Assert.False(bot.GetComponent<CapsuleCollider>().enabled);
