@@ -67,7 +67,8 @@ public static partial class Scenes
 
     static void GamemodeScene()
     {
-        // The level a spawned player reads comes first: its Start takes its own texts and hides them.
+        // The level a spawned player reads (and takes its team from, as in Legacy Level) comes first:
+        // its Start takes its own texts and hides them, so the GAMEMODE finds the ones below.
         Level(false).team1or2 = 1;
         GameObject go = Obj("GAMEMODE");
         go.AddComponent<NetworkIdentity>();
