@@ -52,7 +52,7 @@ public class Environment_BuildingBreakable : NetworkBehaviour {
 				transform.name = "BreakableBuilding " + GetComponent<NetworkIdentity> ().netId.ToString ();
 			} else {
 				foreach (Collider col in GetComponentsInChildren<Collider>()) {
-					col.gameObject.name = "BB" + GetComponent<NetworkIdentity> ().netId.ToString () + nameNumberer.ToString ();
+					col.gameObject.name = "BB" + GetComponent<NetworkIdentity> ().netId.ToString () + "_" + nameNumberer.ToString ();
 					nameNumberer++;
 				}
 				isNameSet = true;
@@ -95,7 +95,7 @@ public class Environment_BuildingBreakable : NetworkBehaviour {
 	[ClientRpc]
 	void RpcBreakSpecificPiece (string _nameOfPiece) {
 		GameObject pieceObj = GameObject.Find (_nameOfPiece);
-		if (pieceObj != null && pieceObj.GetComponent<Envi_BreakBuildingPiece>() != null) {
+		if (pieceObj != null && pieceObj.GetComponent<Envi_BreakBuildingPiece>() != null && !pieceObj.GetComponent<Envi_BreakBuildingPiece>().isBroken) {
 			pieceObj.GetComponent<Envi_BreakBuildingPiece> ().BreakPiece ();
 		}
 	}

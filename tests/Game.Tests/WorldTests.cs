@@ -34,7 +34,7 @@ public class WorldTests : GameTest
         Assert.Equal("BreakableBuilding " + house.netId, house.name);
         Envi_BreakBuildingPiece[] pieces = Pieces(house);
         Assert.Equal(13, pieces.Length);
-        Assert.Equal("BB" + house.netId + "0", pieces[0].name);
+        Assert.Equal("BB" + house.netId + "_0", pieces[0].name);
         Assert.Equal(35f, pieces[0].GetComponent<Rigidbody>().mass);
 
         // A punch dents the front wall's first piece; a shot from the M4 breaks it off.
@@ -167,6 +167,9 @@ public class WorldTests : GameTest
         Environment_BuildingBreakable shed = Object.FindObjectsOfType<Environment_BuildingBreakable>().Single(b => b.transform.position.x > 0f);
         Assert.True(Pieces(shed).All(p => p.isBroken));
         Assert.Contains(Pieces(shed), p => p.transform.position.y > 5f);
+        // Each piece breaks once, however hard it lands.
+        Run(0.9f);
+        Assert.Equal(shed.numOfPieces, shed.numOfBrokenPieces);
     }
 
     [Fact]
