@@ -122,10 +122,11 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour
     //Call from the player, should sell this function to players crossing this object
     public void StartLift()
     {
+        i = 0;
         moveToTargetTrans = checkpointTransfrorms[0];
         isStarted = true;
         
-        // Passes the current index, not 0, so clients only agree when a previous run reset i to 0.
+        // A restart begins again at the first checkpoint, on the server and the clients alike.
         RpcChangeTarget(i, objectToMove.transform.position);
     }
 }

@@ -258,6 +258,7 @@ public class Player_Camera : NetworkBehaviour {
             {
                 pScripts.playerPickupItemsScript.aviatorMaskGM.SetActive(true);
             }
+            headColMeshRenderToHideInFP.enabled = true;
             HeadMeshesToHideInFP.SetActive(true);
         }
     }

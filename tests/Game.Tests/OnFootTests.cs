@@ -275,7 +275,7 @@ public class OnFootTests : GameTest
         Press(KeyCode.Alpha3);
         Run(1f);
         Assert.Equal(3, PlayerPrefs.GetInt("PlayerView"));
-        Assert.True(cam.HeadMeshesToHideInFP.activeSelf);
+        Assert.True(cam.HeadMeshesToHideInFP.activeSelf && cam.headColMeshRenderToHideInFP.enabled);
     }
 
     [Fact]
@@ -396,6 +396,12 @@ public class OnFootTests : GameTest
         Press(KeyCode.E);
         Run(0.5f);
         Assert.InRange(lift.transform.position.y, 3f, 4.1f);
+        // E again on the way to the second checkpoint starts it over from the first.
+        Run(0.3f);
+        float z = lift.transform.position.z;
+        Press(KeyCode.E);
+        Run(0.1f);
+        Assert.True(lift.transform.position.z > z);
         Run(1.5f);
         Assert.Equal(new Vector3(-36f, 4.1f, -32f), lift.transform.position);
         Assert.InRange(p.transform.position.y - lift.transform.position.y, 1.05f, 1.15f);
