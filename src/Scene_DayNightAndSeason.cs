@@ -128,7 +128,7 @@ public class Scene_DayNightAndSeason : NetworkBehaviour
 			foreach (Light light in StreetLights) {
 				light.enabled = true;
 			}
-			CharacterLight.enabled = false;
+			CharacterLight.enabled = true;
 			
 			Debug.Log ("Night " + Sun.transform.forward.y);
 		}

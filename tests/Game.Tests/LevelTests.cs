@@ -123,7 +123,7 @@ public class LevelTests : GameTest
         Run(6f);
         Assert.True(Logged("Night"));
         Assert.False(sun.enabled);
-        Assert.True(Find<Light>("Street Light 1").enabled && Find<Light>("Moon").enabled);
+        Assert.True(Find<Light>("Street Light 1").enabled && Find<Light>("Moon").enabled && Find<Light>("Character Light").enabled);
         Assert.Equal(0.2f, RenderSettings.ambientIntensity);
     }
 
