@@ -113,6 +113,8 @@ public class AI_Player_Movement : NetworkBehaviour
             isMovingTo = false;
             return;
         }
+        isLookingAt = true;
+        isMovingTo = true;
         dist = Vector3.Distance(transform.position, moveToTargetTrans.position);
         // Within 5 units the walker stops and its walk animation and sound turn off.
         if (dist < 5)

@@ -56,9 +56,8 @@ public class Breakable_Tower : NetworkBehaviour
     [ClientRpc]
     void RpcBreakTower()
     {
-         // Looks the tower up by name, so it acts on the first object named "Breakable tower"
-         // rather than on this one.
-         GameObject.Find("Breakable tower").GetComponent<Breakable_Tower>().BreakTower();
+         // Breaks this tower, the one that took the damage.
+         BreakTower();
         
     }
 

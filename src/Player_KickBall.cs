@@ -12,8 +12,8 @@ public class Player_KickBall : NetworkBehaviour {
 
         pScripts = GetComponent<Player_ScriptsRef>();
 
-        // Only the local player detects its own kicks. Disabling the component also stops its
-        // collision callbacks.
+        // Only the local player detects its own kicks. A disabled component still gets its
+        // collision callbacks, so OnCollisionEnter checks isLocalPlayer as well.
         if (!isLocalPlayer)
         {
             enabled = false;
@@ -29,7 +29,7 @@ public class Player_KickBall : NetworkBehaviour {
     void OnCollisionEnter(Collision _col)
     {
         // After a kick, contacts are ignored for 0.2 seconds so that one touch gives one impulse.
-        if(isDelaying)
+        if(isDelaying || !isLocalPlayer)
         {
             return;
         }

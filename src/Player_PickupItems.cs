@@ -516,7 +516,7 @@ public class Player_PickupItems : NetworkBehaviour
                 Invoke("isDelayingPickupRequestFalse", 0.5f);
             }
 
-            if (hit.collider.attachedRigidbody.gameObject.CompareTag("Drop"))
+            if (hit.collider.attachedRigidbody != null && hit.collider.attachedRigidbody.gameObject.CompareTag("Drop"))
             {//Player Is Trying To Pickup An Item And Not A Level Mesh Collider
 
                 isDelayingPickupRequest = true;

@@ -62,7 +62,8 @@ public class Player_Push : NetworkBehaviour
     [ClientRpc]
     void RpcPush(Vector3 _pushPosPoint, Vector3 _pushDirectionForce, string _nameOfObjectPushed)
     {
-        if (isLocalPlayer == true)
+        // The server already pushed in CmdPush; a host is also a client and skips it here.
+        if (isLocalPlayer == true || isServer == true)
             return;
 
         GameObject pushedGM = GameObject.Find(_nameOfObjectPushed);

@@ -151,7 +151,7 @@ public class Player_SpeechBubble : NetworkBehaviour
 		}
 
 		SpeechBubbleText.enabled = true;
-		SpeechBubbleText.text = TypedText;
+		SpeechBubbleText.text = _string;
 
 		SpeechBubbleInputField.textComponent.enabled = false;
 		isTyping = false;
