@@ -32,6 +32,7 @@ public class AI_Player_Death : NetworkBehaviour
         GetComponent<Rigidbody>().isKinematic = true;
 
         GetComponent<AI_Player_Movement>().enabled = false;
+        GetComponent<AI_Player_Movement>().CancelInvoke();
 
         // Body stays as a ragdoll for 10 seconds before removal.
         Invoke("CmdDestroyObject", 10);

@@ -203,7 +203,7 @@ public class ParaCrate : NetworkBehaviour {
        if(chooseItem == 1)
         {
             //pogo
-            var spawnRJ = (GameObject)Instantiate(SpawnPrefabsAray[3], SpawnTransM4.position + new Vector3(Random.Range(-0.01f, 0.01f), Random.Range(-0.01f, 0.01f)), SpawnTransM4.rotation);
+            var spawnRJ = (GameObject)Instantiate(SpawnPrefabsAray[3], SpawnTransPogo.position + new Vector3(Random.Range(-0.01f, 0.01f), Random.Range(-0.01f, 0.01f)), SpawnTransPogo.rotation);
             spawnRJ.GetComponent<Rigidbody>().velocity= CrateStatic.GetComponent<Rigidbody>().velocity;
             NetworkServer.Spawn(spawnRJ);
             var maxI = Random.Range(2, 4);

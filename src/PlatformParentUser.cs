@@ -37,8 +37,8 @@ public class PlatformParentUser : MonoBehaviour
     }
     void OnTriggerExit(Collider _col)
     {
-        // Unparents with the same tag filter used on entry.
-        if (_col.tag != "PlayerHitboxes" && _col.tag != "Weapon" && _col.tag != "Buildings")
+        // Unparents with the same tag filter used on entry, and only a rider this platform holds.
+        if (_col.tag != "PlayerHitboxes" && _col.tag != "Weapon" && _col.tag != "Buildings" && _col.transform.parent == transform)
         {
             _col.transform.parent = null;
         }

@@ -218,12 +218,9 @@ public class PlayerMovement : NetworkBehaviour
 
     private void FixedUpdate()
     {
-        if (isMovingByTransformTranslate) {
-            // Above a scale of 2.5, translate-based stepping is skipped entirely. The physics push
-            // is left to move the player.
-            if (pScripts.pScale > 2.5f) {
-                return;
-            }
+        // Above a scale of 2.5, translate-based stepping is skipped entirely. The physics push
+        // is left to move the player.
+        if (isMovingByTransformTranslate && pScripts.pScale <= 2.5f) {
             // Moves the transform directly, bypassing the rigidbody, so the player can climb low
             // steps that ShouldUseTransformTranslate found. Speed scales with pScale and the fixed
             // timestep.

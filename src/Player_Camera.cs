@@ -121,10 +121,10 @@ public class Player_Camera : NetworkBehaviour {
             // input and head hiding for this frame.
             if(pScripts.playerWeaponSniperScript.isZoomed && BulletCamTargetTrans != null)
             {
-                // The camera aims for 3 units behind the bullet and 1 unit above it. With a 0.02 s
-                // fixed step the factor is 0.6, so each frame covers 60% of the remaining gap.
-                PlayerCam.transform.position = Vector3.Lerp(PlayerCam.transform.position, BulletCamTargetTrans.position + -BulletCamTargetTrans.forward * 3f + BulletCamTargetTrans.up * 1f, 30f * Time.fixedDeltaTime);
-                PlayerCam.transform.rotation = Quaternion.Lerp(PlayerCam.transform.rotation, BulletCamTargetTrans.rotation, 30f * Time.fixedDeltaTime);
+                // The camera aims for 3 units behind the bullet and 1 unit above it. At 50 frames a
+                // second the factor is 0.6, so each frame covers 60% of the remaining gap.
+                PlayerCam.transform.position = Vector3.Lerp(PlayerCam.transform.position, BulletCamTargetTrans.position + -BulletCamTargetTrans.forward * 3f + BulletCamTargetTrans.up * 1f, 30f * Time.deltaTime);
+                PlayerCam.transform.rotation = Quaternion.Lerp(PlayerCam.transform.rotation, BulletCamTargetTrans.rotation, 30f * Time.deltaTime);
                 
                 return;
             }

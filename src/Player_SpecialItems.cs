@@ -23,13 +23,11 @@ public class Player_SpecialItems : NetworkBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-
+		Guitar();
 	}
 
 	void Guitar()
 	{
-		// Guitar is never called from Start or Update here, so this check only runs if something
-		// else calls it.
 		if (isLocalPlayer && Input.GetKey (KeyCode.G) && Input.GetKey (KeyCode.U) && Input.GetKey (KeyCode.I) && Input.GetKey (KeyCode.T) && Input.GetKey (KeyCode.A) && Input.GetKey (KeyCode.R) && !setGuitarDelay)
 		{
 

@@ -359,7 +359,8 @@ public class friendBot : NetworkBehaviour
 
 		talkText.color = normalText;
 		mouthTrans.GetComponent<MeshRenderer>().material = eyesMat;
-		talkText.text = string.Empty;
+		Talk(string.Empty, string.Empty);
+		RpcNutral();
 	}
 
 	[ClientRpc]
