@@ -15,6 +15,7 @@ public class GAMEMODE : NetworkBehaviour
     public bool serverFriendlyFire;
 
     public float serverRoundTime = 99;
+    [SyncVar]
     public int minutesRemaining = 99;
     public int secondsCounter = 60;
     public int serverFlagCaptureLimit = 99;
@@ -30,6 +31,7 @@ public class GAMEMODE : NetworkBehaviour
     private Text roundTimeText;
     private bool isGameEnding;
     private bool canScoreAgain = true;
+    private float startTime;
 
     private void Awake()
     {
@@ -55,6 +57,7 @@ public class GAMEMODE : NetworkBehaviour
             // One is subtracted because the display starts at 60 seconds of the previous minute; a
             // 10-minute round shows 9:60 first.
             minutesRemaining = Mathf.RoundToInt(serverRoundTime) - 1;
+            startTime = Time.time;
         }
 
         // Runs on every peer, so each one counts its own displayed clock.
@@ -70,9 +73,9 @@ public class GAMEMODE : NetworkBehaviour
 
         if (!isGameEnding)
         {
-            // Compares against time since startup, so a 10-minute round ends once Time.time
-            // reaches 600 s.
-            if (Time.time >= serverRoundTime * 60)
+            // Compares against time since the round started, so a 10-minute round ends 600 s
+            // after this scene's Start.
+            if (Time.time - startTime >= serverRoundTime * 60)
             {
                 StartCoroutine(EndGame());
             }

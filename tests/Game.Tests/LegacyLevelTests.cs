@@ -13,6 +13,9 @@ public class LegacyLevelTests : GameTest
     {
         PlayerPrefs.SetFloat("serverRoundTime", 1f);
         PlayerPrefs.SetInt("serverFlagCapLimit", 2);
+        // A minute in the menu first: the round counts from its own start.
+        Load("MainMenu");
+        Run(61f);
         OpenScene("GAMEMODE Test");
         GAMEMODE mode = Find<GAMEMODE>("GAMEMODE");
         Run(1.1f);
