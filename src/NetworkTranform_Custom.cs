@@ -72,7 +72,7 @@ public class NetworkTranform_Custom : NetworkBehaviour
         
         if (isConstantSync && isServer)
         {
-            InvokeRepeating("ConstantSyncMethod", ConstantSyncPerSec / 60, ConstantSyncPerSec / 60);
+            InvokeRepeating("ConstantSyncMethod", 1f / ConstantSyncPerSec, 1f / ConstantSyncPerSec);
         }
 
 
@@ -256,7 +256,7 @@ public class NetworkTranform_Custom : NetworkBehaviour
 
         if (isSyncRot)
         {
-            if (Vector3.Angle(transform.localEulerAngles, lastRot) > RotSyncThresh)
+            if (Vector3.Distance(transform.localEulerAngles, lastRot) > RotSyncThresh)
             {
                 this.NetworksyncRot = transform.localEulerAngles;
                 lastRot = transform.localEulerAngles;
@@ -274,7 +274,7 @@ public class NetworkTranform_Custom : NetworkBehaviour
 
         if (isSyncAngleVel)
         {
-            if (Vector3.Angle(rb.angularVelocity, lastAngleVel) > AngleVelSyncThresh)
+            if (Vector3.Distance(rb.angularVelocity, lastAngleVel) > AngleVelSyncThresh)
             {
                 this.NetworksyncAngleVel = rb.angularVelocity;
                 lastAngleVel = rb.angularVelocity;
@@ -298,7 +298,7 @@ public class NetworkTranform_Custom : NetworkBehaviour
 
         if (isSyncRot)
         {
-            if (Vector3.Angle(transform.localEulerAngles, lastRot) > RotSyncThresh)
+            if (Vector3.Distance(transform.localEulerAngles, lastRot) > RotSyncThresh)
             {
                 this.NetworksyncRot = transform.localEulerAngles;
                 lastRot = transform.localEulerAngles;
@@ -316,7 +316,7 @@ public class NetworkTranform_Custom : NetworkBehaviour
 
         if (isSyncAngleVel)
         {
-            if (Vector3.Angle(rb.angularVelocity, lastAngleVel) > AngleVelSyncThresh)
+            if (Vector3.Distance(rb.angularVelocity, lastAngleVel) > AngleVelSyncThresh)
             {
                 this.NetworksyncAngleVel = rb.angularVelocity;
                 lastAngleVel = rb.angularVelocity;

@@ -130,7 +130,7 @@ public class SyncTransCust2 : NetworkBehaviour
 			if(isSyncingPos)
 			{
 				// A zero vector is treated as "nothing received yet", so an object truly at the
-				// origin or at rest is never applied.
+				// origin is never applied; a zero velocity is applied once a position has come.
 				if(Pos != Vector3.zero)
 				{
 					transToSync.position = Pos;
@@ -147,7 +147,7 @@ public class SyncTransCust2 : NetworkBehaviour
 			
 			if(isSyncingVel && rbToSync != null)
 			{
-				if(Vel != Vector3.zero)
+				if(Vel != Vector3.zero || Pos != Vector3.zero)
 				{
 					rbToSync.velocity = Vel;
 				}
@@ -171,13 +171,13 @@ public class SyncTransCust2 : NetworkBehaviour
 			{
 				if(Rot != Vector3.zero)
 				{
-					transToSync.rotation = Quaternion.Lerp(transToSync.rotation, Quaternion.Euler(Rot), rotLerpRate*Time.deltaTime);
+					transToSync.localRotation = Quaternion.Lerp(transToSync.localRotation, Quaternion.Euler(Rot), rotLerpRate*Time.deltaTime);
 				}
 			}
 			
 			if(isSyncingVel && rbToSync != null)
 			{
-				if(Vel != Vector3.zero)
+				if(Vel != Vector3.zero || Pos != Vector3.zero)
 				{
 					rbToSync.velocity = Vector3.Lerp(rbToSync.velocity, Vel, posLerpRate*Time.deltaTime);
 				}

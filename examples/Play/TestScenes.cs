@@ -118,13 +118,17 @@ public static partial class Scenes
     /// <summary>A cart and a crate that carry their own transform sync.</summary>
     static void SyncScene()
     {
-        foreach (string name in new[] { "Cart", "Crate" })
+        foreach (string name in new[] { "Cart", "Wagon", "Crate" })
         {
             GameObject go = Obj(name);
             go.AddComponent<NetworkIdentity>();
             go.AddComponent<Rigidbody>().useGravity = false;
         }
-        GameObject.Find("Cart").AddComponent<NetworkTranform_Custom>();
+        NetworkTranform_Custom cart = GameObject.Find("Cart").AddComponent<NetworkTranform_Custom>();
+        cart.isSyncRot = cart.isSyncAngleVel = true;
+        NetworkTranform_Custom wagon = GameObject.Find("Wagon").AddComponent<NetworkTranform_Custom>();
+        wagon.isSyncRot = wagon.isSyncAngleVel = wagon.isConstantSync = true;
+        wagon.slowPulseSync = false;
         GameObject.Find("Crate").AddComponent<SyncTransCust2>().isRawSync = true;
     }
 
