@@ -319,7 +319,7 @@ public partial class MainMenu : MonoBehaviour {
 			Invoke("HostDedicatedServer", 3f);
 		} else {
 			PlayerPrefs.SetInt ("isDedicatedServer", 0);
-			AudioListener.volume = 1f;
+			AudioListener.volume = gameVolume;
 			Invoke ("GetDedServerIPFromIxtaTix", 7f);
 		}
 
@@ -533,7 +533,8 @@ public partial class MainMenu : MonoBehaviour {
 
 	void ButtonQuit(){
 		// Killing the process ends it at once. Unity's quit callbacks do not run, so PlayerPrefs
-		// are only on disk if saved earlier.
+		// are saved first.
+		PlayerPrefs.Save();
 		System.Diagnostics.Process.GetCurrentProcess().Kill();
 	}
 
@@ -749,7 +750,7 @@ public partial class MainMenu : MonoBehaviour {
 	void If7SecondsHasPassedAndMasterServerListNotFound(){
 		// The fallback connect happens only when no master-server host list has been received and
 		// an address was saved before.
-		if (MasterServer.PollHostList() == null && PlayerPrefs.HasKey("LastDedServerIP")) {
+		if (MasterServer.PollHostList().Length == 0 && PlayerPrefs.HasKey("LastDedServerIP")) {
 
 			if (Network.isClient) {
 				return;

@@ -124,7 +124,7 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>Closes the sockets the scene's scripts opened, as the end of the program would.</summary>
-    static void CloseSockets()
+    protected static void CloseSockets()
     {
         NoteSockets();
         foreach (UdpClient udp in sockets) udp.Close();

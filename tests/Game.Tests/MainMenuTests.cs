@@ -34,6 +34,8 @@ public class MainMenuTests : GameTest
             Assert.Equal(0, PlayerPrefs.GetInt("FriendlyFire_0off_1on"));
             Assert.Equal("CTF", PlayerPrefs.GetString("dropdownGameMode"));
 
+            PlayerPrefs.SetFloat("Game Volume", 0.3f);
+
             // A second run of the program reads the same file.
             Engine.Reset();
             Scenes.Register();
@@ -48,6 +50,7 @@ public class MainMenuTests : GameTest
             Assert.False(Find<Toggle>("Toggle Friendly Fire").isOn);
             Assert.False(Find<Toggle>("Toggle Blood Effects").isOn);
             Assert.Equal(1, Find<Dropdown>("Dropdown Game Mode").value);
+            Assert.Equal(0.3f, AudioListener.volume);
         }
         finally { File.Delete(file); }
     }
@@ -102,6 +105,16 @@ public class MainMenuTests : GameTest
     [Fact]
     public void M5_DedicatedServerRegistersAndAClientStoresItsAddress()
     {
+        // With no host in the master list, a client connects to the address saved before.
+        PlayerPrefs.SetString("LastDedServerIP", "127.0.0.1");
+        Load("MainMenu");
+        Run(4.1f);
+        Assert.True(Logged("Network.Connect: 127.0.0.1:7776"));
+
+        // The next run of the program.
+        CloseSockets();
+        Engine.Reset();
+        Scenes.Register();
         Load("MainMenu");
         Press(KeyCode.F12);
         Assert.True(NetworkServer.active && Network.isServer);
