@@ -66,7 +66,7 @@ public class Lobby_LevelLoader : NetworkBehaviour {
 		}
 
 		//If we have no Players... put us back in lobby
-		if(teams.Length < 1) {
+		else if(teams.Length < 1) {
 			netManagerScript.ServerChangeScene("Level0_Lobby");
 		}
 	}

@@ -219,7 +219,7 @@ public class Player_NetworkBeforRevert : NetworkBehaviour
     {
         if (playerMovementScript.isAiming && closeEnough != closeEnoughLaser)
             closeEnough = closeEnoughLaser;
-        else if (closeEnough != closeEnoughStart)
+        else if (!playerMovementScript.isAiming && closeEnough != closeEnoughStart)
             closeEnough = closeEnoughStart;
 
     }

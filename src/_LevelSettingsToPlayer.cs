@@ -1725,6 +1725,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
         }
         else
         {
+            lastNetUpdatesSentTime = Time.time;
             return true;
         }
     }

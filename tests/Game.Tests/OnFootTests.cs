@@ -309,6 +309,18 @@ public class OnFootTests : GameTest
         PlayerMovement copyMove = copy.GetComponent<PlayerMovement>();
         Assert.Equal(m.v3Rotate.x, copyMove.v3Rotate.x, 0);
         Assert.True(Angle(Quaternion.Euler(m.v3Rotate.x, 0f, 0f), copyMove.WeaponHolder.transform.localRotation) < 1f);
+
+        // While walking, the position goes out at the level's send rate, not every physics step.
+        int sends = 0;
+        Input.Press(KeyCode.W);
+        for (int i = 0; i < 60; i++)
+        {
+            object z = Field(net, "syncPlayerLocalPosZ");
+            Engine.Step(Frame);
+            if (!z.Equals(Field(net, "syncPlayerLocalPosZ"))) sends++;
+        }
+        Let(KeyCode.W);
+        Assert.InRange(sends, 10, 30);
     }
 
     static int RemotePlayerLayer() { return Scenes.RemotePlayerLayer; }
