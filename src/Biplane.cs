@@ -40,10 +40,13 @@ public class Biplane : NetworkBehaviour {
     public WheelCollider WheelColFR;
     public WheelCollider WheelColBack;
     public GameObject WheelRenFL;
+    [SyncVar]
     public bool WheelRenFLBroken;
     public GameObject WheelRenFR;
+    [SyncVar]
     public bool WheelRenFRBroken;
     public GameObject WheelRenBack;
+    [SyncVar]
     public bool WheelRenBackBroken;
 
     public GameObject Fuselage;
@@ -295,7 +298,7 @@ public class Biplane : NetworkBehaviour {
             // assign bodka1 and bodka2 mask
             assignMaskID(1);
             foreach(Biplane script in GameObject.FindObjectsOfType<Biplane>()){
-                if( script.gameObject.name != this.gameObject.name ){ // so don't compare with its self
+                if( script != this ){ // so don't compare with its self
                     if( script.biplaneMaskID == 1 ){
                         assignMaskID(2);
                     }
@@ -561,12 +564,15 @@ public class Biplane : NetworkBehaviour {
         // -- Wheels Hookup bars
         if(WheelRenBackBroken){
             Destroy(WheelRenBack);
+            WheelColBack.enabled = false;
         }
         if(WheelRenFLBroken){
             Destroy(WheelRenFL);
+            WheelColFL.enabled = false;
         }
         if(WheelRenFRBroken){
             Destroy(WheelRenFR);
+            WheelColFR.enabled = false;
         }
 
         // -- Tail flaps
@@ -931,9 +937,9 @@ public class Biplane : NetworkBehaviour {
         StartCoroutine(ExitDelay());
 
         // check who has biplane in sync
+        lastPilotTrans = pilot.transform;
         isCheckingPlayerToBiplaneDist = true;
         CallCheckDistToPlyerWhoIsSyncingPlane();
-        lastPilotTrans = pilot.transform;
 
         pilot = null;
     }

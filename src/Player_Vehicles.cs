@@ -180,7 +180,7 @@ public class Player_Vehicles : NetworkBehaviour {
 
     }
 
-    [RPC] void RpcSyncVehicleForNewPlayer () {
+    [ClientRpc] void RpcSyncVehicleForNewPlayer () {
 
         Player_Vehicles[] connectedPlayers = FindObjectsOfType<Player_Vehicles>();
 
@@ -463,10 +463,10 @@ public class Player_Vehicles : NetworkBehaviour {
     
     public void PlaySoundBiplaneRightGun () {
 
-        biplaneGunLeftAudioSource.clip = audioClipShoot;
-        biplaneGunLeftAudioSource.volume = Random.Range(0.7f, 1f);
-        biplaneGunLeftAudioSource.pitch = Random.Range(0.7f, 1f);
-        biplaneGunLeftAudioSource.Play();
+        biplaneGunRightAudioSource.clip = audioClipShoot;
+        biplaneGunRightAudioSource.volume = Random.Range(0.7f, 1f);
+        biplaneGunRightAudioSource.pitch = Random.Range(0.7f, 1f);
+        biplaneGunRightAudioSource.Play();
     }
 
 

@@ -45,7 +45,7 @@ public class Scene_Spawner : NetworkBehaviour {
 		// AIRPLANE - SPAWNER
 		InvokeRepeating("ShouldServerRespawnAnotherAirplane", 10f, 10f);
 		foreach (Transform spawnPos in biplaneSpawnPoints) {
-			CallCmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
+			CmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
 		}
 	}
 	
@@ -91,16 +91,18 @@ public class Scene_Spawner : NetworkBehaviour {
 			bool isRespawnAllowed = false;
 			
 			if (biplaneList.Length < 2) {
-				// With no biplanes left this loop has nothing to iterate, so nothing spawns; a
-				// spawn happens once per remaining biplane that is more than 20 units from the
-				// point.
+				// With no biplanes left the point is free; else a spawn happens once per
+				// remaining biplane that is more than 20 units from the point.
+				if (biplaneList.Length == 0) {
+					CmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
+				}
 				foreach (Biplane biplaneObject in biplaneList) {
 					
 					if (Vector3.Distance(biplaneObject.transform.position, spawnPos.position) > 20f) {
 						isRespawnAllowed = true;
 					}
 					if (isRespawnAllowed) {
-						CallCmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
+						CmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
 						
 					}
 				}

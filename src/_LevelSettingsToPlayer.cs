@@ -1095,7 +1095,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
         {
             return;
         }
-        if (spawnPointBiplane1 != null || spawnPointBiplane2 != null)
+        if (spawnPointBiplane1 != null && spawnPointBiplane2 != null)
         {
             Biplane[] biplanes = FindObjectsOfType<Biplane>();
 
@@ -1146,6 +1146,10 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
                 return;
             }
 
+            if (biplanes1.Length == 0)
+            {
+                CmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
+            }
             foreach (Biplane biplane in biplanes1)
             {
                 if (Vector3.Distance(biplane.transform.position, spawnPointBiplane1.position) > 10)
@@ -1168,6 +1172,10 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
                 return;
             }
 
+            if (biplanes2.Length == 0)
+            {
+                CmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
+            }
             foreach (Biplane biplane in biplanes2)
             {
                 if (Vector3.Distance(biplane.transform.position, spawnPointBiplane2.position) > 10)

@@ -202,6 +202,15 @@ public class VehicleTests : GameTest
         Run(0.1f);
         Assert.True(late.WingTopL2 == null && late.Propeller == null);
         Assert.NotNull(late.WingTopR2);
+
+        // A wheel bar broken on the server: a copy given the server's SyncVars drops its wheel too.
+        Biplane other = PlaneAt("Biplane Spawn Point 2");
+        other.Break_WheelBarL();
+        Biplane late2 = ((GameObject)Object.Instantiate(Object.FindObjectOfType<_LevelSettingsToPlayer>().biplanePrefab, new Vector3(0f, 0.9f, 80f), Quaternion.identity)).GetComponent<Biplane>();
+        foreach (System.Reflection.FieldInfo f in typeof(Biplane).GetFields().Where(f => f.IsDefined(typeof(SyncVarAttribute), false))) f.SetValue(late2, f.GetValue(other));
+        Run(0.1f);
+        Assert.True(late2.WheelBarL == null && late2.WheelRenFL == null);
+        Assert.False(late2.WheelColFL.enabled);
     }
 
     [Fact]
@@ -246,6 +255,22 @@ public class VehicleTests : GameTest
         Assert.Equal(2, Object.FindObjectsOfType<Biplane>().Length);
         Assert.NotNull(PlaneAt("Biplane Spawn Point 1"));
 
+        // With both destroyed, both come back; the pair, spawned together, takes the two layers
+        // that each one's collision mask sees of the other.
+        foreach (Biplane b in Object.FindObjectsOfType<Biplane>()) NetworkServer.Destroy(b.gameObject);
+        Run(5f);
+        Biplane one = PlaneAt("Biplane Spawn Point 1"), two = PlaneAt("Biplane Spawn Point 2");
+        Assert.NotEqual(one.Propeller.layer, two.Propeller.layer);
+
+        // A level with the first point alone: its plane comes back each time, the other standing away.
+        Object.FindObjectOfType<_LevelSettingsToPlayer>().spawnPointBiplane2 = null;
+        for (int i = 0; i < 2; i++)
+        {
+            NetworkServer.Destroy(one.gameObject);
+            Run(5f);
+            one = PlaneAt("Biplane Spawn Point 1");
+        }
+
         Engine.Reset();
         Scenes.Register();
         OpenScene("Biplane Spawner");
@@ -255,6 +280,9 @@ public class VehicleTests : GameTest
         Run(10f);
         Assert.Equal(2, Object.FindObjectsOfType<Biplane>().Length);
         Assert.NotNull(PlaneAt("Spawner Point 2"));
+        foreach (Biplane b in Object.FindObjectsOfType<Biplane>()) NetworkServer.Destroy(b.gameObject);
+        Run(10f);
+        Assert.Equal(2, Object.FindObjectsOfType<Biplane>().Length);
     }
 
     [Fact]
