@@ -60,8 +60,13 @@ public class Animal_Ostrich : NetworkBehaviour
 	{
 		if(_col.CompareTag("Player"))
 		{
-			// Leaving the trigger clears the mount, so E outside the range does nothing.
-			_col.GetComponent<Player_RideOstrich>().ostrichGM = null;
+			// Leaving the trigger clears the mount, so E outside the range does nothing; a mount
+			// that another ostrich set stays.
+			Player_RideOstrich playerRideOstrich = _col.GetComponent<Player_RideOstrich>();
+			if(playerRideOstrich.ostrichGM == this.gameObject)
+			{
+				playerRideOstrich.ostrichGM = null;
+			}
 		}
 	}
 }

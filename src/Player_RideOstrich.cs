@@ -440,6 +440,8 @@ public class Player_RideOstrich : NetworkBehaviour {
 	public void CmdExit()
 	{
 		RpcExit();
+		// A dedicated server is no client, so the rpc does not reach its copy.
+		if(!isClient){Exit();}
 	}
 	[ClientRpc]
 	void RpcExit()

@@ -274,16 +274,17 @@ public class Player_Vehicle_GoCart : NetworkBehaviour {
     {
         if (Input.GetButton("Use") && !isDrivingGoCart && !delayExitEnter) //if pressing "E" and im not in a gocart
         {
-            //get the closest gocart
+            //get the first gocart in reach that nobody drives (its control script is off while driven)
             Vehicle_GoCart[] vehicleGoCartScripts = FindObjectsOfType<Vehicle_GoCart>();
             foreach(Vehicle_GoCart v in vehicleGoCartScripts)
             {
-                if (Vector3.Distance(transform.position, v.transform.position) < 2.0f)
+                if (v.enabled && Vector3.Distance(transform.position, v.transform.position) < 2.0f)
                 {
                     EnterGoCart(v.gameObject.name); //enter gocart
                     CmdEnterGoCart(v.gameObject.name); //tell server to tell everyone else I'm entering the gocart
                     delayExitEnter = true; //start delay
                     Invoke("DelayRenterOrExit", 1.0f); //start delay
+                    break;
                 }
             }
         }
@@ -391,6 +392,11 @@ public class Player_Vehicle_GoCart : NetworkBehaviour {
     void CmdExitGoCart(string _goCartName)
     {
         RpcExitGoCart(_goCartName);
+        // A dedicated server is no client, so the rpc does not reach its copy.
+        if (!isClient)
+        {
+            ExitGoCart(_goCartName);
+        }
     }
 
     [ClientRpc]

@@ -329,6 +329,29 @@ public class VehicleTests : GameTest
         Assert.Null(me.transform.parent);
         Assert.True(me.playerMovementScript.enabled && kart.enabled && kart.GetComponent<NetworkTranform_Custom>().isOn);
         Assert.False(me.rb.isKinematic);
+
+        // Between two karts, E enters one of them.
+        Run(1f);
+        kart.rb.velocity = Vector3.zero;
+        GameObject second = (GameObject)Object.Instantiate(kart.gameObject, kart.transform.position + kart.transform.right * 1.5f, kart.transform.rotation);
+        NetworkServer.Spawn(second);
+        me.transform.position = kart.transform.position + kart.transform.right * 0.75f + new Vector3(0f, 0.8f, 0f);
+        Press(KeyCode.E);
+        Assert.True(driver.isDrivingGoCart);
+        Assert.Single(Object.FindObjectsOfType<Vehicle_GoCart>(), v => !v.enabled);
+        Run(1f);
+        Press(KeyCode.E);
+
+        // A kart that Bob drives is not entered.
+        Player_ScriptsRef bob = JoiningClient.Join("Bob", 2, kart.transform.position + new Vector3(0f, 1f, 4f));
+        Run(1f);
+        Player_Vehicle_GoCart bobDriver = bob.playerGocartScript;
+        bobDriver.posX = kart.transform.position.x; bobDriver.posY = kart.transform.position.y; bobDriver.posZ = kart.transform.position.z;
+        bobDriver.SendMessage("CmdEnterGoCart", kart.name);
+        me.transform.position = kart.transform.position - kart.transform.right * 1.5f + new Vector3(0f, 0.8f, 0f);
+        Press(KeyCode.E);
+        Assert.False(driver.isDrivingGoCart);
+        Assert.Same(kart.transform, bob.transform.parent);
     }
 
     [Fact]
