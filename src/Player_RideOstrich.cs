@@ -440,7 +440,7 @@ public class Player_RideOstrich : NetworkBehaviour {
 	public void CmdExit()
 	{
 		RpcExit();
-		// A dedicated server is no client, so the rpc does not reach its copy.
+		// A server that is no client (started as a server only) gets no rpc, so its copy exits here.
 		if(!isClient){Exit();}
 	}
 	[ClientRpc]

@@ -392,7 +392,7 @@ public class Player_Vehicle_GoCart : NetworkBehaviour {
     void CmdExitGoCart(string _goCartName)
     {
         RpcExitGoCart(_goCartName);
-        // A dedicated server is no client, so the rpc does not reach its copy.
+        // A server that is no client (started as a server only) gets no rpc, so its copy exits here.
         if (!isClient)
         {
             ExitGoCart(_goCartName);
