@@ -440,8 +440,6 @@ public class Player_RideOstrich : NetworkBehaviour {
 	public void CmdExit()
 	{
 		RpcExit();
-		// A server that is no client (started as a server only) gets no rpc, so its copy exits here.
-		if(!isClient){Exit();}
 	}
 	[ClientRpc]
 	void RpcExit()

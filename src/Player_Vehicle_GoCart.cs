@@ -392,11 +392,6 @@ public class Player_Vehicle_GoCart : NetworkBehaviour {
     void CmdExitGoCart(string _goCartName)
     {
         RpcExitGoCart(_goCartName);
-        // A server that is no client (started as a server only) gets no rpc, so its copy exits here.
-        if (!isClient)
-        {
-            ExitGoCart(_goCartName);
-        }
     }
 
     [ClientRpc]

@@ -45,7 +45,7 @@ public class Scene_Spawner : NetworkBehaviour {
 		// AIRPLANE - SPAWNER
 		InvokeRepeating("ShouldServerRespawnAnotherAirplane", 10f, 10f);
 		foreach (Transform spawnPos in biplaneSpawnPoints) {
-			CmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
+			CallCmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
 		}
 	}
 	
@@ -94,7 +94,7 @@ public class Scene_Spawner : NetworkBehaviour {
 				// With no biplanes left the point is free; else a spawn happens once per
 				// remaining biplane that is more than 20 units from the point.
 				if (biplaneList.Length == 0) {
-					CmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
+					CallCmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
 				}
 				foreach (Biplane biplaneObject in biplaneList) {
 					
@@ -102,7 +102,7 @@ public class Scene_Spawner : NetworkBehaviour {
 						isRespawnAllowed = true;
 					}
 					if (isRespawnAllowed) {
-						CmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
+						CallCmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
 						
 					}
 				}
