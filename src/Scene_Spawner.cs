@@ -91,9 +91,11 @@ public class Scene_Spawner : NetworkBehaviour {
 			bool isRespawnAllowed = false;
 			
 			if (biplaneList.Length < 2) {
-				// With no biplanes left this loop has nothing to iterate, so nothing spawns; a
-				// spawn happens once per remaining biplane that is more than 20 units from the
-				// point.
+				// With no biplanes left the point is free; else a spawn happens once per
+				// remaining biplane that is more than 20 units from the point.
+				if (biplaneList.Length == 0) {
+					CallCmdSpawnBiplane(spawnPos.position ,spawnPos.rotation);
+				}
 				foreach (Biplane biplaneObject in biplaneList) {
 					
 					if (Vector3.Distance(biplaneObject.transform.position, spawnPos.position) > 20f) {
