@@ -97,7 +97,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
         //raycast
         if (Physics.Raycast(transform.position, transform.forward, out _hit, bulletIterDist * bulletSpeed, mask))
         {
-            if (_hit.collider.tag == "PlayerHitboxes")
+            if (_hit.collider.tag == "PlayerHitboxes" && bulletHasHit == false)
             {
                 Player_Hitboxes _hitBox = _hit.collider.GetComponent<Player_Hitboxes>();
                 // Players are identified to the server by GameObject name, so names must be unique
@@ -116,7 +116,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
 
 
             // AI death runs locally and is also sent to the server.
-            if (_hit.collider.tag == "AIHitboxes")
+            if (_hit.collider.tag == "AIHitboxes" && bulletHasHit == false)
             {
                 _hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(300 * transform.forward / 15, 0);
                 ShootersPlayerScript.CmdShootAIPlayer(_hit.collider.GetComponent<Player_Hitboxes>().playerID.name, 300 * transform.forward / 15, 0);
@@ -284,6 +284,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
         {
             Destroy(gameObject);
             Destroy(bulletTracer);
+            yield break;
         }
 
         // Each step starts the next; only destruction ends the chain.

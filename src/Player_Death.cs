@@ -256,7 +256,8 @@ public class Player_Death : NetworkBehaviour
     void CmdDropMoneyCoins(int _ammount)
     {
         GameObject tempGM;
-        for (int i = 1; i <= _ammount; i++)
+        // No more coins than the player really carries.
+        for (int i = 1; i <= Mathf.Min(_ammount, pScripts.playerPickupItemsScript.numOfMoneyCoins); i++)
         {
             tempGM = Instantiate(MoneyCoinPrefab, transform.position, transform.rotation) as GameObject;
             tempGM.GetComponent<Rigidbody>().velocity = ragdollScript.velBeforeImpact;

@@ -47,8 +47,8 @@ public class Player_Score : NetworkBehaviour
             // The on-screen kill count goes up by one on every hook call, whatever the score value
             // is.
             pscript.levelSettingsToPlayerScript.KillTextUpdate(1);
-            player_score = player_score + _scoreChange;
         }
+        player_score = _scoreChange;
     }
 
     public void PrintCauseOfDeath(string _killer, string _killed, int _timeAlive, int _bulletDist)

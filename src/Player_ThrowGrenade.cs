@@ -213,7 +213,9 @@ public class Player_ThrowGrenade : NetworkBehaviour
     this.nameOfPlayerWhoShotGrenadeOnBlet = _whoGetsCreditForKills;
     if (this.isLocalPlayer)
       this.pScripts.levelSettingsToPlayerScript.ToolTip("A grenade on your belt was shot!", 4f, 1);
-    this.Explode(this.BeltGrenade1.transform.position, 0, this.pScripts.pScale);
+    // The server's copy sets it off, once; the other clients see it through RpcExplode.
+    if (this.isServer)
+      this.Explode(this.BeltGrenade1.transform.position, 0, this.pScripts.pScale);
     this.nameOfPlayerWhoShotGrenadeOnBlet = string.Empty;
   }
 
@@ -296,6 +298,9 @@ public class Player_ThrowGrenade : NetworkBehaviour
   private void CmdMakePlayerCallTakeDamageFromServer(string _nameOfPlayerToTakeDamage, int _damage, string _damagerID, int _bulletDist, int _causeOfDamageID_2grenade, int _damageEffectID, Vector3 _addForceToRagdoll)
   {
     GameObject gameObject = GameObject.Find(_nameOfPlayerToTakeDamage);
+    // The server takes a blast only from its thrower (or the shooter of this player's belt grenade) and on a player within its reach.
+    if (_damagerID != (string.IsNullOrEmpty(this.nameOfPlayerWhoShotGrenadeOnBlet) ? ((Object) ((Component) this).transform).name : this.nameOfPlayerWhoShotGrenadeOnBlet) || _damage < 0 || (Object) gameObject != (Object) null && (double) Vector3.Distance(gameObject.transform.position, _addForceToRagdoll) > (double) this.explotionRadius + 2.0)
+      return;
     if ((Object) gameObject != (Object) null)
       gameObject.GetComponent<Player_Health>().TakeDamage(_damage, _damagerID, _bulletDist, _causeOfDamageID_2grenade, _damageEffectID, _addForceToRagdoll);
     else
@@ -329,7 +334,8 @@ public class Player_ThrowGrenade : NetworkBehaviour
   [ClientRpc]
   private void RpcExplode(Vector3 _pos, int _nadeID, float _scaleFactor)
   {
-    if (this.isLocalPlayer)
+    // A thrown grenade (1-3) already went off on its thrower, a belt grenade (0) on the server.
+    if (_nadeID == 0 ? this.isServer : this.isLocalPlayer)
       return;
     if (_nadeID == 1)
       this.grenade1GM.SetActive(false);

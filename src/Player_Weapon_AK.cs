@@ -403,14 +403,16 @@ public class Player_Weapon_AK : NetworkBehaviour
         weaponGM.transform.parent = weaponGMStartParrent;
         weaponGM.transform.localPosition = weaponGMStartLocalPos;
         weaponGM.transform.localEulerAngles = weaponGMStartLocalEulerRot;
+        // On every copy, so the next reload start plays again.
+        hasStartedReload = false;
 
         if (isLocalPlayer)
         {
             CallCmdReloadFinished();
 
-            // A full clip's worth in reserve tops the clip up to clipSize. Example: 90 reserve and
-            // 12 in the clip moves 18 rounds, leaving 72 and 30.
-            if (ammo >= clipSize)
+            // Enough in reserve to fill the clip tops it up to clipSize. Example: 90 reserve and
+            // 12 in the clip moves 18 rounds, leaving 72 and 30; less adds all that is left.
+            if (ammo >= clipSize - ammoInClip)
             {
                 int ammoDiff = clipSize - ammoInClip;
                 ammoInClip = clipSize;
@@ -421,7 +423,7 @@ public class Player_Weapon_AK : NetworkBehaviour
             }
             else if (ammo > 0)
             {
-                ammoInClip = ammo;
+                ammoInClip += ammo;
                 ammo = 0;
 
                 pScripts.levelSettingsToPlayerScript.ammoText.text = ammo.ToString();
@@ -434,11 +436,10 @@ public class Player_Weapon_AK : NetworkBehaviour
                 CallCmdSetAmmoForServer(ammo, ammoInClip);
             }
 
-            // Only the local player clears the reload state here; remote copies take their reload
-            // state from the start, finish and cancel calls.
+            // Only the local player clears the rest of the reload state here; remote copies take
+            // it from the start, finish and cancel calls.
             isReloading = false;
             reloadStartTime = 0.0f;
-            hasStartedReload = false;
             isReadyToShoot = true;
         }
     }

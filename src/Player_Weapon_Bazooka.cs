@@ -286,6 +286,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
         weaponGM.transform.parent = weaponGMStartParrent; //set gun parrnet back to org one
         weaponGM.transform.localPosition = weaponGMStartLocalPos;
         weaponGM.transform.localEulerAngles = weaponGMStartLocalEulerRot;
+        hasStartedReload = false; //on every copy, so the next reload start plays again
         if (isLocalPlayer) {
             CmdReloadFinished();
             if (ammo >= clipSize) { //if got enough in clip
@@ -306,7 +307,6 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
             isReloading = false;
             reloadStartTime = 0;
-            hasStartedReload = false;
             isReadyToShoot = true; //must be reset or the weapon won't fire again
         }
     }
@@ -536,6 +536,9 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
     [Command]
     void CmdMakePlayerCallTakeDamageFromServer(string _nameOfPlayerToTakeDamage, int _damage, string _damagerID, int _bulletDist, int _causeOfDamageID_2grenade, int _damageEffectID, Vector3 _addForceToRagdoll) {
         GameObject playerIDSrv = GameObject.Find(_nameOfPlayerToTakeDamage);
+        //the server takes a blast only from its shooter (this player, or the one whose rocket carried it) and on a player within its reach
+        if ((_damagerID != transform.name && _damagerID != pScripts.playerPushedByRocketScript.playerWhoShotTheRocket) || _damage < 0
+            || (playerIDSrv != null && Vector3.Distance(playerIDSrv.transform.position, _addForceToRagdoll) > explotionRadius + 2)) return;
         if(playerIDSrv != null) {
             playerIDSrv.GetComponent<Player_Health>().TakeDamage(_damage, _damagerID, _bulletDist, _causeOfDamageID_2grenade, _damageEffectID, _addForceToRagdoll);
         } else { DebugConsole.Log("CmdMakePlayerCallTakeDamageFromServer failded because player to damage by name not found"); }
@@ -594,7 +597,8 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
 
         if(rocketGameObject != null) {
             rocketGameObject.GetComponent<Weapon_Rocket>().DestroyRocketShotInAir();
-            Explode(rocketGameObject.transform.position, _RocketName, transform.name); //make local copy of whats happening, then rpc to client side of biplane
+            //only the owner explodes it; the others see it through RpcExplode
+            if (isLocalPlayer) Explode(rocketGameObject.transform.position, _RocketName, transform.name); //make local copy of whats happening, then rpc to client side of biplane
         }
     }
     #endregion ExplosionSync

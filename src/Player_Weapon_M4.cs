@@ -291,6 +291,7 @@ public class Player_Weapon_M4 : NetworkBehaviour {
 		weaponGM.transform.localPosition = weaponGMStartLocalPos;
 		weaponGM.transform.localEulerAngles = weaponGMStartLocalEulerRot;
 		PlayReloadSound (2);
+		hasStartedReload = false; //on every copy, so the next reload start plays again
 		if (isLocalPlayer) {
 			CmdReloadFinished ();
 			if (ammo >= clipSize - ammoInClip) {
@@ -314,7 +315,6 @@ public class Player_Weapon_M4 : NetworkBehaviour {
 
 			isReloading = false;
 			reloadStartTime = 0;
-			hasStartedReload = false;
 			isReadyToShoot = true;
 		}
 	}

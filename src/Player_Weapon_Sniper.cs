@@ -354,13 +354,14 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 		weaponGM.transform.parent = weaponGMStartParrent;
 		weaponGM.transform.localPosition = weaponGMStartLocalPos;
 		weaponGM.transform.localEulerAngles = weaponGMStartLocalEulerRot;
+		hasStartedReload = false; //on every copy, so the next reload start plays again
 
 
 		if (isLocalPlayer) {
 
 			CmdReloadFinished ();
 
-			if (ammo >= clipSize) {
+			if (ammo >= clipSize - ammoInClip) {
 				//could have been a reload in the middle so have to account for this.
 
 				int diffAmmoInClip = clipSize - ammoInClip;
@@ -370,7 +371,7 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 				pScripts.levelSettingsToPlayerScript.ammoText.text = ammo.ToString ();
 				pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip.ToString ();
 			} else if (ammo > 0) {
-				ammoInClip = ammo;
+				ammoInClip += ammo;
 				ammo = 0;
 				pScripts.levelSettingsToPlayerScript.ammoText.text = ammo.ToString ();
 				pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip.ToString ();
@@ -383,7 +384,6 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 
 			isReloading = false;
 			reloadStartTime = 0;
-			hasStartedReload = false;
 			isReadyToShoot = true;
 
 		}

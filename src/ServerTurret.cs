@@ -39,9 +39,8 @@ public class ServerTurret : NetworkBehaviour {
 		[ClientRpc]
 		void RpcFireBullet () {
 
-				// Clients drop out here, so the tracer appears only where the server is also a
-				// client, that is on a host.
-				if (!isServer) {
+				// Every client shows the tracer, the host too.
+				if (!isClient) {
 						return;
 				}
 

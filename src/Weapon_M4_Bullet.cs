@@ -88,7 +88,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
         if (Physics.Raycast(transform.position, transform.forward, out RaycastHit hit, bulletIterDist * bulletSpeed, mask) )
         {
             //has hit the player:
-            if (hit.collider.tag == "PlayerHitboxes")
+            if (hit.collider.tag == "PlayerHitboxes" && bulletHasHit == false)
             {
                 Player_Hitboxes hitbox = hit.collider.GetComponent<Player_Hitboxes>();
 
@@ -117,7 +117,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
             }
 
             //has hit the AI player:
-            if (hit.collider.tag == "AIHitboxes")
+            if (hit.collider.tag == "AIHitboxes" && bulletHasHit == false)
             {
                 hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(50 * transform.forward / 3, 0);
 
@@ -128,7 +128,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
             }
 
             //$$COOP Enemies
-            if (hit.collider.tag == "CoopEnemy")
+            if (hit.collider.tag == "CoopEnemy" && bulletHasHit == false)
             {
                 _LevelSettingsToPlayer coopLS = FindObjectOfType<_LevelSettingsToPlayer>();
                 coopLS.COOPEnemiesKilledCount = coopLS.COOPEnemiesKilledCount + 1;
@@ -282,8 +282,9 @@ public class Weapon_M4_Bullet : MonoBehaviour
         {
             Destroy(gameObject);
             Destroy(bulletTracer);
+            yield break;
         }
-        // The next step starts even after a hit or destroy; destruction stops coroutines, which
+        // The next step starts even after a hit; the destroy in Update stops coroutines, which
         // ends the chain.
         IterateBullet();
     }

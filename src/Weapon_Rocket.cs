@@ -124,7 +124,7 @@ public class Weapon_Rocket : MonoBehaviour
                 //it is a vehicle: - direct hit
                 if (bulletHasHit == false && hit.collider.CompareTag("Vehicle"))
                 {
-                    pScripts.playerBazookaScript.Explode(transform.position, transform.name, pScripts.name);
+                    pScripts.playerBazookaScript.Explode(hit.point, transform.name, pScripts.name);
                     isExploded = true;
                 }
 

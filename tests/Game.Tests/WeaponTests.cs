@@ -207,6 +207,18 @@ public class WeaponTests : GameTest
         Assert.Equal("Out of ammo! Press X to drop weapon. (Tool Tip)", Text("ToolTip Text"));
         // Ninety shots at the wall: nothing they threw off came back at the shooter.
         Assert.Equal("100", Text("Health Text"));
+        // Bob's machine reloads twice: his copy here plays each start.
+        foreach (string cmd in new[] { "CmdReloadStart", "CmdReloadFinished", "CmdReloadStart" }) other.gameObject.SendMessage(cmd);
+        foreach (MonoBehaviour gun in new MonoBehaviour[] { other.playerWeaponAKScript, other.playerWeaponM4Script, other.playerWeaponSniperScript, other.playerBazookaScript })
+            Assert.Same(Field(gun, "reloadClipStart"), ((AudioSource)Field(gun, "reloadAudioSource")).clip);
+        // A sniper reload with 6 in the clip and 3 spare fills the clip and keeps the rest.
+        Equip("Sniper");
+        Press(KeyCode.Mouse0);
+        me.playerWeaponSniperScript.ammo = 3;
+        Press(KeyCode.R);
+        Run(4f);
+        Assert.Equal("7", Text("Clips Text"));
+        Assert.Equal("2", Text("Ammo Text"));
     }
 
     [Fact]
@@ -266,6 +278,16 @@ public class WeaponTests : GameTest
         Run(0.3f);
         Assert.Equal("Ann killed Bob", Text("CaseOfDeath Text"));
         Assert.Equal("1 Kills", Text("Kills Text"));
+        // Bob's next player is killed too: the score counts the kills.
+        Run(6f);
+        other = Object.FindObjectsOfType<Player_ScriptsRef>().Single(p => !p.playerIDScript.isLocalPlayer && !p.playerHealthScript.isDead);
+        Face(6f);
+        Press(KeyCode.Mouse0);
+        Run(1f);
+        Press(KeyCode.Mouse0);
+        Run(0.3f);
+        Assert.Equal("2 Kills", Text("Kills Text"));
+        Assert.Equal(2, me.GetComponent<Player_Score>().player_score);
         // The second client reports its hit on the host.
         other.playerShootScript.CmdTellServerWhoWasShot(other.name, me.name, 200, Vector3.zero);
         Run(0.2f);
@@ -488,6 +510,8 @@ public class WeaponTests : GameTest
         Run(0.2f);
         Assert.True(other.playerHealthScript.isDead);
         Assert.Equal("Ann killed Bob", Text("CaseOfDeath Text"));
+        // One blast: the server's, not again through its notice to Bob's copy.
+        Assert.Single(Object.FindObjectsOfType<Weapon_GrenadeFX>());
     }
 
     [Fact]
@@ -565,7 +589,7 @@ public class WeaponTests : GameTest
     [Fact]
     public void W5_ShootingARocketInTheAirExplodesIt()
     {
-        Play();
+        PlayRange();
         Equip("Bazooka");
         me.transform.position = Find("Target Wall").transform.position + new Vector3(-6f, -0.5f, -40f);
         me.transform.rotation = Quaternion.identity;
@@ -583,5 +607,16 @@ public class WeaponTests : GameTest
         Press(KeyCode.Mouse0);
         Assert.True(rocket == null);
         Assert.NotNull(Object.FindObjectOfType<ExplosionFXMidSized>());
+
+        // A rocket straight at a go-kart explodes on the kart, not where its last step began.
+        Equip("Bazooka");
+        me.playerBazookaScript.ammoInClip = 1;
+        Vector3 kartFront = Find("Range Go Kart").transform.position - new Vector3(0f, 0f, 1f);
+        me.transform.position = kartFront + new Vector3(0f, -0.5f, -11f);
+        me.transform.rotation = Quaternion.identity;
+        Run(1.5f);
+        Press(KeyCode.Mouse0);
+        Run(1f);
+        Assert.Contains(Object.FindObjectsOfType<ExplosionFXMidSized>(), e => Vector3.Distance(e.transform.position, kartFront) < 1.5f);
     }
 }
