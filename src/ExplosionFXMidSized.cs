@@ -38,11 +38,11 @@ public class ExplosionFXMidSized : MonoBehaviour
         }
         if (phase2)
         {
-            // Phase 2 fills shape 1 at half speed while draining shape 0, so it takes about twice
-            // as long as phase 1.
+            // Phase 2 fills shape 1 while draining shape 0, both at half speed, so it takes about
+            // twice as long as phase 1.
             if (SMR.GetBlendShapeWeight(1) < 95f)
             {
-                SMR.SetBlendShapeWeight(0, SMR.GetBlendShapeWeight(0) - morphSpeed * Time.deltaTime);
+                SMR.SetBlendShapeWeight(0, SMR.GetBlendShapeWeight(0) - (morphSpeed * Time.deltaTime) / 2);
                 SMR.SetBlendShapeWeight(1, SMR.GetBlendShapeWeight(1) + (morphSpeed * Time.deltaTime) / 2);
             }
             else

@@ -89,7 +89,7 @@ public class Player_Bullet : MonoBehaviour {
 		if (Physics.Raycast(this.transform.position, this.transform.forward, out hit, bulletIterDist * bulletSpeed, mask)){
 			
 			// ON HIT SOME PLAYER /////////////////////////////////////////////////////////////////////////////////////////////////////
-			if (hit.collider.tag == "PlayerHitboxes"){   
+			if (!bulletHasHit && hit.collider.tag == "PlayerHitboxes"){   
 				hit.collider.GetComponentInParent <Rigidbody> ().AddForceAtPosition (50 * this.transform.forward, hit.point, ForceMode.Impulse); 
 				Player_Hitboxes h =	hit.collider.GetComponent<Player_Hitboxes>();
 
@@ -171,6 +171,7 @@ public class Player_Bullet : MonoBehaviour {
 
 			Destroy (this.gameObject);
 			Destroy (bulletTracer);
+			yield break;
 		}
 		IterateBullet ();
 	}

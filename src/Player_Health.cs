@@ -139,7 +139,9 @@ public class Player_Health : NetworkBehaviour
 
                 if (_damagerID != "Falling")
                 {
-                    string killerName = GameObject.Find(_damagerID).GetComponent<Player_ID>().playerCustomName;
+                    // A killer who has left is named by his id.
+                    GameObject killer = GameObject.Find(_damagerID);
+                    string killerName = killer != null ? killer.GetComponent<Player_ID>().playerCustomName : _damagerID;
 
                     
                     CmdPrintCauseOfDeath(killerName,GetComponent<Player_ID>().playerCustomName,
@@ -248,6 +250,7 @@ public class Player_Health : NetworkBehaviour
     void CmdChangePlayersScore(string _playerID, int _points)
     {
         GameObject _player = GameObject.Find(_playerID) as GameObject;
+        if (_player == null) return; //the killer has left
         Player_Score plScore = _player.GetComponent<Player_Score>();
 
         plScore.player_score += 1;

@@ -163,6 +163,7 @@ public class Player_PushedByRocket : NetworkBehaviour
         {
             // Explode Rocket GFX
             pScripts.playerBazookaScript.Explode(pushRocketGM.transform.position, "", _nameOfPlayerWhoShotRocket);
+            CancelInvoke("RayCastForWallToCrashInto");
 
             CmdTurnOffPushedByRocketAfterExplosion();
         }

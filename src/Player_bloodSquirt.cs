@@ -31,6 +31,8 @@ public class Player_bloodSquirt : MonoBehaviour {
 		// Before the grace period a collision does nothing and the droplet keeps flying.
 		if (timePased == true) 
 		{
+			// Once: a second contact before the end-of-frame destroy splats nothing more.
+			timePased = false;
 			RayCastAndSpawnSplat ();
 		}
 	}

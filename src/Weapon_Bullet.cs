@@ -829,9 +829,8 @@ public class Weapon_Bullet : MonoBehaviour {
 		else{
 			float thisHitDist = Vector3.Distance (posAtStartOfIteration, transform.position);
 			
-			// After a hit, thisHitDist is at most one step, so thisHitDist minus bulletSpeed is
-			// zero or negative; the resulting delay is then infinite, negative or tiny.
-			Invoke ("IterateBullet", bulletIterWait / bulletSpeed / ( thisHitDist- bulletSpeed));
+			// After a hit the bullet went thisHitDist of its step, and waits that share of a step.
+			Invoke ("IterateBullet", bulletIterWait / bulletSpeed * (thisHitDist / bulletSpeed));
 		}
 		
 		
