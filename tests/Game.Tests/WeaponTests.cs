@@ -542,6 +542,16 @@ public class WeaponTests : GameTest
         m4.ammoInClip = 0;
         Click("Button Shoot World M4");
         Assert.Equal("World M4 Dry Fire", ((AudioSource)Field(m4, "reloadAudioSource")).clip.name);
+        // At 50 frames a second, a shot from the side through the healed Bob's arm into his chest,
+        // at the end of the bullet's step, hits him once.
+        m4.ammoInClip = 30;
+        other.playerHealthScript.ResetHealth();
+        m4.transform.position = other.playerHitBoxCol[1].transform.position - other.transform.right * 14.5f;
+        m4.transform.rotation = Quaternion.LookRotation(other.transform.right);
+        Run(0.2f);
+        Click("Button Shoot World M4");
+        Engine.Run(0.3f, 1f / 50f);
+        Assert.Equal(100 - tester.playerShootScript.damage, other.playerHealthScript.health);
     }
 
     [Fact]
