@@ -146,6 +146,14 @@ public class VehicleTests : GameTest
         Assert.True(tracer.transform.position.z > 50f);
         Run(2f);
         Assert.True(tracer == null);
+
+        // At 50 frames a second, the right gun's bullet through Bob's arm into his chest, at the
+        // end of its step, hits him once.
+        plane.transform.rotation = Quaternion.LookRotation(-other.transform.right);
+        plane.transform.position += other.playerHitBoxCol[1].transform.position + other.transform.right * 12.8f - plane.bulletSpawnPosR.position;
+        Press(KeyCode.Mouse0);
+        Engine.Run(0.3f, 1f / 50f);
+        Assert.Equal(10, other.playerHealthScript.health);
     }
 
     [Fact]
