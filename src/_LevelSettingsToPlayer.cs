@@ -1602,8 +1602,8 @@ public class _LevelSettingsToPlayer : NetworkBehaviour
         }
 
 
-        int num = Random.Range(0, _oneIn___ChanceOfDisplayingThisMessage);
-        if (num == 0)
+        int roll = Random.Range(0, _oneIn___ChanceOfDisplayingThisMessage);
+        if (roll == 0)
         {
             toolTipText.text = _text + " (Tool Tip)";
             Invoke("ToolTipClearText", _displaySeconds);
