@@ -213,8 +213,7 @@ public class Player_Spawn : NetworkBehaviour {
 	[Command(channel = 0)]
 	void CmdSyncCustTransObjectsIfFirstTimeSpawning(){
 		if (isServer) {
-			NetworkTranform_Custom[] temp = FindObjectsOfType<NetworkTranform_Custom> ();
-			foreach (NetworkTranform_Custom custTransScript in temp) {
+			foreach (NetworkTranform_Custom custTransScript in FindObjectsOfType<NetworkTranform_Custom> ()) {
 				custTransScript.RpcSetTransToSyncVarsForClientStart ();
 			}
 		}
