@@ -258,8 +258,8 @@ public class Player_RideOstrich : NetworkBehaviour {
 
 		//ignore collision
 		foreach(Collider colPlayer in GetComponentsInChildren<Collider>()){
-			foreach(Collider colGoCart in ostrichGM.GetComponents<Collider>()){
-				Physics.IgnoreCollision(colPlayer, colGoCart, true);		
+			foreach(Collider colOstrich in ostrichGM.GetComponents<Collider>()){
+				Physics.IgnoreCollision(colPlayer, colOstrich, true);		
 			}
 		}
 		isRidingOstrich = true;			
@@ -296,8 +296,8 @@ public class Player_RideOstrich : NetworkBehaviour {
 
 		//restore collision
 		foreach(Collider colPlayer in GetComponentsInChildren<Collider>()){
-			foreach(Collider colGoCart in ostrichGM.GetComponents<Collider>()){
-				Physics.IgnoreCollision(colPlayer, colGoCart, false);		
+			foreach(Collider colOstrich in ostrichGM.GetComponents<Collider>()){
+				Physics.IgnoreCollision(colPlayer, colOstrich, false);		
 			}
 		}
 
@@ -422,18 +422,18 @@ public class Player_RideOstrich : NetworkBehaviour {
 
 
 	[Command]
-	void CmdEnter(string _goCartName)
+	void CmdEnter(string _ostrichName)
 	{
-		RpcEnter(_goCartName);
+		RpcEnter(_ostrichName);
 		// The local player (the host's own) has already entered; a second Enter would lower the weapon holder twice.
 		if(isLocalPlayer){return;}
-		Enter(_goCartName);
+		Enter(_ostrichName);
 	}	
 	[ClientRpc]
-	void RpcEnter(string _goCartName)
+	void RpcEnter(string _ostrichName)
 	{
 		if(isLocalPlayer){return;}
-		Enter(_goCartName);
+		Enter(_ostrichName);
 	}	
 
 	[Command]
