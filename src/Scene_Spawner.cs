@@ -18,7 +18,7 @@ public class Scene_Spawner : NetworkBehaviour {
 	public GameObject cloudPrefab;
 	private int numOfClouds = 0;
 	/// <summary>
-	/// Neither cloud counter is read by the shown code, so they cap nothing.
+	/// Neither cloud counter is read, so they cap nothing.
 	/// </summary>
 	private int maxNumOfClouds = 6;
 
