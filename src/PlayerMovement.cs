@@ -170,8 +170,8 @@ public class PlayerMovement : NetworkBehaviour
                 // Points every relative-motion particle at this player's camera. FindObjectsOfType
                 // runs twice on each pass through the loop.
                 for (int i = 0; i < FindObjectsOfType<Envi_RelMotionParticle>().Length; i++) {
-                    Envi_RelMotionParticle children = FindObjectsOfType<Envi_RelMotionParticle>()[i];
-                    children.cam = GetComponent<Player_Camera>().PlayerCam;
+                    Envi_RelMotionParticle particle = FindObjectsOfType<Envi_RelMotionParticle>()[i];
+                    particle.cam = GetComponent<Player_Camera>().PlayerCam;
                 }
             }
         }
@@ -1382,8 +1382,7 @@ public class PlayerMovement : NetworkBehaviour
                 LetGoOfLedge();
                 // Climbing up replaces the velocity with an upward push of 4 plus pScale. Example:
                 // pScale 1 gives 5 along up.
-                Vector3 s = transform.up * (4.0f + pScripts.pScale);
-                rb.velocity = s;
+                rb.velocity = transform.up * (4.0f + pScripts.pScale);
             }
             if (Input.GetButtonDown("Backwards") || Input.GetButtonDown("Strafe Left") || Input.GetButtonDown("Strafe Right")) {
                 LetGoOfLedge();
