@@ -97,10 +97,10 @@ public class Environment_CloudSystem2 : NetworkBehaviour {
 	}
 
 	void CheckEachCloudDist(){
-		int num = 0;
+		int numOfClouds = 0;
 		Environment_Cloud2[] clouds = FindObjectsOfType<Environment_Cloud2> ();
 		foreach (Environment_Cloud2 cloud in clouds) {
-			num++;
+			numOfClouds++;
 			// Past z = 500 a cloud is destroyed together with its child ray objects.
 			if (cloud.transform.position.z > 500) {
 				Destroy (cloud.gameObject);

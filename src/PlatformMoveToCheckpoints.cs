@@ -80,7 +80,7 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour
     }
     private bool CheckIfPassengerIsStillOnBoard()
     {
-        bool t = false;
+        bool isPassengerOnBoard = false;
 
         Player_Team[] players = FindObjectsOfType<Player_Team>();
         for (int i = 0; i < players.Length; i += 1)
@@ -88,10 +88,10 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour
             // Any single player within radiousToCheckForRider counts as a rider.
             if (Vector3.Distance(players[i].transform.position, objectToMove.transform.position) < radiousToCheckForRider)
             {
-                t = true;
+                isPassengerOnBoard = true;
             }
         }
-        return(t);
+        return(isPassengerOnBoard);
     }
     private void OnTriggerEnter(Collider col)
     {
