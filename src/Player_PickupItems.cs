@@ -950,9 +950,9 @@ public class Player_PickupItems : NetworkBehaviour
         }
     }
 
-    void OnisReadyToPickUpItem(bool _boolshit)
+    void OnisReadyToPickUpItem(bool _isReady)
     {
-        isReadyToPickUpItem = _boolshit;
+        isReadyToPickUpItem = _isReady;
     }
     [Command]
     public void CmdDropItem(string _itemName)

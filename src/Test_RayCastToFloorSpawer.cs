@@ -53,7 +53,7 @@ public class Test_RayCastToFloorSpawer : MonoBehaviour {
 		while (i_row < matrixSize) {
 			while (i_column < matrixSize) {
 				
-				GameObject lol = Instantiate(rayCastToFloorPrefab, transform.position + new Vector3(i_column * scaleFactor, 0 , i_row * scaleFactor ), transform.rotation);
+				Instantiate(rayCastToFloorPrefab, transform.position + new Vector3(i_column * scaleFactor, 0 , i_row * scaleFactor ), transform.rotation);
 
 				i_column += 1;
 			}
