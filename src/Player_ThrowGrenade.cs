@@ -50,13 +50,13 @@ public class Player_ThrowGrenade : NetworkBehaviour
 
   private void Start()
   {
-    this.grenade1GM.transform.parent = (Transform) null;
-    this.grenade2GM.transform.parent = (Transform) null;
-    this.grenade3GM.transform.parent = (Transform) null;
+    this.grenade1GM.transform.parent = null;
+    this.grenade2GM.transform.parent = null;
+    this.grenade3GM.transform.parent = null;
     this.grenade1GM.SetActive(false);
     this.grenade2GM.SetActive(false);
     this.grenade3GM.SetActive(false);
-    this.pScripts = ((Component) this).GetComponent<Player_ScriptsRef>();
+    this.pScripts = this.GetComponent<Player_ScriptsRef>();
     this.GrenadeInHandDummy.SetActive(false);
   }
 
@@ -90,7 +90,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
     if (!this.pScripts.playerMovementScript.isGrabbingLedge)
       this.pScripts.playerAnimScript.ikWeightLeftHand = 0.0f;
     this.pScripts.playerAnimScript.ikWeightRightHand = 0.0f;
-    this.pScripts.playerShootScript.RecoilBaseTrans.parent = ((Component) this).GetComponent<Player_Melee>().handBoneLeft;
+    this.pScripts.playerShootScript.RecoilBaseTrans.parent = this.GetComponent<Player_Melee>().handBoneLeft;
     this.Invoke("StopThrowAnim", 1.5f);
     this.Invoke("PutGrenadeInHand", 0.2f);
     this.Invoke("ReleaseGrenade", 0.9f);
@@ -117,18 +117,18 @@ public class Player_ThrowGrenade : NetworkBehaviour
   private void ReleaseGrenade()
   {
     this.GrenadeInHandDummy.SetActive(false);
-    GameObject gameobject = this.grenade1GM;
+    GameObject grenade = this.grenade1GM;
     if (this.grenadeIDtoThrowNext == 1)
-      gameobject = this.grenade1GM;
+      grenade = this.grenade1GM;
     if (this.grenadeIDtoThrowNext == 2)
-      gameobject = this.grenade2GM;
+      grenade = this.grenade2GM;
     if (this.grenadeIDtoThrowNext == 3)
-      gameobject = this.grenade3GM;
-    gameobject.transform.localScale = new Vector3(this.pScripts.pScale, this.pScripts.pScale, this.pScripts.pScale);
-    gameobject.SetActive(true);
-    gameobject.transform.position = this.grenadeInHandTrans.position;
-    gameobject.transform.rotation = this.grenadeInHandTrans.rotation;
-    gameobject.GetComponent<Rigidbody>().velocity = this.pScripts.playerMovementScript.WeaponHolder.transform.forward * 14f + this.pScripts.rb.velocity;
+      grenade = this.grenade3GM;
+    grenade.transform.localScale = new Vector3(this.pScripts.pScale, this.pScripts.pScale, this.pScripts.pScale);
+    grenade.SetActive(true);
+    grenade.transform.position = this.grenadeInHandTrans.position;
+    grenade.transform.rotation = this.grenadeInHandTrans.rotation;
+    grenade.GetComponent<Rigidbody>().velocity = this.pScripts.playerMovementScript.WeaponHolder.transform.forward * 14f + this.pScripts.rb.velocity;
     if (!this.isLocalPlayer)
       return;
     if (this.grenadeIDtoThrowNext == 1)
@@ -163,8 +163,8 @@ public class Player_ThrowGrenade : NetworkBehaviour
 
   private void Explode(Vector3 _pos, int nadeID, float _scaleFactor)
   {
-    GameObject gameObject = Object.Instantiate<GameObject>(this.grenadeFxPrefab, _pos, Quaternion.Euler(Vector3.zero));
-    gameObject.transform.localScale = gameObject.transform.localScale * _scaleFactor;
+    GameObject grenadeFx = Instantiate(this.grenadeFxPrefab, _pos, Quaternion.Euler(Vector3.zero));
+    grenadeFx.transform.localScale = grenadeFx.transform.localScale * _scaleFactor;
     this.ExplodeLocalPlayerSide(_pos, _scaleFactor);
     this.CallCmdExplode(_pos, nadeID, _scaleFactor);
   }
@@ -174,17 +174,16 @@ public class Player_ThrowGrenade : NetworkBehaviour
     this.pScripts.playerAnimScript.playAnim("GrenadeThrow", false);
     this.pScripts.playerAnimScript.ikWeightLeftHand = 1f;
     this.pScripts.playerAnimScript.ikWeightRightHand = 1f;
-    this.pScripts.playerShootScript.RecoilBaseTrans.parent = ((Component) this).GetComponent<PlayerMovement>().WeaponHolder.transform;
-    this.pScripts.playerShootScript.RecoilBaseTrans.position = ((Component) this).GetComponent<PlayerMovement>().WeaponHolder.transform.position;
-    this.pScripts.playerShootScript.RecoilBaseTrans.rotation = ((Component) this).GetComponent<PlayerMovement>().WeaponHolder.transform.rotation;
+    this.pScripts.playerShootScript.RecoilBaseTrans.parent = this.GetComponent<PlayerMovement>().WeaponHolder.transform;
+    this.pScripts.playerShootScript.RecoilBaseTrans.position = this.GetComponent<PlayerMovement>().WeaponHolder.transform.position;
+    this.pScripts.playerShootScript.RecoilBaseTrans.rotation = this.GetComponent<PlayerMovement>().WeaponHolder.transform.rotation;
     this.isThrowingGrenade = false;
   }
 
   [Command]
   private void CmdStartGrenadeThrow(int _grenadeID)
   {
-    Player_PickupItems pickupItemsScript = this.pScripts.playerPickupItemsScript;
-    pickupItemsScript.numOfGrenades = pickupItemsScript.numOfGrenades - 1;
+    this.pScripts.playerPickupItemsScript.numOfGrenades--;
     this.CallRpcStartGrenadeThrow(_grenadeID);
   }
 
@@ -199,11 +198,10 @@ public class Player_ThrowGrenade : NetworkBehaviour
   public void CmdExplodeBletGrenade(string _nameOfPlayerWhoThrewThisGrenade, string _NameOfGrenadeOwner)
   {
     GameObject grenadeOwner = GameObject.Find(_NameOfGrenadeOwner);
-    if ((Object) grenadeOwner == (Object) null)
+    if (grenadeOwner == null)
       return;
     grenadeOwner.GetComponent<Player_ThrowGrenade>().CallRpcExplodeBletGrenade(_nameOfPlayerWhoThrewThisGrenade);
-    Player_PickupItems pickupItemsScript = grenadeOwner.GetComponent<Player_PickupItems>();
-    pickupItemsScript.numOfGrenades = pickupItemsScript.numOfGrenades - 1;
+    grenadeOwner.GetComponent<Player_PickupItems>().numOfGrenades--;
   }
 
   [ClientRpc]
@@ -221,58 +219,58 @@ public class Player_ThrowGrenade : NetworkBehaviour
 
   private void ExplodeLocalPlayerSide(Vector3 _pos, float _scaleFactor)
   {
-    this.hitColliders = Physics.OverlapSphere(_pos, this.explotionRadius * _scaleFactor, this.explotionMask.value);
+    this.hitColliders = Physics.OverlapSphere(_pos, this.explotionRadius * _scaleFactor, this.explotionMask);
     foreach (Collider hitCollider in this.hitColliders)
     {
-      if (((Component) hitCollider).tag == "PlayerHitboxes")
+      if (hitCollider.tag == "PlayerHitboxes")
       {
-        Player_Hitboxes component = ((Component) hitCollider).GetComponent<Player_Hitboxes>();
-        if (component.hitBoxPScripts.playerHitBoxLimitScript.CanAcceptDamageFrom(((Component) ((Component) this).transform).name))
+        Player_Hitboxes hitbox = hitCollider.GetComponent<Player_Hitboxes>();
+        if (hitbox.hitBoxPScripts.playerHitBoxLimitScript.CanAcceptDamageFrom(this.transform.name))
         {
-          bool flag = false;
-          if (!Physics.Linecast(_pos + new Vector3(0.0f, 0.15f, 0.0f), ((Component) ((Component) hitCollider).GetComponent<Player_Hitboxes>().hitBoxPScripts).transform.position, this.lineCastMask.value))
-            flag = true;
-          if (flag)
+          bool canSeeExplosion = false;
+          if (!Physics.Linecast(_pos + new Vector3(0.0f, 0.15f, 0.0f), hitCollider.GetComponent<Player_Hitboxes>().hitBoxPScripts.transform.position, this.lineCastMask))
+            canSeeExplosion = true;
+          if (canSeeExplosion)
           {
-            float num1 = Vector3.Distance(((Component) hitCollider).transform.position, _pos);
-            this.CallCmdAddExplosionForceToHitPlayer(((Object) component.playerID).name, 400f, _pos, this.explotionRadius);
-            int _damage = Mathf.RoundToInt(150f / Vector3.Distance(((Component) hitCollider).gameObject.transform.position, _pos));
-            string str = ((Object) ((Component) this).transform).name;
+            float distFromExp = Vector3.Distance(hitCollider.transform.position, _pos);
+            this.CallCmdAddExplosionForceToHitPlayer(hitbox.playerID.name, 400f, _pos, this.explotionRadius);
+            int _damage = Mathf.RoundToInt(150f / Vector3.Distance(hitCollider.gameObject.transform.position, _pos));
+            string damagerID = this.transform.name;
             if (!string.IsNullOrEmpty(this.nameOfPlayerWhoShotGrenadeOnBlet))
-              str = this.nameOfPlayerWhoShotGrenadeOnBlet;
-            if (!this.pScripts.levelSettingsToPlayerScript.friendlyFire && this.pScripts.playerTeamScript.team1or2 == component.hitBoxPScripts.playerTeamScript.team1or2)
+              damagerID = this.nameOfPlayerWhoShotGrenadeOnBlet;
+            if (!this.pScripts.levelSettingsToPlayerScript.friendlyFire && this.pScripts.playerTeamScript.team1or2 == hitbox.hitBoxPScripts.playerTeamScript.team1or2)
               _damage = 0;
-            float num2 = Vector3.Distance(((Component) hitCollider).gameObject.transform.position, _pos);
-            if ((double) num2 < 1.10000002384186)
-              this.CallCmdMakePlayerCallTakeDamageFromServer(((Object) component.playerID).name, _damage, str, 0, 2, 1, _pos);
+            float hitboxDist = Vector3.Distance(hitCollider.gameObject.transform.position, _pos);
+            if (hitboxDist < 1.1f)
+              this.CallCmdMakePlayerCallTakeDamageFromServer(hitbox.playerID.name, _damage, damagerID, 0, 2, 1, _pos);
             else
-              this.CallCmdMakePlayerCallTakeDamageFromServer(((Object) component.playerID).name, _damage, str, 0, 2, 0, _pos);
-            if ((double) num1 < 3.5 * (double) _scaleFactor)
-              this.pScripts.playerShootScript.CmdKnockOverPlayerAndApplyForce(((Object) component.playerID).name, _pos, Vector3.zero);
+              this.CallCmdMakePlayerCallTakeDamageFromServer(hitbox.playerID.name, _damage, damagerID, 0, 2, 0, _pos);
+            if (distFromExp < 3.5f * _scaleFactor)
+              this.pScripts.playerShootScript.CmdKnockOverPlayerAndApplyForce(hitbox.playerID.name, _pos, Vector3.zero);
           }
         }
         this.hasHit = true;
       }
-      if (((Component) hitCollider).tag == "AIHitboxes")
-        ((Component) hitCollider).GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(_pos, 2);
-      if (((Component) hitCollider).tag == "BBreakPiece")
+      if (hitCollider.tag == "AIHitboxes")
+        hitCollider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(_pos, 2);
+      if (hitCollider.tag == "BBreakPiece")
       {
-        int _damage = Mathf.RoundToInt(150f * _scaleFactor / Vector3.Distance(((Component) hitCollider).gameObject.transform.position, _pos));
-        ((Component) hitCollider).GetComponent<Envi_BreakBuildingPiece>().DamagePiece(_damage);
-        ((Component) hitCollider).GetComponent<Rigidbody>().AddExplosionForce(100f, _pos, this.explotionRadius, 0.0f, ForceMode.Impulse);
+        int _damage = Mathf.RoundToInt(150f * _scaleFactor / Vector3.Distance(hitCollider.gameObject.transform.position, _pos));
+        hitCollider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(_damage);
+        hitCollider.GetComponent<Rigidbody>().AddExplosionForce(100f, _pos, this.explotionRadius, 0.0f, ForceMode.Impulse);
       }
-      if (!this.hasHit && (Object) hitCollider.attachedRigidbody != (Object) null)
+      if (!this.hasHit && hitCollider.attachedRigidbody != null)
         hitCollider.attachedRigidbody.AddExplosionForce(100f, _pos, this.explotionRadius, 0.0f, ForceMode.Impulse);
-      if (((Component) hitCollider).tag == "Tree")
+      if (hitCollider.tag == "Tree")
       {
-        int _damage = Mathf.RoundToInt(600f / Vector3.Distance(((Component) hitCollider).gameObject.transform.position, _pos));
-        ((Component) hitCollider).GetComponentInParent<Environment_Tree>().DamageTree(_damage);
+        int _damage = Mathf.RoundToInt(600f / Vector3.Distance(hitCollider.gameObject.transform.position, _pos));
+        hitCollider.GetComponentInParent<Environment_Tree>().DamageTree(_damage);
       }
-      if (((Component) hitCollider).tag == "Vehicle")
+      if (hitCollider.tag == "Vehicle")
       {
-        string name = ((Object) ((Component) hitCollider).transform).name;
-        int _damage = Mathf.RoundToInt(50f / Vector3.Distance(((Component) hitCollider).gameObject.transform.position, _pos));
-        GameObject.Find(((Object) ((Component) this).transform).name).GetComponent<Player_Shoot_secondAttempt>().CmdTellServerBiplaneWasShot(name, _damage);
+        string vehicleName = hitCollider.transform.name;
+        int _damage = Mathf.RoundToInt(50f / Vector3.Distance(hitCollider.gameObject.transform.position, _pos));
+        GameObject.Find(this.transform.name).GetComponent<Player_Shoot_secondAttempt>().CmdTellServerBiplaneWasShot(vehicleName, _damage);
         hitCollider.attachedRigidbody.AddExplosionForce(100f, _pos, this.explotionRadius, 0.0f, ForceMode.Impulse);
       }
       this.hasHit = false;
@@ -282,10 +280,10 @@ public class Player_ThrowGrenade : NetworkBehaviour
   [Command]
   private void CmdAddExplosionForceToHitPlayer(string _playerToApplyForceTo, float _force, Vector3 _explosionPos, float explosionRadius)
   {
-    GameObject gameObject = GameObject.Find(_playerToApplyForceTo);
-    if (!((Object) gameObject != (Object) null))
+    GameObject playerID = GameObject.Find(_playerToApplyForceTo);
+    if (playerID == null)
       return;
-    gameObject.GetComponent<Player_ThrowGrenade>().CallRpcAddExplosionForceToHitPlayer(_force, _explosionPos, explosionRadius);
+    playerID.GetComponent<Player_ThrowGrenade>().CallRpcAddExplosionForceToHitPlayer(_force, _explosionPos, explosionRadius);
   }
 
   [ClientRpc]
@@ -297,30 +295,30 @@ public class Player_ThrowGrenade : NetworkBehaviour
   [Command]
   private void CmdMakePlayerCallTakeDamageFromServer(string _nameOfPlayerToTakeDamage, int _damage, string _damagerID, int _bulletDist, int _causeOfDamageID_2grenade, int _damageEffectID, Vector3 _addForceToRagdoll)
   {
-    GameObject gameObject = GameObject.Find(_nameOfPlayerToTakeDamage);
+    GameObject playerIDSrv = GameObject.Find(_nameOfPlayerToTakeDamage);
     // The server takes a blast only from its thrower (or the shooter of this player's belt grenade) and on a player within its reach.
-    if (_damagerID != (string.IsNullOrEmpty(this.nameOfPlayerWhoShotGrenadeOnBlet) ? ((Object) ((Component) this).transform).name : this.nameOfPlayerWhoShotGrenadeOnBlet) || _damage < 0 || (Object) gameObject != (Object) null && (double) Vector3.Distance(gameObject.transform.position, _addForceToRagdoll) > (double) this.explotionRadius + 2.0)
+    if (_damagerID != (string.IsNullOrEmpty(this.nameOfPlayerWhoShotGrenadeOnBlet) ? this.transform.name : this.nameOfPlayerWhoShotGrenadeOnBlet) || _damage < 0 || playerIDSrv != null && Vector3.Distance(playerIDSrv.transform.position, _addForceToRagdoll) > this.explotionRadius + 2f)
       return;
-    if ((Object) gameObject != (Object) null)
-      gameObject.GetComponent<Player_Health>().TakeDamage(_damage, _damagerID, _bulletDist, _causeOfDamageID_2grenade, _damageEffectID, _addForceToRagdoll);
+    if (playerIDSrv != null)
+      playerIDSrv.GetComponent<Player_Health>().TakeDamage(_damage, _damagerID, _bulletDist, _causeOfDamageID_2grenade, _damageEffectID, _addForceToRagdoll);
     else
       DebugConsole.Log("CmdMakePlayerCallTakeDamageFromServer failded because player to damage by name not found");
   }
 
   private void ExplodeClientSide(Vector3 _pos, float _scaleFactor)
   {
-    GameObject gameObject = Object.Instantiate<GameObject>(this.grenadeFxPrefab, _pos, Quaternion.Euler(Vector3.zero));
-    gameObject.transform.localScale = gameObject.transform.localScale * _scaleFactor;
-    this.hitColliders = Physics.OverlapSphere(_pos, this.explotionRadius * _scaleFactor, this.explotionMask.value);
+    GameObject grenadeFx = Instantiate(this.grenadeFxPrefab, _pos, Quaternion.Euler(Vector3.zero));
+    grenadeFx.transform.localScale = grenadeFx.transform.localScale * _scaleFactor;
+    this.hitColliders = Physics.OverlapSphere(_pos, this.explotionRadius * _scaleFactor, this.explotionMask);
     foreach (Collider hitCollider in this.hitColliders)
     {
-      if (((Component) hitCollider).tag == "BBreakPiece")
+      if (hitCollider.tag == "BBreakPiece")
       {
-        int _damage = Mathf.RoundToInt(150f * _scaleFactor / Vector3.Distance(((Component) hitCollider).gameObject.transform.position, _pos));
-        ((Component) hitCollider).GetComponent<Envi_BreakBuildingPiece>().DamagePiece(_damage);
-        ((Component) hitCollider).GetComponent<Rigidbody>().AddExplosionForce(100f, _pos, this.explotionRadius, 0.0f, ForceMode.Impulse);
+        int _damage = Mathf.RoundToInt(150f * _scaleFactor / Vector3.Distance(hitCollider.gameObject.transform.position, _pos));
+        hitCollider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(_damage);
+        hitCollider.GetComponent<Rigidbody>().AddExplosionForce(100f, _pos, this.explotionRadius, 0.0f, ForceMode.Impulse);
       }
-      if (((Component) hitCollider).tag == "Vehicle")
+      if (hitCollider.tag == "Vehicle")
         hitCollider.attachedRigidbody.AddExplosionForce(100f, _pos, this.explotionRadius, 0.0f, ForceMode.Impulse);
     }
   }
@@ -350,17 +348,17 @@ public class Player_ThrowGrenade : NetworkBehaviour
   {
     if (!this.pScripts.levelSettingsToPlayerScript.canSendNetUpdate)
       return;
-    if ((double) Vector3.Distance(this.grenade1GM.transform.position, this.lastGrenade1SendPos) > (double) this.currentPosToLastPosTresh)
+    if (Vector3.Distance(this.grenade1GM.transform.position, this.lastGrenade1SendPos) > this.currentPosToLastPosTresh)
     {
       this.CallCmdSendGrenade1Pos(this.grenade1GM.transform.position);
       this.lastGrenade1SendPos = this.grenade1GM.transform.position;
     }
-    if ((double) Vector3.Distance(this.grenade2GM.transform.position, this.lastGrenade2SendPos) > (double) this.currentPosToLastPosTresh)
+    if (Vector3.Distance(this.grenade2GM.transform.position, this.lastGrenade2SendPos) > this.currentPosToLastPosTresh)
     {
       this.CallCmdSendGrenade2Pos(this.grenade2GM.transform.position);
       this.lastGrenade2SendPos = this.grenade2GM.transform.position;
     }
-    if ((double) Vector3.Distance(this.grenade3GM.transform.position, this.lastGrenade3SendPos) <= (double) this.currentPosToLastPosTresh)
+    if (Vector3.Distance(this.grenade3GM.transform.position, this.lastGrenade3SendPos) <= this.currentPosToLastPosTresh)
       return;
     this.CallCmdSendGrenade3Pos(this.grenade3GM.transform.position);
     this.lastGrenade3SendPos = this.grenade3GM.transform.position;
@@ -388,21 +386,21 @@ public class Player_ThrowGrenade : NetworkBehaviour
   {
     if (this.grenade1GM.activeSelf)
     {
-      if ((double) Vector3.Distance(this.grenade1GM.transform.position, this.grenade1PosSV) > 3.0)
+      if (Vector3.Distance(this.grenade1GM.transform.position, this.grenade1PosSV) > 3f)
         this.grenade1GM.transform.position = this.grenade1PosSV;
       else
         this.grenade1GM.transform.position = Vector3.Lerp(this.grenade1GM.transform.position, this.grenade1PosSV, this.lerpSpeed * Time.deltaTime);
     }
     if (this.grenade2GM.activeSelf)
     {
-      if ((double) Vector3.Distance(this.grenade2GM.transform.position, this.grenade2PosSV) > 3.0)
+      if (Vector3.Distance(this.grenade2GM.transform.position, this.grenade2PosSV) > 3f)
         this.grenade2GM.transform.position = this.grenade2PosSV;
       else
         this.grenade2GM.transform.position = Vector3.Lerp(this.grenade2GM.transform.position, this.grenade2PosSV, this.lerpSpeed * Time.deltaTime);
     }
     if (!this.grenade3GM.activeSelf)
       return;
-    if ((double) Vector3.Distance(this.grenade3GM.transform.position, this.grenade3PosSV) > 3.0)
+    if (Vector3.Distance(this.grenade3GM.transform.position, this.grenade3PosSV) > 3f)
       this.grenade3GM.transform.position = this.grenade3PosSV;
     else
       this.grenade3GM.transform.position = Vector3.Lerp(this.grenade3GM.transform.position, this.grenade3PosSV, this.lerpSpeed * Time.deltaTime);
