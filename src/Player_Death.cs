@@ -54,7 +54,7 @@ public class Player_Death : NetworkBehaviour
         playerCam = GetComponent<Player_Camera>().PlayerCam;
 		playerCamRotateTrans = GetComponent<PlayerMovement>().CameraRotatePivot;
         healthScript = GetComponent<Player_Health>();
-        healthScript.DieEvent += new Player_Health.DieDelegate(DisablePLayer);
+        healthScript.DieEvent += DisablePLayer;
         ragdollScript = GetComponent<Player_Ragdoll>();
         playermMovementScript = GetComponent<PlayerMovement>();
         playermShootScript = GetComponent<Player_Shoot_secondAttempt>();

@@ -205,7 +205,7 @@ public class Player_Health : NetworkBehaviour
         }
         if (!isFallDamage)
         {
-            GameObject damager = GameObject.Find(_damagerID) as GameObject;
+            GameObject damager = GameObject.Find(_damagerID);
             if (damager != null)
             {
                 pScripts.playerCamScript.camLookAtTrans = damager.transform;
@@ -223,7 +223,7 @@ public class Player_Health : NetworkBehaviour
         }
         if (!isFallDamage)
         {
-            GameObject damager = GameObject.Find(_damagerID) as GameObject;
+            GameObject damager = GameObject.Find(_damagerID);
             if (damager != null)
             {
                 pScripts.playerCamScript.camLookAtTrans = damager.transform;
@@ -249,7 +249,7 @@ public class Player_Health : NetworkBehaviour
     [Command]
     void CmdChangePlayersScore(string _playerID, int _points)
     {
-        GameObject _player = GameObject.Find(_playerID) as GameObject;
+        GameObject _player = GameObject.Find(_playerID);
         if (_player == null) return; //the killer has left
         Player_Score plScore = _player.GetComponent<Player_Score>();
 

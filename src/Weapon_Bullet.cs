@@ -234,7 +234,7 @@ public class Weapon_Bullet : MonoBehaviour {
 
 						// A decapitation is sent only for a double-damage hitbox when the doubled
 						// damage exceeds 100, so 51 base damage is enough and 50 is not.
-						if(pHitBoxScript.DamageMultiplier == 2 && ((float)_damage * pHitBoxScript.DamageMultiplier) > (100)){
+						if(pHitBoxScript.DamageMultiplier == 2 && _damage * pHitBoxScript.DamageMultiplier > 100){
 							ShootersPlayerScript.CmdHeadOff(playertoShootName, 50 * transform.forward);
 						}
 						if(knocksPlayerOver){
@@ -245,7 +245,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						// Damage sent is rounded after the hitbox multiplier; friendly fire with
 						// the setting off sends 0 but still reports the hit.
 						ShootersPlayerScript.CmdTellServerWhoWasShot(Player.transform.name, playertoShootName
-						            , Mathf.RoundToInt(((float)_damage * pHitBoxScript.DamageMultiplier)), (50 * transform.forward / 3) * forceMultiplier);
+						            , Mathf.RoundToInt(_damage * pHitBoxScript.DamageMultiplier), (50 * transform.forward / 3) * forceMultiplier);
 						
 						
 						// This assumes a Rigidbody on the hitbox or a parent; without one this
