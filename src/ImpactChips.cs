@@ -13,7 +13,7 @@ public class ImpactChips : MonoBehaviour
     public Light impactLight;
     private int awakeCounter;
 
-    private bool randomBool = true;
+    private bool showFragment = true;
 
     private void Start()
     {
@@ -28,11 +28,11 @@ public class ImpactChips : MonoBehaviour
             {
                 // Each fragment is shown with about even chance.
                 if (Random.Range(0f, 1f) > 0.5f)
-                    randomBool = false;
+                    showFragment = false;
                 else
-                    randomBool = true;
+                    showFragment = true;
 
-                impact.SetActive(randomBool);
+                impact.SetActive(showFragment);
             }
 
             impactLight.intensity = Random.Range(0.9f, 1.5f);

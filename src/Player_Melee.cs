@@ -402,17 +402,17 @@ public class Player_Melee: NetworkBehaviour {
 	}
 	
 	[Command]
-	private void CmdPlayPunchHitSound(float _pp)
+	private void CmdPlayPunchHitSound(float _punchPower)
 	{
-		RpcPlayPunchHitSound(_pp);
+		RpcPlayPunchHitSound(_punchPower);
 	}
 
 	[ClientRpc]
-	private void RpcPlayPunchHitSound(float _pp)
+	private void RpcPlayPunchHitSound(float _punchPower)
 	{
 		if(isLocalPlayer)
 			return;
 		
-		PlayHitSound(_pp);
+		PlayHitSound(_punchPower);
 	}
 }

@@ -460,31 +460,31 @@ public class Player_Weapon_Bazooka : NetworkBehaviour {
         foreach (var hitCol in hitColliders) {
             if (hitCol.CompareTag("PlayerHitboxes")) {
                 
-                Player_Hitboxes Player_Hitboxes = hitCol.GetComponent<Player_Hitboxes>();
-                if (Player_Hitboxes.hitBoxPScripts.playerHitBoxLimitScript.CanAcceptDamageFrom(nameOfplayerWhoShotThisRocket)) {
+                Player_Hitboxes hitbox = hitCol.GetComponent<Player_Hitboxes>();
+                if (hitbox.hitBoxPScripts.playerHitBoxLimitScript.CanAcceptDamageFrom(nameOfplayerWhoShotThisRocket)) {
 
                     bool canSeeExplosion = false;
                     if (!Physics.Linecast(_pos + new Vector3(0, 0.15f, 0), hitCol.GetComponent<Player_Hitboxes>().hitBoxPScripts.transform.position, lineCastMask)) canSeeExplosion = true;
 
                     if (canSeeExplosion) { //if the player that is getting hit can see the hit
                         float distFromExp = Vector3.Distance(hitCol.transform.position, _pos);
-                        CmdAddExplosionForceToHitPlayer(Player_Hitboxes.playerID.name, 400, _pos, explotionRadius);
+                        CmdAddExplosionForceToHitPlayer(hitbox.playerID.name, 400, _pos, explotionRadius);
 
                         int damageToAdd = Mathf.RoundToInt(150 / Vector3.Distance(hitCol.gameObject.transform.position, _pos));
-                        if(!pScripts.levelSettingsToPlayerScript.friendlyFire && pScripts.playerTeamScript.team1or2 == Player_Hitboxes.hitBoxPScripts.playerTeamScript.team1or2) {
+                        if(!pScripts.levelSettingsToPlayerScript.friendlyFire && pScripts.playerTeamScript.team1or2 == hitbox.hitBoxPScripts.playerTeamScript.team1or2) {
                             damageToAdd = 0;
                         }
 
                         if (Vector3.Distance(hitCol.gameObject.transform.position, _pos) < 1.1f) { //if close enough deliver full blast rocket damage
                             //point blank 1.1 feet or less
-                            CmdMakePlayerCallTakeDamageFromServer(Player_Hitboxes.playerID.name, damageToAdd, nameOfplayerWhoShotThisRocket, 0, 2, 1, _pos);
+                            CmdMakePlayerCallTakeDamageFromServer(hitbox.playerID.name, damageToAdd, nameOfplayerWhoShotThisRocket, 0, 2, 1, _pos);
                         } else {
                             //outside point blank 1.1 feet
-                            CmdMakePlayerCallTakeDamageFromServer(Player_Hitboxes.playerID.name, damageToAdd, nameOfplayerWhoShotThisRocket, 0, 2, 0, _pos);
+                            CmdMakePlayerCallTakeDamageFromServer(hitbox.playerID.name, damageToAdd, nameOfplayerWhoShotThisRocket, 0, 2, 0, _pos);
                         }
 
                         if(distFromExp < 4) {
-                            pScripts.playerShootScript.CmdKnockOverPlayerAndApplyForce(Player_Hitboxes.playerID.name, _pos, Vector3.zero);
+                            pScripts.playerShootScript.CmdKnockOverPlayerAndApplyForce(hitbox.playerID.name, _pos, Vector3.zero);
                         }
                     }
                 }

@@ -383,8 +383,8 @@ public class Player_Weapon_M4 : NetworkBehaviour {
 
 		if (Camera.main != null) {
 			spriteFlash.transform.LookAt (Camera.main.transform.position, Vector3.up);
-			float _newSpriteFlashRot = Random.Range (0.5f, 0.7f);
-			spriteFlash.transform.localScale = new Vector3(_newSpriteFlashRot, _newSpriteFlashRot, _newSpriteFlashRot);
+			float _newSpriteFlashScale = Random.Range (0.5f, 0.7f);
+			spriteFlash.transform.localScale = new Vector3(_newSpriteFlashScale, _newSpriteFlashScale, _newSpriteFlashScale);
 			spriteFlash.SetActive (true);
 		}
 

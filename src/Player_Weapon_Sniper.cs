@@ -460,10 +460,10 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 		PlayAudioShoot ();
 
 		GameObject shell = Instantiate (shellPrefab, shellEjectSpawnTrans.position, shellEjectSpawnTrans.rotation);
-		Rigidbody r = shell.GetComponent<Rigidbody> ();
-		r.AddRelativeForce (0.28f, 0.3f, 0f, ForceMode.Impulse);
-		r.AddRelativeTorque (Random.Range (10f, 20f), Random.Range (10f, 20f), Random.Range (10f, 20f), ForceMode.Impulse);
-		r.velocity = rb.velocity;
+		Rigidbody shellRB = shell.GetComponent<Rigidbody> ();
+		shellRB.AddRelativeForce (0.28f, 0.3f, 0f, ForceMode.Impulse);
+		shellRB.AddRelativeTorque (Random.Range (10f, 20f), Random.Range (10f, 20f), Random.Range (10f, 20f), ForceMode.Impulse);
+		shellRB.velocity = rb.velocity;
 	}
 
 	void PlayAudioShoot()

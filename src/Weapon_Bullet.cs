@@ -588,25 +588,25 @@ public class Weapon_Bullet : MonoBehaviour {
 						// The first hit on the path makes a hole with sound; later ones within 14
 						// m use the silent prefab.
 						if(canPlaySoundOnImpactYet){
-							GameObject thisBulletHoleScale = (GameObject)Instantiate(BulletHolePrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
-							thisBulletHoleScale.transform.parent = hitInfo.collider.transform;
+							GameObject thisBulletHole = (GameObject)Instantiate(BulletHolePrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
+							thisBulletHole.transform.parent = hitInfo.collider.transform;
 							
-							thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
-							thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
+							thisBulletHole.transform.localScale = thisBulletHole.transform.localScale + new Vector3(_scale, _scale, _scale);
+							thisBulletHole.transform.localEulerAngles = thisBulletHole.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 							
-							ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+							ShootersPlayerScript.CmdBulletHoles(thisBulletHole.transform.localPosition, 
 							                                        hitInfo.normal, hitInfo.collider.transform.name, true);
 							
 							
 						}
 						else{
-							GameObject thisBulletHoleScale = (GameObject)Instantiate(BulletHoleNoSoundPrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
-							thisBulletHoleScale.transform.parent = hitInfo.collider.transform;
+							GameObject thisBulletHole = (GameObject)Instantiate(BulletHoleNoSoundPrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
+							thisBulletHole.transform.parent = hitInfo.collider.transform;
 							
-							thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
-							thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
+							thisBulletHole.transform.localScale = thisBulletHole.transform.localScale + new Vector3(_scale, _scale, _scale);
+							thisBulletHole.transform.localEulerAngles = thisBulletHole.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 							
-							ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+							ShootersPlayerScript.CmdBulletHoles(thisBulletHole.transform.localPosition, 
 							                                        hitInfo.normal, hitInfo.collider.transform.name, false);
 						}
 						
@@ -645,22 +645,22 @@ public class Weapon_Bullet : MonoBehaviour {
 						
 					}
 					else{
-						GameObject thisBulletHoleScale = (GameObject)Instantiate(BulletHolePrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
+						GameObject thisBulletHole = (GameObject)Instantiate(BulletHolePrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
 						GameObject thisFrag1 = (GameObject)Instantiate(ImpactFragmentsPrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
 						
 						
 						
-						thisBulletHoleScale.transform.parent = hitInfo.collider.transform;
+						thisBulletHole.transform.parent = hitInfo.collider.transform;
 						
-						ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+						ShootersPlayerScript.CmdBulletHoles(thisBulletHole.transform.localPosition, 
 						                                        hitInfo.normal, hitInfo.collider.transform.name, true);
 
 
 						float _scale = Random.Range (0.8f, 1.2f);
 						float _zRotate = Random.Range (-200f, 200f);
 						
-						thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
-						thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
+						thisBulletHole.transform.localScale = thisBulletHole.transform.localScale + new Vector3(_scale, _scale, _scale);
+						thisBulletHole.transform.localEulerAngles = thisBulletHole.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 						
 						thisFrag1.transform.localScale = thisFrag1.transform.localScale + new Vector3(_scale, _scale, _scale);
 						thisFrag1.transform.localEulerAngles = thisFrag1.transform.localEulerAngles + new Vector3(0, 0, _zRotate);;
@@ -696,8 +696,8 @@ public class Weapon_Bullet : MonoBehaviour {
 							string vehicleName = hitInfo.collider.transform.name;
 							// Vehicle damage adds 1.5 times its speed, so a 20 m/s vehicle hit for
 							// 80 takes 110.
-							int velocity = Mathf.RoundToInt(hitInfo.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.5f);
-							ShootersPlayerScript.CmdTellServerBiplaneWasShot(vehicleName, Mathf.RoundToInt ((damage + velocity)));
+							int velocityDamage = Mathf.RoundToInt(hitInfo.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.5f);
+							ShootersPlayerScript.CmdTellServerBiplaneWasShot(vehicleName, Mathf.RoundToInt ((damage + velocityDamage)));
 						}
 					}
 					
@@ -717,25 +717,25 @@ public class Weapon_Bullet : MonoBehaviour {
 						float _zRotate = Random.Range (-200f, 200f);
 						
 						if(canPlaySoundOnImpactYet){
-							GameObject thisBulletHoleScale = (GameObject)Instantiate(BulletHolePrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
-							thisBulletHoleScale.transform.parent = hitInfo.collider.transform;
+							GameObject thisBulletHole = (GameObject)Instantiate(BulletHolePrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
+							thisBulletHole.transform.parent = hitInfo.collider.transform;
 							
-							thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
-							thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
+							thisBulletHole.transform.localScale = thisBulletHole.transform.localScale + new Vector3(_scale, _scale, _scale);
+							thisBulletHole.transform.localEulerAngles = thisBulletHole.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 							
-							ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+							ShootersPlayerScript.CmdBulletHoles(thisBulletHole.transform.localPosition, 
 							                                        hitInfo.normal, hitInfo.collider.transform.name, true);
 							
 							
 						}
 						else{
-							GameObject thisBulletHoleScale = (GameObject)Instantiate(BulletHoleNoSoundPrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
-							thisBulletHoleScale.transform.parent = hitInfo.collider.transform;
+							GameObject thisBulletHole = (GameObject)Instantiate(BulletHoleNoSoundPrefab, hitInfo.point, Quaternion.LookRotation (hitInfo.normal));
+							thisBulletHole.transform.parent = hitInfo.collider.transform;
 							
-							thisBulletHoleScale.transform.localScale = thisBulletHoleScale.transform.localScale + new Vector3(_scale, _scale, _scale);
-							thisBulletHoleScale.transform.localEulerAngles = thisBulletHoleScale.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
+							thisBulletHole.transform.localScale = thisBulletHole.transform.localScale + new Vector3(_scale, _scale, _scale);
+							thisBulletHole.transform.localEulerAngles = thisBulletHole.transform.localEulerAngles + new Vector3(0, 0, _zRotate);
 							
-							ShootersPlayerScript.CmdBulletHoles(thisBulletHoleScale.transform.localPosition, 
+							ShootersPlayerScript.CmdBulletHoles(thisBulletHole.transform.localPosition, 
 							                                        hitInfo.normal, hitInfo.collider.transform.name, false);
 
 
